@@ -1,0 +1,7 @@
+struct ABCDStruct
+{
+    public uint A;
+    public uint B;
+    public uint C;
+    public uint D;
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class ArcMsgRecieverAndroid : MonoBehaviour
+{
+    private static ArcMsgRecieverAndroid Singleton = null;
+
+    void Awake()
+    {
+        ArcPlatform_Android.initJNI();
+    }
+
+    void Start()
+    {
+        Singleton = this;
+    }
+}

@@ -1,0 +1,5 @@
+public enum AskFrinedType
+{
+    heart = 0,
+    key = 1,
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+enum ByPackageEnum
+{
+    ByPackage_UI,
+    ByPackage_Icon,
+    ByPackage_Model,
+}

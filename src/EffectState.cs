@@ -1,0 +1,12 @@
+/*
+ * Phases of an effect: showing, delaying, idle or hiding.
+ */
+using UnityEngine;
+
+public enum EffectState
+{
+	Showing,
+	Delay,
+	Idle,
+	Hiding,
+}

@@ -1,0 +1,27 @@
+/*
+ * Lists request kinds: registering, looking up a user by account, email or token, and creating,
+ * querying, adding or editing buckets.
+ */
+using UnityEngine;
+
+public enum KiiWWWType
+{
+	Register,
+	GetUserByAccount,
+	GetUserByEmail,
+	GetUserByToken,
+	CrateApplicateBucket,
+	CreateGroupBucket,
+	CreteUserBucket,
+	QueryApplicationBucket,
+	QueryGroupBucket,
+	QueryUserBucket,
+	AddApplicationBucket,
+	AddGroupBucket,
+	AddUserBucket,
+	EditApplicationBucket,
+	EditGroupBucket,
+	EditUserBucket
+
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MachineIDSpace
+{
+	public string ChannelName;
+	public int Min;
+	public int Max;
+	
+	public string GAKey_game;
+	public string GAKey_secret;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+public class NotDestroy : MonoBehaviour
+{
+	void	Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+}

@@ -1,0 +1,59 @@
+/*
+ * Owns the one active social platform. The constructor allows a single instance and throws on a
+ * second one. ChangePlatform creates and initializes the platform and saves the choice in
+ * PlayerPrefs, and LoadLatestConnectPlatform restores that choice at startup. Update forwards to
+ * the platform, so a platform must be chosen before it is called.
+ */
+using System;
+using UnityEngine;
+
+public class SocialManager {
+
+    public static SocialManager Instance;
+    private SocialPlatformEnum m_currentPlatform;
+    private SocialPlatform m_plateform;
+    public SocialManager() {
+        if (Instance == null) {
+            Instance = this;
+        } else {
+            throw new Exception();
+        }
+    }
+
+    public SocialPlatformEnum Platform {
+        get { return m_currentPlatform; }
+    }
+
+    public void ChangePlatform(SocialPlatformEnum plateform) {
+        switch (plateform) {
+            case SocialPlatformEnum.Facebook:
+                m_plateform = new FacebookPlatform();break;
+            case SocialPlatformEnum.Twitter:
+                break;
+            case SocialPlatformEnum.Wechat:
+                break;
+        }
+        m_currentPlatform = plateform;
+        // LoadLatestConnectPlatform reads the value back under the same key.
+        PlayerPrefs.SetInt("socialplateform", (int)plateform);
+        m_plateform.Init();
+    }
+
+    public void Update() {
+        m_plateform.Update();
+    }
+    public SocialPlatform CurrentPlatform {
+        get { return m_plateform;}
+    }
+
+    public void LoadLatestConnectPlatform() {
+        ChangePlatform((SocialPlatformEnum)PlayerPrefs.GetInt("socialplateform", 1));
+    }
+
+    public bool IsPlateform(SocialPlatformEnum plateform) {
+        if (plateform== m_currentPlatform) {
+            return true;
+        }
+        return false;
+    }
+}

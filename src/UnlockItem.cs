@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+[Serializable]
+public class UnlockItem{
+	public string m_id;
+	public int m_unlockLevel;
+	public int m_giveNumber;
+	public string m_sprite;
+	public string m_textId;
+}

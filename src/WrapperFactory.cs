@@ -1,0 +1,4 @@
+/// <summary>
+/// Parameterless delegate that returns an IJsonWrapper.
+/// </summary>
+public delegate IJsonWrapper WrapperFactory ();

@@ -1,0 +1,10 @@
+using System;
+using DataTable;
+
+[Serializable]
+public class ZalsarixConfig
+{
+    public string m_productId;
+    public string m_goodId;
+    public string m_price;
+}
