@@ -17,7 +17,7 @@ public class AlipaySDK : MonoBehaviour {
 
 	public string SIGN_URL {
 				get { 
-						return "http://203.0.113.10:8084/LJ/alipay_sign";
+						return ServerAddress.Url + "/LJ/alipay_sign";
 			}
 	}
 	
@@ -50,7 +50,7 @@ public class AlipaySDK : MonoBehaviour {
 		Debug_price = ((float)total * 0.01).ToString ();
 
 
-		debug_url = "http://203.0.113.10:8084/LJ/alipay_notify";
+		debug_url = ServerAddress.Url + "/LJ/alipay_notify";
 		
 		
 		debug_callbackinfo = GenCallbackInfo (PayVerification.Singleton.mPayingOrder, DataManager.Instance.Gold.ToString (), GlobalVars.PurchasingItemName);

@@ -11,7 +11,7 @@ public class AntiCheat
     private int m_offset;
     private int m_default;
 
-    public AntiCheat(int defaultValue)
+    public AntiCheat(int defaultValue = 0)
     {
         m_default = defaultValue;
         RealValue = m_default;

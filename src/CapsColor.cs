@@ -13,5 +13,6 @@ public enum CapsColor
 	EColor_Red = 5, //红
 	EColor_Orange = 6,
 	EColor_Cyan = 7,
+	Random,
 
 }

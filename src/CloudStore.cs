@@ -77,13 +77,13 @@ public class CloudStore
         switch (site)
         {
             case Kii.Site.CN:
-                m_url = "https://api-cn2.kii.com";
+                m_url = ServerAddress.Url;
                 break;
             case Kii.Site.JP:
-                m_url = "https://api-jp.kii.com";
+                m_url = ServerAddress.Url;
                 break;
             case Kii.Site.US:
-                m_url = "https://api.kii.com";
+                m_url = ServerAddress.Url;
                 break;
         }
         KiiToken = PlayerPrefs.GetString ("kiitoken", string.Empty);
@@ -952,7 +952,7 @@ public class CloudStore
 						}
 						else
 						{
-							if(reward.CodeType == RewardCodeType.CanMultiTimes)
+							if(reward.CodeType == RewardCodeType.EverybodyCanGet)
 							{
 						        KiiObject usereward = bucket.NewKiiObject();
 						        usereward["RewardCode"] = reward.RewardCode;

@@ -432,7 +432,7 @@ public class DataManager : MonoBehaviour
         string app = "ff";
         string token = Random.Range(10000000, 99990000).ToString(); //取个可以辨识的...
         string op = "check";
-        string url = "http://203.0.113.10:8084/yhzh/invite";
+        string url = ServerAddress.Url + "/yhzh/invite";
 
         WWWForm form = new WWWForm();
         Hashtable t = new Hashtable();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngineExtension;
 
 public class DiamondCopy : MonoBehaviour
 {

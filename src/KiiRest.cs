@@ -74,16 +74,16 @@ public class KiiRest
         switch (site.ToLower())
         {
             case "cn":
-                this.m_url = @"https://api-cn2.kii.com";
+                this.m_url = ServerAddress.Url;
                 break;
             case "us":
-                this.m_url = @"https://api.kii.com";
+                this.m_url = ServerAddress.Url;
                 break;
             case "jp":
-                this.m_url = @"https://api-jp.kii.com";
+                this.m_url = ServerAddress.Url;
                 break;
             case "sg":
-                this.m_url = @"https://api-sg.kii.com";
+                this.m_url = ServerAddress.Url;
                 break;
             default:
                 break;
@@ -265,7 +265,7 @@ public class KiiRest
     private HttpWebRequest GetUserRequest(QueryUserTag tag, string value)
     {
         string tagvalue = string.Empty;
-        if (tag == QueryUserTag.UserName)
+        if (tag == QueryUserTag.LoginName)
         {
             tagvalue = @"LOGIN_NAME:" + value;
         }

@@ -7,9 +7,9 @@ using LitJson;
 public class LJSDK : MonoBehaviour
 {
 
-    private const string URL_LJ_ROOT = "http://203.0.113.10:8084/LJ/";
+    private static readonly string URL_LJ_ROOT = ServerAddress.Url + "/LJ/";
 
-	private const string URL_LOGIN = URL_LJ_ROOT + "login";
+	private static readonly string URL_LOGIN = URL_LJ_ROOT + "login";
 
     private static bool isExit;
     public static LJSDK Singleton = null;

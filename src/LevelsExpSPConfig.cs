@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Webgame.Utility;
-using Webgame.DataStructure;
 
 
 public class LevelsExpSPConfig

@@ -10,7 +10,7 @@ public class LogUploader:MonoBehaviour
         return _instance;
     }
 
-    private const string urlformation = "http://203.0.113.10:8084/stats/logpay?price={0}&currency={1}&platform={2}&deviceID={3}&comment={4}&other={5}&gamestage={6}&version={7}&localtime={8}";
+    private static readonly string urlformation = ServerAddress.Url + "/stats/logpay?price={0}&currency={1}&platform={2}&deviceID={3}&comment={4}&other={5}&gamestage={6}&version={7}&localtime={8}";
 
     private List<string> mRequestBuff = new List<string>();
 
@@ -59,7 +59,7 @@ public class LogUploader:MonoBehaviour
     public void NewWXLog()
     {
         GA.API.Design.NewEvent("WXShare",1);
-        string url = "http://203.0.113.10:8084/stats/wxshare";
+        string url = ServerAddress.Url + "/stats/wxshare";
         this.mRequestBuff.Add(url);
     }
 

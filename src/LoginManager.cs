@@ -5,16 +5,6 @@ using System.Collections;
 using JsonOrg;
 using System;
 
-enum LoginAction
-{
-    login,
-    bind,
-    change,
-    logout,
-    force
-}
-
-
 public class LoginManager : SynState
 {
     //all requests
@@ -1013,7 +1003,7 @@ public class LoginManager : SynState
                         {
                             if (!checkLocalTime())
                             {
-                                if (GlobalVars.CurAppFlow == TAppFlow.Login)
+                                if (GlobalVars.CurAppFlow == TAppFlow.LoginScreen)
                                 {
                                     UICheckTime.Instance.show();
                                 }
@@ -1130,7 +1120,7 @@ public class LoginManager : SynState
         score.RemoveRange(availableCount, score.Count - availableCount);
         fail.RemoveRange(availableCount, fail.Count - availableCount);
         questStars.RemoveRange(availableCount, questStars.Count - availableCount);
-        for (int i = 0; i < (int)SkillType.SK_Max; i++)
+        for (int i = 0; i < (int)SkillType.SK_Max - 1; i++)
         {
             jsonSkills.Put(SkillManager.m_Skills[i].m_curLevel);
         }
@@ -1383,9 +1373,9 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.SetIntArray("StageScores", GlobalVars.StageScoreArray);
         SaveDataInJson.Instance.SetIntArray("StageFailed", GlobalVars.StageFailedArray);
 
-        int[] sks = new int[(int)SkillType.SK_Max];
+        int[] sks = new int[(int)SkillType.SK_Max - 1];
         string[] nn = ht["skill"].ToString().Split('|');
-        for (int i = 0; i < (int)SkillType.SK_Max; i++)
+        for (int i = 0; i < (int)SkillType.SK_Max - 1; i++)
         {
             int s = int.Parse(nn[i]);
             {
@@ -2144,7 +2134,7 @@ public class LoginManager : SynState
                 UIWindowManager.Singleton.GetUIWindow<UIMainMenu>().OnQuitClicked();
                 autoLogin(m_userName, null);
             }
-            else if (GlobalVars.CurAppFlow == TAppFlow.Login)
+            else if (GlobalVars.CurAppFlow == TAppFlow.LoginScreen)
             {
                 UILogin uiLogin = UIWindowManager.Singleton.GetUIWindow<UILogin>();
                 uiLogin.showFacebookBtn();
@@ -2368,7 +2358,7 @@ public class LoginManager : SynState
         m_kiiFriends.Clear();
         m_friends.Clear();
         m_friendsLevel.Clear();
-        for (int i = 0; i < (int)SkillType.SK_Max; i++)
+        for (int i = 0; i < (int)SkillType.SK_Max - 1; i++)
         {
             SkillManager.m_Skills[i].m_curLevel = 0;
         }
@@ -2404,8 +2394,8 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.SetInt("StageAvailableCount", GlobalVars.AvailabeStageCount);
         SaveDataInJson.Instance.SetInt("HeadStagePos", GlobalVars.HeadStagePos);
         SaveDataInJson.Instance.DeleteKey("moonCoin", true);
-        int[] sks = new int[(int)SkillType.SK_Max];
-        for (int i = 0; i < (int)SkillType.SK_Max; i++)
+        int[] sks = new int[(int)SkillType.SK_Max - 1];
+        for (int i = 0; i < (int)SkillType.SK_Max - 1; i++)
         {
             sks[i] = 0;
         }

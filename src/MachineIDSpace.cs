@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MachineIDSpace
 {
-	public string ChannelName;
+	public string dssreweweName;
 	public int Min;
 	public int Max;
 	

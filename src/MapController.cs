@@ -28,6 +28,7 @@ public class MapController : MonoBehaviour {
     public Vector3 m_stagePos = Vector3.zero;
     public Vector3 m_storyStagePos = Vector3.zero;
     public bool m_isNextLevel = true;
+    public bool IsTutorialShowing;
     public static bool m_isPressPlay;
     private UIStageInfo m_stageUI;
 

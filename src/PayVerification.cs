@@ -4,15 +4,15 @@ using System.Security.Cryptography;
 
 public class PayVerification : MonoBehaviour
 {	
-	private const string IP = "203.0.113.10:8084";
-	public const string URL_ROOT = "http://"+IP+"/LJ/";
+	private static readonly string IP = ServerAddress.Host;
+	public static readonly string URL_ROOT = "http://"+IP+"/LJ/";
 	
-	public const string URL_PAYCALLBACK_LJ = URL_ROOT + "paycallback";
-	public const string URL_PAYCALLBACK_Alipay = URL_ROOT + "alipay_notify";
+	public static readonly string URL_PAYCALLBACK_LJ = URL_ROOT + "paycallback";
+	public static readonly string URL_PAYCALLBACK_Alipay = URL_ROOT + "alipay_notify";
 	
-	private const string URL_CHECKORDER = URL_ROOT + "checkorder";
-	private const string URL_CONFIRMORDER = URL_ROOT + "confirmorder";
-	private const string URL_GETORDER = URL_ROOT + "getorder";
+	private static readonly string URL_CHECKORDER = URL_ROOT + "checkorder";
+	private static readonly string URL_CONFIRMORDER = URL_ROOT + "confirmorder";
+	private static readonly string URL_GETORDER = URL_ROOT + "getorder";
 	public static PayVerification Singleton = null;
 	public string mPayingOrder { get; set; }
 

@@ -104,7 +104,7 @@ public class PluginManager : MonoBehaviour
 	
 	IEnumerator	startGetServerTime()
 	{
-		string	url	=	"http://203.0.113.10:8084/Time/";
+		string	url	=	ServerAddress.Url + "/Time/";
 		WWW w = new WWW(url);
 		yield return w;
 		if (string.IsNullOrEmpty(w.error))

@@ -18,4 +18,5 @@ public enum SkillType
 	SuperLinear  ,    //是在战斗开始就使用首消出条纹的效果		
 	SuperBomb  , //是在战斗开始就使用首消出炸圈的效果
 	AddRainbow ,  //增加第一次发射的是彩虹的数量
+	SK_Max
 }

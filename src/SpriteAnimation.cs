@@ -87,4 +87,5 @@ public enum BlockType
     chocolate,
     nut,
     allSpecial,
+    allTypes,
 }

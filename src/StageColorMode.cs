@@ -9,7 +9,7 @@
  * reads and writes the same value.
  */
 using System;
-using Cytara.Utility;
+using Webgame.Utility;
 
 public class StageColorMode
 {

@@ -5,7 +5,7 @@
  */
 using System;
 using System.Collections.Generic;
-using Cytara.Utility;
+using Webgame.Utility;
 
 public class StageColorModeMgr
 {

@@ -128,17 +128,17 @@ public class StageProgressEvaluator
 		StageData cd = GlobalVars.CurStageData;
 		float limit;
 		
-		int nsfhz = GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_LineDir0)+ 
-			GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_LineDir1)+
-			GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_LineDir2);
+		int nsfhz = GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir0)+ 
+			GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir1)+
+			GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir2);
 	
 		int nsboom = GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_Bomb);
 
 		int nsonec =  GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_EatAColor);
 		
-		int csfhz = cd.GetSpecialBlockCount(TSpecialBlock.ESpecial_LineDir0)+ 
-			cd.GetSpecialBlockCount(TSpecialBlock.ESpecial_LineDir1)+
-			cd.GetSpecialBlockCount(TSpecialBlock.ESpecial_LineDir2);
+		int csfhz = cd.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir0)+ 
+			cd.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir1)+
+			cd.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir2);
 	
 		int csboom = cd.GetSpecialBlockCount(TSpecialBlock.ESpecial_Bomb);
 		

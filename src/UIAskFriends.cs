@@ -114,7 +114,7 @@ public class UIAskFriends : MonoBehaviour
 				Asks.Add(m_cells[i].User);
 		}
 		
-		if (m_type == AskFrinedType.life) {
+		if (m_type == AskFrinedType.heart) {
 			LoginManager.Instance.askForHeart(Asks, null);
 		}else if(m_type == AskFrinedType.key)
 		{

@@ -176,10 +176,10 @@ public class UIBuff : MonoBehaviour {
             target = m_colorAnchor;
              m_hasColor = true;
         }
-        else if (item == PurchasedItem.ItemPreGame_AddStep || item == PurchasedItem.ItemPreGame_PlusTime)
+        else if (item == PurchasedItem.ItemPreGame_PlusStep || item == PurchasedItem.ItemPreGame_PlusTime)
         {
             target = m_stepAnchor;
-            if (item == PurchasedItem.ItemPreGame_AddStep)
+            if (item == PurchasedItem.ItemPreGame_PlusStep)
             {
                 m_flyBuffs[i].m_finishCallback = new System.Action(refreshStep);
             }

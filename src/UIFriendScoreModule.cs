@@ -8,7 +8,7 @@ public class UIFriendScoreModule : ModuleBase
 	private SocialUser mSocialUser;
 	private Transform mGiving;
 	private UIForwardEvents m_uiEvent;
-    public static UIFriendScoreModule Create(MonoBehaviour owner)
+    public static UIFriendScoreModule Create(MonoBehaviour owner = null)
     {
         var go = Utils.CreateGO("UIFriendScoreModule");
         var module = go.AddComponent<UIFriendScoreModule>();

@@ -262,7 +262,7 @@ public class UIGameHead : UIWindow
                 UIToolkits.FindComponent<UILabel>(fruitBoard.transform, "FruitNumCur2").text = GameLogic.Singleton.stageConfig.DisplayNut2.ToString();
             }
         }
-        else if (GlobalVars.CurStageData.Target == GameTarget.CollectIngredients)
+        else if (GlobalVars.CurStageData.Target == GameTarget.ClearJelly)
         {
             if (GlobalVars.CurStageData.GetJellyCount() > 0)
             {
@@ -660,7 +660,7 @@ public class UIGameHead : UIWindow
             }
 
         }
-        else if (GlobalVars.CurStageData.Target == GameTarget.CollectIngredients)
+        else if (GlobalVars.CurStageData.Target == GameTarget.ClearJelly)
         {
             fruitBoard.SetActive(false);
             jellyBoard.SetActive(true);
@@ -725,13 +725,13 @@ public class UIGameHead : UIWindow
                         case TSpecialBlock.ESpecial_NormalPlus6:
                             collectSprite[i].spriteName = "TimeAdded" + ((int)GlobalVars.CurStageData.CollectColors[i]);
                             break;
-                        case TSpecialBlock.ESpecial_GridHeight:
+                        case TSpecialBlock.ESpecial_StripeDir2:
                             collectSprite[i].spriteName = "Line" + ((int)GlobalVars.CurStageData.CollectColors[i]) + "_3";
                             break;
-                        case TSpecialBlock.ESpecial_GridWidth:
+                        case TSpecialBlock.ESpecial_StripeDir0:
                             collectSprite[i].spriteName = "Line" + ((int)GlobalVars.CurStageData.CollectColors[i]) + "_1";
                             break;
-                        case TSpecialBlock.ESpecial_Stripe:
+                        case TSpecialBlock.ESpecial_StripeDir1:
                             collectSprite[i].spriteName = "Line" + ((int)GlobalVars.CurStageData.CollectColors[i]) + "_2";
                             break;
                         case TSpecialBlock.ESpecial_Bomb:

@@ -8,7 +8,6 @@
  */
 using System;
 using UnityEngine;
-using Util;
 
 public class UILoginWithEmail : UIWindow
 {

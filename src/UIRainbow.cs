@@ -31,7 +31,7 @@ public class UIRainbow : MonoBehaviour {
 		m_clearChoco.SetActive(false);
 		if (GlobalVars.CurStageData.Target == GameTarget.BringFruitDown) {
 			m_nut.SetActive(true);
-		} else if (GlobalVars.CurStageData.Target == GameTarget.ClearIce) {
+		} else if (GlobalVars.CurStageData.Target == GameTarget.ClearJelly) {
 			m_ice.SetActive(true);
 		} else if (GlobalVars.CurStageData.Target == GameTarget.Collect) {
 			m_collect.SetActive(true);

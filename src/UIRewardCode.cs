@@ -50,7 +50,7 @@ public class UIRewardCode : UIWindow
                         UIWindowManager.Singleton.GetUIWindow<UIMessageBox>().SetString(Localization.Get("RewardCodeNotExist"));
                         UIWindowManager.Singleton.GetUIWindow<UIMessageBox>().ShowWindow();
                     }
-                    else if (state == RewardState.RewardHasBeenUsed)
+                    else if (state == RewardState.CodeHasBeenUsed)
                     {
                         UIWindowManager.Singleton.GetUIWindow<UIMessageBox>().SetString(Localization.Get("RewardHasBeenUsed"));
                         UIWindowManager.Singleton.GetUIWindow<UIMessageBox>().ShowWindow();

@@ -9,10 +9,7 @@
  */
 using System;
 using System.Collections.Generic;
-using Capstones.UnityEditorUtility;
-using Capstones.UnityExtension;
 using UnityEngine;
-using Capstones.UnityFramework;
 
 public class UIStageTarget : UIWindow {
 

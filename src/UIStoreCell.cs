@@ -153,7 +153,7 @@ public class UIStoreCell : MonoBehaviour
 
         if (ZalsaRixSDK.IsEnable())
         {
-            ZalsaRixSDK.Singleton.Pay(this.m_item.m_productId, this.m_isSms ? ZalsaRixSDK.PayType.SMS : ZalsaRixSDK.PayType.POrder, onBuyGood);
+            ZalsaRixSDK.Singleton.Pay(this.m_item.m_productId, this.m_isSms ? ZalsaRixSDK.PayType.SMS : ZalsaRixSDK.PayType.Chanel, onBuyGood);
             return;
         }
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using DataTable;
 
-using Newtonsoft.Json.Linq;
 
 public class UIUnlockStage : MonoBehaviour {
 	private static UIUnlockStage m_instance;

@@ -5,9 +5,6 @@
  * reopen this window on cancel.
  */
 using UnityEngine;
-using Capstones.UnityEditorUtility;
-using Capstones.UnityExtension;
-using Capstones.UnityFramework;
 
 
 public class UIUnlockStoryStage : UIWindow

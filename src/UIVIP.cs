@@ -8,9 +8,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Capstones.UnityEditorUtility;
-using Capstones.UnityExtension;
-using Capstones.UnityFramework;
 using UnityEngine;
 
 public class UIVIP : UIWindow

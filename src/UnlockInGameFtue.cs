@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
 	
 [Serializable]
 public class UnlockInGameFtue{

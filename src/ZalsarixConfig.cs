@@ -1,5 +1,4 @@
 using System;
-using DataTable;
 
 [Serializable]
 public class ZalsarixConfig

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using EI3;
 using UnityEngine;
 public class asdfewq
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace Indies.UI.Auxiliary.Achievement
-{
     public enum AchievementType
     {
         Stage=0,
@@ -16,4 +14,3 @@ namespace Indies.UI.Auxiliary.Achievement
         watch,
         max
     }
-}

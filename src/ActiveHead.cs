@@ -1,0 +1,10 @@
+/*
+ * Which speaker head is shown in a dialog line.
+ */
+public enum ActiveHead
+{
+	Left,
+	Right,
+	Both,
+	None,
+}
