@@ -1,0 +1,72 @@
+// Stand-in for UnityEngine (Unity engine): AndroidJavaObject, the Java bridge, answered by this machine.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	// The device is this machine: what it can tell (its clock, its language and country, the running
+	// activity) it answers; any other Java call does nothing and gives back the default value.
+	public class AndroidJavaObject : IDisposable
+	{
+		static readonly Stopwatch s_clock = Stopwatch.StartNew();
+
+		protected string m_className;
+
+		public AndroidJavaObject(string className, params object[] args)
+		{
+			m_className = className;
+		}
+
+		public void Call(string methodName, params object[] args)
+		{
+			Answer(methodName);
+		}
+
+		public ReturnType Call<ReturnType>(string methodName, params object[] args)
+		{
+			return As<ReturnType>(Answer(methodName));
+		}
+
+		public void CallStatic(string methodName, params object[] args)
+		{
+			Answer(methodName);
+		}
+
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
+		{
+			return As<ReturnType>(Answer(methodName));
+		}
+
+		public FieldType GetStatic<FieldType>(string fieldName)
+		{
+			return As<FieldType>(Answer(fieldName));
+		}
+
+		public void Dispose()
+		{
+		}
+
+		static T As<T>(object value)
+		{
+			return value is T ? (T)value : default(T);
+		}
+
+		static object Answer(string name)
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			switch (name)
+			{
+				case "getCpuTime":
+					return s_clock.Elapsed.TotalSeconds;
+				case "getLanguage":
+					return culture.Name.Length == 0 ? "" : culture.TwoLetterISOLanguageName;
+				case "getCountry":
+					return culture.Name.Contains("-") ? new RegionInfo(culture.Name).TwoLetterISORegionName : "";
+				case "currentActivity":
+					return new AndroidJavaObject("android.app.Activity");
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine (Unity engine): PrimitiveType.
+namespace UnityEngine
+{
+	public enum PrimitiveType
+	{
+		Sphere = 0,
+	}
+}

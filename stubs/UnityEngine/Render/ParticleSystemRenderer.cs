@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine (Unity engine): ParticleSystemRenderer.
+namespace UnityEngine
+{
+	public class ParticleSystemRenderer : Renderer
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine (Unity engine): Sprite.
+namespace UnityEngine
+{
+	public class Sprite : Object
+	{
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine (Unity engine): SendMessageOptions.
+namespace UnityEngine
+{
+	public enum SendMessageOptions
+	{
+		RequireReceiver = 0,
+		DontRequireReceiver = 1,
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine (Unity engine): YieldInstruction.
+namespace UnityEngine
+{
+	public class YieldInstruction
+	{
+	}
+}
