@@ -103,6 +103,7 @@ namespace UnityEngine
 		{
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_gameObject = this;
+			if (c is MonoBehaviour) SerializedFields.Defaults(c, 0);
 			m_components.Add(c);
 			Engine.ComponentAdded(c);
 			return c;

@@ -4,7 +4,7 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		Mesh m_sharedMesh;
-		Mesh m_mesh;
+		[System.NonSerialized] Mesh m_mesh;
 
 		public Mesh sharedMesh
 		{

@@ -4,7 +4,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		Material m_sharedMaterial;
-		Material m_material;
+		[System.NonSerialized] Material m_material;
 
 		public bool enabled { get; set; } = true;
 

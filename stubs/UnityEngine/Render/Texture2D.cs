@@ -39,45 +39,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Takes the size from a PNG or JPEG header; the picture itself is not decoded, the pixels stay blank
-		public bool LoadImage(byte[] data)
-		{
-			int w, h;
-			if (!ReadImageSize(data, out w, out h)) return false;
-			Resize(w, h);
-			return true;
-		}
-
-		static bool ReadImageSize(byte[] d, out int w, out int h)
-		{
-			w = h = 0;
-			if (d == null) return false;
-			if (d.Length >= 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
-			{
-				w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
-				h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
-				return true;
-			}
-			if (d.Length >= 4 && d[0] == 0xFF && d[1] == 0xD8)
-			{
-				int i = 2;
-				while (i + 9 < d.Length)
-				{
-					if (d[i] != 0xFF) return false;
-					byte marker = d[i + 1];
-					int len = (d[i + 2] << 8) | d[i + 3];
-					if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-					{
-						h = (d[i + 5] << 8) | d[i + 6];
-						w = (d[i + 7] << 8) | d[i + 8];
-						return true;
-					}
-					i += 2 + len;
-				}
-			}
-			return false;
-		}
-
 		public byte[] EncodeToPNG()
 		{
 			MemoryStream raw = new MemoryStream();

@@ -1,0 +1,4 @@
+// Stand-in for NGUI (Tasharen UI kit): UISlider.
+public class UISlider : UIProgressBar
+{
+}
