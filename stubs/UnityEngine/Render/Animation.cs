@@ -16,10 +16,5 @@ namespace UnityEngine
 			m_playing = true;
 			return true;
 		}
-
-		public void Stop()
-		{
-			m_playing = false;
-		}
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
 		Dictionary<string, Vector4> m_vectors = new Dictionary<string, Vector4>();
-		Dictionary<string, float> m_floats = new Dictionary<string, float>();
 		Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 
 		public Shader shader;
@@ -25,14 +24,7 @@ namespace UnityEngine
 			name = source.name;
 			m_colors = new Dictionary<string, Color>(source.m_colors);
 			m_vectors = new Dictionary<string, Vector4>(source.m_vectors);
-			m_floats = new Dictionary<string, float>(source.m_floats);
 			m_textures = new Dictionary<string, Texture>(source.m_textures);
-		}
-
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
 		}
 
 		public Texture mainTexture
@@ -61,17 +53,6 @@ namespace UnityEngine
 		public void SetVector(string propertyName, Vector4 vector)
 		{
 			m_vectors[propertyName] = vector;
-		}
-
-		public float GetFloat(string propertyName)
-		{
-			float f;
-			return m_floats.TryGetValue(propertyName, out f) ? f : 0f;
-		}
-
-		public void SetFloat(string propertyName, float value)
-		{
-			m_floats[propertyName] = value;
 		}
 
 		public Texture GetTexture(string propertyName)

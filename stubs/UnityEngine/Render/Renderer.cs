@@ -6,8 +6,6 @@ namespace UnityEngine
 		Material m_sharedMaterial;
 		[System.NonSerialized] Material m_material;
 
-		public bool enabled { get; set; } = true;
-
 		public Material sharedMaterial
 		{
 			get { return m_sharedMaterial; }

@@ -5,6 +5,5 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Vector2 size { get; set; }
-		public Color color { get; set; } = Color.white;
 	}
 }

@@ -12,11 +12,6 @@ namespace UnityEngine
 			this.keys = keys;
 		}
 
-		public AnimationCurve()
-		{
-			m_keys = new Keyframe[0];
-		}
-
 		public Keyframe[] keys
 		{
 			get { return (Keyframe[])m_keys.Clone(); }
@@ -25,24 +20,6 @@ namespace UnityEngine
 				m_keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
 				Array.Sort(m_keys, (a, b) => a.time.CompareTo(b.time));
 			}
-		}
-
-		public int length { get { return m_keys.Length; } }
-
-		public Keyframe this[int index] { get { return m_keys[index]; } }
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
-
-		public int AddKey(Keyframe key)
-		{
-			Keyframe[] k = new Keyframe[m_keys.Length + 1];
-			Array.Copy(m_keys, k, m_keys.Length);
-			k[m_keys.Length] = key;
-			keys = k;
-			return Array.FindIndex(m_keys, x => x.time == key.time);
 		}
 
 		// the curve holds its ends before the first key and after the last

@@ -36,15 +36,5 @@ namespace UnityEngine
 			if (min < max) return (int)(min + (long)(m_random.NextDouble() * ((long)max - min)));
 			return (int)(min - (long)(m_random.NextDouble() * ((long)min - max)));
 		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				double angle = m_random.NextDouble() * Math.PI * 2;
-				double r = Math.Sqrt(m_random.NextDouble());
-				return new Vector2((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r));
-			}
-		}
 	}
 }

@@ -1,0 +1,8 @@
+// Stand-in for Audio Toolkit (ClockStone): AudioItem.
+using System;
+
+[Serializable]
+public class AudioItem
+{
+	public string Name;
+}

@@ -1,0 +1,7 @@
+// Stand-in for Google Play Games plugin: GooglePlayGames.BasicApi.OnStateLoadedListener.
+namespace GooglePlayGames.BasicApi
+{
+	public interface OnStateLoadedListener
+	{
+	}
+}
