@@ -903,7 +903,7 @@ public class CloudStore
                             if (existmac != null && existmac.Count < 1 )
                             {
                                 KiiObject macobj = macbucket.NewKiiObject();
-                                macobj["macAddress"] = MacAddress;
+                                macobj["macaddress"] = MacAddress;
                                 macobj["userNumAccount"] = UserNumAccount;
                                 macobj.Save(delegate(KiiObject mac, Exception macerr)
                                  {

@@ -1,3 +1,5 @@
+using LitJson;
+
 /// <summary>
 /// Delegates that write an object, untyped or typed, to a JsonWriter.
 /// </summary>

@@ -82,10 +82,10 @@ public class UILoginWithEmail : UIWindow
             {
                 UIWindowManager.Singleton.GetUIWindow<UIWait>().StartWaitWithParam(5, Localization.Get("WaitLogin"), (state) =>
                 {
-                    HideWindow();
                     Debug.Log("Login with email, result = " + state.ToString());
                     if (state == KiiState.LoginSuccess)
                     {
+                        HideWindow();
                         UIWindowManager.Singleton.GetUIWindow<UILogin>().RefreshLoginUI();
                         // Starts fetching saved progress with an empty completion callback, so
                         // nothing here waits on it.

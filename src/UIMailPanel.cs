@@ -18,8 +18,15 @@ public class UIMailPanel : MonoBehaviour
 
     List<UIMailCell> m_cells = new List<UIMailCell>();
 
+    public static UIMailPanel Instance
+    {
+        get;
+        set;
+    }
+
 	void Awake () 
 	{
+        Instance = this;
         EventDelegate.Set(m_close.onClick, onClose);
         m_tween.enabled = false;
 	}

@@ -44,5 +44,6 @@ public class UIMaxHeartPop : MonoBehaviour {
 		m_anchor.SetActive(false);
 	}
 	public void close() {
+		doHide();
 	}
 }

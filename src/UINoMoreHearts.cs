@@ -568,7 +568,7 @@ public class UINoMoreHearts : UIWindow
     /// </summary>
     public override void OnHide()
     {
-        base.OnShow();
+        base.OnHide();
         CapsApplication.Singleton.BlurGameArea(false);
         UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().ShowStoreAndMailBtn();
         if (GlobalVars.CurAppFlow == TAppFlow.Map)

@@ -1,3 +1,5 @@
+using LitJson;
+
 /// <summary>
 /// Parameterless delegate that returns an IJsonWrapper.
 /// </summary>

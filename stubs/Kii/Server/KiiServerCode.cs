@@ -24,7 +24,7 @@ namespace KiiCorp.Cloud.Storage
             return KiiStore.Use(delegate(JsonObject root)
             {
                 JsonObject players = KiiStore.Section(root, "players");
-                JsonObject catalog = root.Opt("catalog") as JsonObject ?? new JsonObject();
+                JsonObject catalog = root.Opt("catalog") as JsonObject ?? KiiStore.Catalog();
                 switch (name)
                 {
                     case "server_time":
@@ -300,7 +300,8 @@ namespace KiiCorp.Cloud.Storage
 
         static JsonObject BuyGoldKey(JsonObject rec, JsonObject catalog, JsonObject a)
         {
-            int cost = Price(catalog, "goldKey");
+            JsonObject keys = catalog.Opt("goldKey") as JsonObject ?? new JsonObject();
+            int cost = Price(keys, keys.Has(I(a, "level").ToString()) ? I(a, "level").ToString() : "0");
             int gold = Gold(rec, a) - cost;
             if (cost < 0)
                 return Err("no gold key price");

@@ -1,4 +1,4 @@
-// Stand-in for Kii Cloud (the game's server): the store file <persistentDataPath>/kii_store.json holding users, buckets, players and reward codes.
+// Stand-in for Kii Cloud (the game's server): the store file <persistentDataPath>/kii_store.json holding users, buckets, players and reward codes, and the price catalog.
 using System;
 using System.IO;
 using JsonOrg;
@@ -22,6 +22,12 @@ namespace KiiCorp.Cloud.Storage
                 File.WriteAllText(path, root.ToString());
                 return result;
             }
+        }
+
+        // The server's prices and rewards, kii_catalog.json beside the stand-in, unless the store has its own
+        internal static JsonObject Catalog()
+        {
+            return JsonObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "kii_catalog.json")));
         }
 
         internal static JsonObject Section(JsonObject root, string name)
