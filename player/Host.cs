@@ -58,7 +58,7 @@ public class Host
 		{
 			case "click": Click(rest); break;
 			case "press": Press(rest); break;
-			case "type": Type(args[0], rest.Substring(args[0].Length).Trim()); break;
+			case "type": Enter(args[0], rest.Substring(args[0].Length).Trim()); break;
 			case "tap": Tap(Num(args[0]), Num(args[1])); break;
 			case "drag": Drag(Num(args[0]), Num(args[1]), Num(args[2]), Num(args[3])); break;
 			case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
@@ -120,7 +120,7 @@ public class Host
 		Wait(0.5f);
 	}
 
-	public void Type(string name, string text)
+	public void Enter(string name, string text)
 	{
 		GameObject go = GameObject.Find(name);
 		UIInput input = go == null ? null : go.GetComponent<UIInput>();

@@ -13,7 +13,7 @@ public static class Scenes
 		EngineHost.RegisterScene("boot", Boot);
 		EngineHost.RegisterScene("login", Login);
 		EngineHost.RegisterScene("loading", Loading);
-		EngineHost.RegisterScene("main", Main);
+		EngineHost.RegisterScene("main", Map);
 		EngineHost.RegisterScene("game", Game);
 	}
 
@@ -52,7 +52,7 @@ public static class Scenes
 		FillAll();
 	}
 
-	static void Main()
+	static void Map()
 	{
 		Root("MainSceneState", typeof(MainSceneState));
 		Root("Camera", typeof(Camera), typeof(UICamera));
@@ -97,9 +97,10 @@ public static class Scenes
 	static void Game()
 	{
 		Root("CameraUI", typeof(Camera), typeof(UICamera));
+		Root("Camera", typeof(Camera));
 		Root("FlyEffect", typeof(UISprite), typeof(TweenPosition));
 		foreach (Type type in new[] { typeof(GameQuestHandler), typeof(GameBgController), typeof(SpecialBlockGeneratingEffect), typeof(MoonScrapCopy), typeof(SetGameEndData),
-			typeof(GameRay), typeof(UIQuestPanel), typeof(UIUnlockItem), typeof(UIPlayerLevelUp), typeof(UIGift), typeof(UITip), typeof(UIPopup), typeof(UILoading) })
+			typeof(GameRay), typeof(UIQuestPanel), typeof(UIBuyItem), typeof(UIBuyConnect), typeof(UIUnlockItem), typeof(UIPlayerLevelUp), typeof(UIGift), typeof(UITip), typeof(UIPopup), typeof(UILoading) })
 		{
 			Root(type.Name, type);
 		}

@@ -12,7 +12,7 @@ public static class ScreenText
 		{
 			Walk(root, output, null);
 		}
-		Board.Show(output);
+		//BOARD
 	}
 
 	static void Walk(Transform node, TextWriter output, string indent)

@@ -31,7 +31,7 @@ public class CapsConfig
     /// <summary>
     /// One StageType value a stage, index = stage - 1 (5 = Story).
     /// </summary>
-    public static int[] StageTypeArray = { 1, 2, 1, 3, 2, 0, 1, 2, 4, 5, 6, 2 };
+    public static int[] StageTypeArray = { 2, 1, 3, 4, 2, 0, 2, 6, 4, 5, 3, 0 };
 
     public static float FacebookIcon3dMoveTime = 0.5f;
     public static bool EnableGA = true;

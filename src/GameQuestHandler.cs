@@ -37,6 +37,29 @@ public class GameQuestHandler : MonoBehaviour {
 
     public void init(int level)
     {
+        m_checkList.Clear();
+        m_eventMap.Clear();
+        // Stages past the quest table have no quests.
+        m_enable = level < DataManager.Instance.m_levelQuests.m_quests.Length;
+        if (!m_enable)
+        {
+            return;
+        }
+        LevelQuestGroup group = DataManager.Instance.m_levelQuests.m_quests[level];
+        for (int i = 0; i < group.m_quest.Length; i++)
+        {
+            GameQuestCheck check = new GameQuestCheck(group.m_quest[i]);
+            check.m_hasFinishBefore = GlobalVars.isLevelQuestFinish(level, i);
+            m_checkList.Add(check);
+            foreach (GameEventType type in check.getListenedEvent())
+            {
+                if (!m_eventMap.ContainsKey(type))
+                {
+                    m_eventMap[type] = new HashSet<GameQuestCheck>();
+                }
+                m_eventMap[type].Add(check);
+            }
+        }
     }
 
     public static BlockType getBlockType(TSpecialBlock sb)
@@ -86,14 +109,64 @@ public class GameQuestHandler : MonoBehaviour {
 	
     public void onEvent(GameEventType type, params object[] datas)
     {
+        if (!m_enable)
+        {
+            return;
+        }
+        // The end bonus ends the quests that may not count it.
+        if (type == GameEventType.sugerRush)
+        {
+            foreach (GameQuestCheck check in m_checkList)
+            {
+                if (check.m_data.m_stopWhenSugerRush)
+                {
+                    check.stop();
+                }
+            }
+            return;
+        }
+        HashSet<GameQuestCheck> checks;
+        if (m_eventMap.TryGetValue(type, out checks))
+        {
+            foreach (GameQuestCheck check in checks)
+            {
+                check.receiveEvent(type, datas);
+            }
+        }
     }
 
+    /// <summary>
+    /// End of the stage: quests still open have failed; the done ones are kept as bits of
+    /// GlobalVars.StageQuestStarArray[level].
+    /// </summary>
     public void save(int level)
     {
+        if (!m_enable)
+        {
+            return;
+        }
+        for (int i = 0; i < m_checkList.Count; i++)
+        {
+            m_checkList[i].stop();
+            if (m_checkList[i].m_state == 1)
+            {
+                GlobalVars.StageQuestStarArray[level] |= 1 << i;
+            }
+        }
+        SaveDataInJson.Instance.SetIntArray("qeustStars", GlobalVars.StageQuestStarArray);
+        SaveDataInJson.Instance.SaveFile("ArkEncodingIntArrayData");
     }
 
 
 	public void gameUpdate()
 	{
+		if (!m_enable)
+		{
+			return;
+		}
+		foreach (GameQuestCheck check in m_checkList)
+		{
+			check.update();
+		}
 	}
 }

@@ -224,7 +224,7 @@ public class UIGameHead : UIWindow
         {
             for (int i = 0; i < 3; i++)
             {
-                if (GlobalVars.CurStageData.DisplayCollectCount[i] > 0)
+                if (GlobalVars.CurStageData.CollectCount[i] > 0)
                 {
                     // 比较前后结果是否一致
                     bool flag = (m_collectLabel[i].text != GameLogic.Singleton.stageConfig.DisplayCollectCount[i].ToString());
@@ -277,7 +277,7 @@ public class UIGameHead : UIWindow
         {
             for (int i = 0; i < 3; i++)
             {
-                if (GlobalVars.CurStageData.DisplayCollectCount[i] > 0)
+                if (GlobalVars.CurStageData.CollectCount[i] > 0)
                 {
                     m_collectLabel[i].text = GameLogic.Singleton.stageConfig.DisplayCollectCount[i].ToString();
                     m_collectLabelTotal[i].text = GlobalVars.CurStageData.CollectCount[i].ToString();

@@ -62,7 +62,7 @@ public class UIShaker {
 						m_lastShakeDir = 1;
 					}
 					
-					int randX = Random.Range(-1, 1);
+					int randX = Random.Range(-1, 2);
 					// With level 0.5 the vertical offset is ±10 and the sideways offset is at most
 					// 5 units.
 					m_lastShakePos = new Vector2(randX * m_shakeLevel * 10, m_lastShakeDir * m_shakeLevel * 20);

@@ -78,7 +78,7 @@ namespace UnityEngine
 		// A [Serializable] class of the game or a stand-in (not the .NET collections, nor delegates)
 		static bool PlainSerializable(Type t)
 		{
-			return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace == null || !t.Namespace.StartsWith("System"));
+			return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace == null || !t.Namespace.StartsWith("System"));
 		}
 
 		static void CopyFields(object source, object target, Dictionary<object, object> map, int depth)

@@ -32,7 +32,7 @@ namespace UnityEngine
 					{
 						field.SetValue(target, Activator.CreateInstance(t));
 					}
-					else if (depth < 7 && t.IsClass && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+					else if (depth < 7 && t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
 					{
 						object value = Activator.CreateInstance(t);
 						Defaults(value, depth + 1);
