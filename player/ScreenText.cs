@@ -12,7 +12,7 @@ public static class ScreenText
 		{
 			Walk(root, output, null);
 		}
-		//BOARD
+		Board.Show(output);
 	}
 
 	static void Walk(Transform node, TextWriter output, string indent)

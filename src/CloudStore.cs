@@ -863,6 +863,7 @@ public class CloudStore
                 {
                     this.State = KiiState.AccountExistError;
                 }
+                callback();
             }
             else
             {
@@ -1313,7 +1314,23 @@ public class CloudStore
     System.Action<bool> m_autoLoginCallback = null;
     void onLogin(bool isLogin)
     {
-        m_autoLoginCallback(isLogin);
+        CheckMacAddressIsExist(delegate()
+        {
+            if (UserNumAccount == "-1")
+            {
+                CreateUserId(delegate()
+                {
+                    KiiUser.BuilderWithName(UserNumAccount).Build().Register(m_defaultPwd, delegate(KiiUser user, Exception e)
+                    {
+                        Login(UserNumAccount, m_defaultPwd, delegate() { m_autoLoginCallback(isLogin); });
+                    });
+                });
+            }
+            else
+            {
+                Login(UserNumAccount, m_defaultPwd, delegate() { m_autoLoginCallback(isLogin); });
+            }
+        });
     }
 
 

@@ -101,7 +101,7 @@ public class MapController : MonoBehaviour {
             CurState = MapState.animation;
         }
         else{
-            CurState = m_headNeedMove?MapState.headMove:MapState.free;
+            CurState = m_headNeedMove?MapState.headMove:MapState.openBtn;
         }
     }
 	public void LoadData()

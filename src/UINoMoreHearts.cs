@@ -450,6 +450,7 @@ public class UINoMoreHearts : UIWindow
         // opening with none closes the window.
         if (GlobalVars.HeartCount > 0 && m_needCloseWhenHasHeart)
         {
+            m_needCloseWhenHasHeart = false;
             HideWindow();
             ContinuePlay();
         }

@@ -58,7 +58,7 @@ public class UIWait : UIWindow
 
     public void EndWait()
     {
-        if (!m_isShow)
+        if (!m_isShow || m_onState != null || m_onReward != null)
         {
             return;
         }

@@ -74,9 +74,11 @@ namespace UnityEngine
 			get { return m_url; }
 		}
 
+		// A request still running holds the frame that asks up to a frame's length of real time, so the
+		// host's quick frames do not outrun the round trip
 		public bool isDone
 		{
-			get { return m_task.IsCompleted; }
+			get { return m_task.Wait(33); }
 		}
 
 		// Null on success, else the HTTP status or the failure

@@ -60,8 +60,9 @@ namespace UnityEngine
 		{
 			mb.m_awoken = true;
 			Messages.Call(mb, "Awake", null);
-			if (mb.m_destroyed || !mb.gameObject.activeInHierarchy) return;
-			if (mb.enabled) Messages.Call(mb, "OnEnable", null);
+			if (mb.m_destroyed) return;
+			if (mb.enabled && mb.gameObject.activeInHierarchy) Messages.Call(mb, "OnEnable", null);
+			// Start waits for the first frame the script is enabled and active, also when Awake turned it off
 			s_pendingStart.Add(mb);
 		}
 

@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Reflection;
+using KiiCorp.Cloud.Storage;
+using UnityEngine;
+using Xunit;
+
+public class MapTests
+{
+	// What a new process of the player starts without: the services CapsApplication makes once, the
+	// save in memory and the map's passing flags
+	static Play Start()
+	{
+		foreach (Type type in new[] { typeof(TextTable), typeof(PlayerLvlDataManager), typeof(NotificationManager), typeof(SkillManager), typeof(SocialManager), typeof(CloudStore) })
+		{
+			PropertyInfo property = type.GetProperty("Singleton") ?? type.GetProperty("Instance");
+			FieldInfo field = type.GetField("Singleton") ?? type.GetField("Instance");
+			if (property != null) property.SetValue(null, null);
+			else field.SetValue(null, null);
+		}
+		typeof(SaveDataInJson).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(FacebookPlatform).GetField("m_isinit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		KiiUser.LogOut();
+		GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
+		GlobalVars.m_isWinNewLevel = false;
+		GlobalVars.GetHeartTime = new DateTime(1970, 1, 1);
+		MapController.m_isPressPlay = false;
+		MapController.m_headNeedMove = false;
+		MapController.m_newStageNumber = -1;
+		return new Play();
+	}
+
+	// The player's progress as the game keeps it (stages open, the head, stars won), before signing in
+	static void Progress(int available, params int[] stars)
+	{
+		GlobalVars.AvailabeStageCount = available;
+		GlobalVars.HeadStagePos = available;
+		for (int i = 0; i < stars.Length; i++)
+		{
+			GlobalVars.StageStarArray[i] = stars[i];
+			GlobalVars.StageScoreArray[i] = 1000 * stars[i];
+		}
+	}
+
+	// The hearts spent, the clock of the next one started the given seconds ago
+	static void NoHearts(int secondsAgo)
+	{
+		GlobalVars.HeartCount = 0;
+		GlobalVars.GetHeartTime = LoginManager.Instance.ServerTime.AddSeconds(-secondsAgo);
+	}
+
+	static Transform Stage(int stage)
+	{
+		return GameObject.Find("Stage" + stage).transform;
+	}
+
+	static string Point(int stage)
+	{
+		return Stage(stage).Find("StageObj/Point").GetComponent<MeshAtlas>().spriteName;
+	}
+
+	static int Stars(int stage)
+	{
+		int stars = 0;
+		for (int s = 1; s <= 3; s++)
+		{
+			stars += Stage(stage).Find("Star" + s).gameObject.activeSelf ? 1 : 0;
+		}
+		return stars;
+	}
+
+	static bool Tappable(int stage)
+	{
+		return Stage(stage).GetComponent<Collider>().enabled;
+	}
+
+	[Fact]
+	public void EnteringTheMapShowsEachStageStateTheHeadAndTheFriends()
+	{
+		using (Play play = Start())
+		{
+			// Ann signs in with Facebook; her friend Bob plays on the server at stage 7
+			File.WriteAllText(Path.Combine(play.DataPath, "facebook_graph.json"), "{\"me\":\"200\",\"users\":{\"200\":{\"name\":\"Ann\",\"friends\":[\"300\"]},\"300\":{\"name\":\"Bob\",\"friends\":[\"200\"]}}}");
+			File.WriteAllText(Path.Combine(play.DataPath, "kii_store.json"), "{\"players\":{\"fb300\":{\"level\":7,\"cLevel\":7,\"device\":\"bobs-phone\"}}}");
+			Progress(4, 3, 2, 1);
+			string screen = play.Run("click FacebookBtn", "click ConnectBtn", "wait 2", "click PlayBtn", "wait 3", "show");
+			Assert.Contains("[UIMapHeart]", screen);
+			Assert.Contains("[UIMainMenu]", screen);
+			Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+			Assert.Equal(new[] { "MapPoint_Type2Num1", "MapPoint_Type1Num1", "MapPoint_Type3Num1" }, new[] { Point(1), Point(2), Point(3) });
+			Assert.Equal(new[] { 3, 2, 1 }, new[] { Stars(1), Stars(2), Stars(3) });
+			Assert.Equal("CurMapPoint_Type4Num1", Point(4));
+			Assert.True(Tappable(4));
+			Assert.Equal("MapPoint_NotOpen_Type2", Point(5));
+			Assert.False(Tappable(5));
+			Assert.Equal("MapPoint_NotOpen_Type5", Point(7));
+			Assert.Equal(Stage(4).localPosition + new Vector3(0, 3, 0), GameObject.Find("HeadObj").transform.localPosition);
+			Assert.NotNull(GameObject.Find("HeadObj/Point/UIFriendIconMe3D(Clone)"));
+			Transform bob = GameObject.Find("FirstFriendIcon3D7").transform;
+			Assert.Equal(Stage(7), bob.parent.parent.parent);
+		}
+	}
+
+	[Fact]
+	public void TappingAStageOpensItsInfoTheHeartsOrTheLock()
+	{
+		using (Play play = Start())
+		{
+			Progress(10, 3, 3, 3, 3, 3, 3, 3, 3, 3);
+			play.Run("click PlayBtn", "wait 3");
+			string screen = play.Run("click Stage9", "show");
+			Assert.Contains("[UIStageInfo]", screen);
+			Assert.Contains("StageNum: \"Stage 9\"", screen);
+			Assert.Contains("[UIFriendStageInfo]", screen);
+			Assert.Equal(9, GlobalVars.CurStageNum);
+			screen = play.Run("click CloseBtn", "wait 1", "click Stage10", "show");
+			Assert.Contains("[UnlockStageAnchor]", screen);
+			Assert.DoesNotContain("[UIStageInfo]", screen);
+			play.Run("click UnlockCloseBtn");
+			NoHearts(0);
+			screen = play.Run("click Stage9", "show");
+			Assert.Contains("[UINoMoreHearts]", screen);
+			Assert.Contains("TimeNumber: \"29:", screen);
+			Assert.DoesNotContain("[UIStageInfo]", screen);
+		}
+	}
+
+	[Fact]
+	public void PlayFromTheStageInfoGoesToTheGameWithOneHeartLess()
+	{
+		using (Play play = Start())
+		{
+			play.Run("click PlayBtn", "wait 3", "click Stage1", "click PlayBtn", "wait 5");
+			Assert.Equal(4, GlobalVars.HeartCount);
+			Assert.Equal(4, SaveDataInJson.Instance.GetInt("HeartCount"));
+			Assert.Equal(TAppFlow.Game, GlobalVars.CurAppFlow);
+			Assert.NotNull(GameLogic.Singleton);
+			Assert.Null(MapController.Instance);
+		}
+	}
+
+	[Fact]
+	public void HeartsAreBoughtWithGoldComeBackOverTimeAndAreRefusedWithoutGold()
+	{
+		using (Play play = Start())
+		{
+			play.Run("click PlayBtn", "wait 3");
+			NoHearts(0);
+			string screen = play.Run("click Stage1", "click Buy5HeartBtn", "wait 2", "show");
+			Assert.Equal(5, GlobalVars.HeartCount);
+			Assert.Equal(90, DataManager.Instance.Gold);
+			Assert.Contains("[UIStageInfo]", screen);
+
+			// The next heart is due in two seconds of the server's clock
+			NoHearts(1798);
+			screen = play.Run("click CloseBtn", "wait 1", "click Stage1", "show");
+			Assert.Contains("[UINoMoreHearts]", screen);
+			Assert.Contains("TimeNumber: \"00:0", screen);
+			System.Threading.Thread.Sleep(2500);
+			screen = play.Run("wait 1", "show");
+			Assert.Equal(1, GlobalVars.HeartCount);
+			Assert.Contains("[UIStageInfo]", screen.Substring(screen.LastIndexOf("> show")));
+
+			play.Run("click CloseBtn");
+			NoHearts(0);
+			play.Run("click HeartBtn", "click Buy5HeartBtn", "wait 2");
+			Assert.Equal(30, DataManager.Instance.Gold);
+			NoHearts(0);
+			screen = play.Run("click HeartBtn", "click Buy5HeartBtn", "wait 2", "show");
+			Assert.Equal(0, GlobalVars.HeartCount);
+			Assert.Equal(30, DataManager.Instance.Gold);
+			Assert.True(UIStorePanel.Instance.IsShow);
+			Assert.DoesNotContain("[UINoMoreHearts]", screen);
+		}
+	}
+
+	[Fact]
+	public void AStoryStageIsUnlockedWithAGoldKeyBoughtWithGold()
+	{
+		using (Play play = Start())
+		{
+			Progress(10, 3, 3, 3, 3, 3, 3, 3, 3, 3);
+			DataManager.Instance.addGold(100);
+			DataManager.Instance.addLocalGold(100);
+			play.Run("click PlayBtn", "wait 3");
+			Assert.Equal(250, DataManager.Instance.Gold);
+			string screen = play.Run("click Stage10", "click GoldKeyBtn", "show", "click BuyGoldKeyBtn", "wait 4", "show");
+			Assert.Contains("GoldKeyPrice: \"200\"", screen);
+			Assert.Equal(50, DataManager.Instance.Gold);
+			Assert.Equal(10, GlobalVars.getUnlockStageCount());
+			Assert.Contains("[UIStageInfo]", screen.Substring(screen.LastIndexOf("> show")));
+			Assert.DoesNotContain("[UnlockStageAnchor]", screen.Substring(screen.LastIndexOf("> show")));
+		}
+	}
+
+	[Fact]
+	public void TheBackKeyClosesTheTopWindowAndOtherwiseAsksToQuit()
+	{
+		using (Play play = Start())
+		{
+			play.Run("click PlayBtn", "wait 3", "click Stage1");
+			string screen = play.Run("key Escape", "show");
+			Assert.DoesNotContain("[UIStageInfo]", screen);
+			Assert.Contains("[UIMainMenu]", screen);
+			Assert.DoesNotContain("[UIQuitConfirm]", screen);
+			Assert.Contains("[UIQuitConfirm]", play.Run("key Escape", "show"));
+			Assert.DoesNotContain("[UIQuitConfirm]", play.Run("key Escape", "show"));
+		}
+	}
+
+	[Fact]
+	public void TheGoldCloudAndTheWindmillCountTowardTheirAchievements()
+	{
+		using (Play play = Start())
+		{
+			play.Run("click PlayBtn", "wait 3", "click GoldCloud", "wait 2");
+			Assert.True(GlobalVars.CloudCollectNum >= 1);
+			Assert.Equal(GlobalVars.CloudCollectNum, DataManager.Instance.getAchivementState(AchievementType.CloudChaser).m_target);
+			Assert.Equal(155, DataManager.Instance.Gold);
+			Assert.Null(GameObject.Find("GoldCloud"));
+			play.Run("click mission01_windmill1");
+			Assert.Equal(1, GlobalVars.WindMillRotaion);
+			Assert.Equal(1, DataManager.Instance.getAchivementState(AchievementType.WindMill).m_target);
+		}
+	}
+}
