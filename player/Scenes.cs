@@ -266,7 +266,286 @@ public static class Scenes
 		{
 			Root(type.Name, type);
 		}
+		MapPanels();
+		FriendPanels();
 		FillAll();
+	}
+
+	// The friends' panels of the map: asking friends, the mailbox of their requests and the invite popup,
+	// each with the cell it clones and its buttons wired as the inspector would
+	static void FriendPanels()
+	{
+		UIAskFriends ask = GameObject.Find("UIAskFriends").GetComponent<UIAskFriends>();
+		ask.m_anchor.AddComponent<UIPanel>();
+		ask.m_tween = ask.m_anchor.AddComponent<ShowSimpleUIEffect>();
+		ask.m_grid = Add<UIGrid>(ask.m_anchor, "AskFriendsList");
+		ask.m_listTrans = ask.m_grid.gameObject;
+		ask.m_checkAll = Child(Clickable(ask.m_anchor, "AskSelectAllBtn", ask.onSelectAll), "AskAllChecked");
+		ask.m_askBtn = Add<UIButton>(ask.m_anchor, "AskBtn");
+		ask.m_closeBtn = Add<UIButton>(ask.m_anchor, "AskCloseBtn");
+		ask.m_prefab = Template(ask.gameObject, "FriendCell", typeof(UIFriendCell));
+		UIFriendCell friend = ask.m_prefab.GetComponent<UIFriendCell>();
+		friend.m_bg = ask.m_prefab.AddComponent<UISprite>();
+		friend.m_button = ask.m_prefab.AddComponent<UIButton>();
+		friend.m_name = Add<UILabel>(ask.m_prefab, "FriendName");
+
+		UIMailPanel mail = GameObject.Find("UIMailPanel").GetComponent<UIMailPanel>();
+		mail.m_tween = mail.gameObject.AddComponent<ShowSimpleUIEffect>();
+		mail.m_loading = Child(mail.gameObject, "MailLoading");
+		mail.m_list = Child(mail.gameObject, "MailList", typeof(UIPanel));
+		mail.m_list.SetActive(false);
+		mail.m_grid = Add<UIGrid>(mail.m_list, "MailGrid");
+		mail.m_checkAll = Child(Clickable(mail.m_list, "MailSelectAllBtn", mail.onSelectAll), "MailAllChecked");
+		Clickable(mail.m_list, "MailAcceptBtn", mail.onRequest);
+		mail.m_close = Add<UIButton>(mail.m_list, "MailCloseBtn");
+		mail.m_prefab = Template(mail.gameObject, "MailCell", typeof(UIMailCell));
+		UIMailCell cell = mail.m_prefab.GetComponent<UIMailCell>();
+		cell.m_bg = mail.m_prefab.AddComponent<UISprite>();
+		EventDelegate.Set(mail.m_prefab.AddComponent<UIButton>().onClick, cell.onSelect);
+		cell.m_panel = mail;
+		cell.m_name = Add<UILabel>(mail.m_prefab, "MailName");
+		cell.m_des = Add<UILabel>(mail.m_prefab, "MailText");
+		cell.m_btn = Add<UISprite>(mail.m_prefab, "MailIcon");
+
+		UIInvitePopup invite = GameObject.Find("UIInvitePopup").GetComponent<UIInvitePopup>();
+		invite.m_tween = Child(invite.gameObject, "InvitePanel", typeof(UIPanel), typeof(ShowSimpleUIEffect)).GetComponent<ShowSimpleUIEffect>();
+		Clickable(invite.m_tween.gameObject, "InviteBtn", invite.onOk);
+		Clickable(invite.m_tween.gameObject, "InviteCloseBtn", invite.onClose);
+	}
+
+	// The wiring the store, item, skill, VIP and achievement panels need: their panels, the cells they clone,
+	// the tween arrays the code plays and the payment channels (the SMS one present but off, so Unibill sells)
+	static void MapPanels()
+	{
+		ZalsaRixSDK sms = Root("ZalsaRixSDK", typeof(ZalsaRixSDK)).GetComponent<ZalsaRixSDK>();
+		sms.enabled = false;
+		sms.m_configs = new[] { Sms("com.ark.jellycraft.gold60", "101", "6"), Sms("com.ark.jellycraft.gold330", "102", "30"), Sms("com.ark.jellycraft.gold700", "103", "60"),
+			Sms("com.ark.jellycraft.gold1500", "104", "128"), Sms("com.ark.jellycraft.gold4000", "105", "328"), Sms("", "106", "10"), Sms("", "116", "10"), Sms("", "119", "6"), Sms("", "120", "6") };
+		Root("PayVerification", typeof(PayVerification)).GetComponent<PayVerification>().enabled = false;
+
+		UIPopup popup = GameObject.Find("UIPopup").GetComponent<UIPopup>();
+		popup.m_anchor = Child(popup.gameObject, "PopupPanel", typeof(UIPanel));
+		popup.m_tween = Board(popup.m_anchor, "PopupBoard");
+		popup.m_text = Add<UILabel>(popup.m_tween.gameObject, "PopupText");
+		popup.m_okBtn = Clickable(popup.m_tween.gameObject, "PopupOK", popup.onOk);
+		popup.m_yesBtn = Clickable(popup.m_tween.gameObject, "PopupYes", popup.onOk);
+		popup.m_cancelBtn = Clickable(popup.m_tween.gameObject, "PopupNo", popup.onCancel);
+
+		// The skill and ward panel: its radial background, three slots, the list and the chosen skill's card
+		UISkill skill = GameObject.Find("UISkill").GetComponent<UISkill>();
+		skill.m_anchor.AddComponent<UIPanel>();
+		skill.m_bg = Child(skill.m_anchor, "SkillBg");
+		skill.m_bgTexture = Add<UITexture>(skill.m_bg, "SkillBgTexture");
+		skill.m_bgMaterial = new Material((Shader)null);
+		skill.m_bgTween = Add<TweenScale>(skill.m_bg, "m_bgTween");
+		skill.m_bgAlpha = Add<TweenAlpha>(skill.m_bg, "m_bgAlpha");
+		skill.m_camera = GameObject.Find("Camera").GetComponent<Camera>();
+		skill.m_showTweens = new UITweener[0];
+		skill.m_skillCellTweens = new TweenPosition[0];
+		skill.m_tipTweens = new UITweener[0];
+		skill.m_slotLevel = new[] { 0, 2, 4 };
+		EventDelegate.Callback[] slotClicks = { skill.onClickSlot1, skill.onClickSlot2, skill.onClickSlot3 };
+		skill.m_currentSkillIcons = new UIButton[3];
+		skill.m_currentSkillDesIcons = new UISprite[3];
+		skill.m_currentSkillDes = new UILabel[3];
+		skill.m_currentSkillLevels = new UILabel[3];
+		skill.m_desUnlockAnchor = new GameObject[3];
+		skill.m_skillEffects = new GameObject[3];
+		skill.m_currentSkillAnchor = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject slot = Clickable(skill.m_anchor, "SkillSlot" + (i + 1), slotClicks[i]);
+			skill.m_currentSkillIcons[i] = slot.GetComponent<UIButton>();
+			skill.m_currentSkillAnchor[i] = slot;
+			skill.m_currentSkillDesIcons[i] = Add<UISprite>(slot, "SlotIcon" + (i + 1));
+			skill.m_currentSkillDes[i] = Add<UILabel>(slot, "SlotSkill" + (i + 1));
+			skill.m_currentSkillLevels[i] = Add<UILabel>(slot, "SlotLevel" + (i + 1));
+			skill.m_desUnlockAnchor[i] = Child(slot, "SlotLocked" + (i + 1));
+			skill.m_skillEffects[i] = Child(slot, "SlotEffect" + (i + 1));
+		}
+		skill.m_moonPrice = Add<UILabel>(skill.m_anchor, "WardPrice");
+		skill.m_moonCount = Add<UILabel>(skill.m_anchor, "SkillMoonNum");
+		skill.m_nextTime = Add<UILabel>(skill.m_anchor, "WardNextTime");
+		skill.m_currentTime = Add<UILabel>(skill.m_anchor, "WardTime");
+		skill.m_playerLevelText = Add<UILabel>(skill.m_anchor, "WardLevel");
+		skill.m_upgradeBtn = Clickable(skill.m_anchor, "WardUpgradeBtn", skill.onUpgrade).GetComponent<UIButton>();
+		Clickable(skill.m_anchor, "SkillCloseBtn", skill.hide);
+		skill.m_flyIcon = Fly(skill.m_anchor, "SkillFly");
+		skill.m_flySprite = skill.m_flyIcon.GetComponent<UISprite>();
+		skill.m_skillListAnchor = Child(skill.m_anchor, "SkillListAnchor");
+		skill.m_listGrid = Add<UIGrid>(skill.m_skillListAnchor, "SkillGrid");
+		EventDelegate.Set(skill.m_cellPrefab.AddComponent<UIButton>().onClick, skill.m_cellPrefab.GetComponent<UISkillIconCell>().onClick);
+		skill.m_skillDesAnchor = Child(skill.m_anchor, "SkillCard", typeof(UIPanel));
+		UISkillCell card = Add<UISkillCell>(skill.m_skillDesAnchor, "SkillCardCell");
+		skill.m_skillCell = card;
+		card.m_skillname = Add<UILabel>(card.gameObject, "SkillName");
+		card.m_skillLevel = Add<UILabel>(card.gameObject, "SkillLevel");
+		card.m_needMoonScrap = Add<UILabel>(card.gameObject, "SkillPrice");
+		card.m_EquipBtn = Clickable(card.gameObject, "SkillEquipBtn", card.onUnloadClicked).GetComponent<UIButton>();
+		card.m_Equip = Add<UILabel>(card.m_EquipBtn.gameObject, "SkillEquipText");
+		card.m_StrengthenBtn = Clickable(card.gameObject, "SkillUpgradeBtn", card.onStrengthenClicked).GetComponent<UIButton>();
+		card.m_Strengthen = Add<UILabel>(card.m_StrengthenBtn.gameObject, "SkillUpgradeText");
+		card.flyTarget = skill.m_currentSkillAnchor;
+		Clickable(skill.m_skillDesAnchor, "SkillCardCloseBtn", skill.hideCell);
+		skill.m_toturial.m_maskSprites = new UISprite[0];
+		skill.m_toturial.gameObject.SetActive(false);
+		// The VIP strip of the skill panel (shown when the SMS channel sells)
+		skill.m_vipRoot = Child(skill.m_anchor, "SkillVip").transform;
+		skill.m_vipTitle = Add<UILabel>(skill.m_vipRoot.gameObject, "SkillVipTitle");
+		skill.m_vipDesc = Add<UILabel>(skill.m_vipRoot.gameObject, "SkillVipDes");
+		skill.m_vipPrice = Add<UILabel>(skill.m_vipRoot.gameObject, "SkillVipPrice");
+		skill.m_vipBuyBtn = Clickable(skill.m_vipRoot.gameObject, "SkillVipBuyBtn", skill.OnClickVipBtn).GetComponent<UIButton>();
+		skill.m_vipBtn = Clickable(skill.m_vipRoot.gameObject, "SkillVipBtn", skill.OnClickVipBtn).GetComponent<UIButton>();
+
+		// The panel's first-open tutorial: the ward's gift of moon scraps and its free upgrade, then the first skill
+		SkillPanelTutorial tutorial = skill.m_toturial;
+		tutorial.gameObject.AddComponent<UIPanel>();
+		tutorial.m_wardMoon = 50;
+		tutorial.m_moonTween = Add<TweenAlpha>(tutorial.gameObject, "m_moonTween");
+		tutorial.m_wardAnchor = Child(tutorial.gameObject, "TutorialWard");
+		tutorial.m_beforeMoonAnchor = Clickable(tutorial.m_wardAnchor, "TutorialGetItBtn", tutorial.onClickGetIt);
+		tutorial.m_afterMoonAnchor = Child(tutorial.m_wardAnchor, "TutorialAfterMoon");
+		tutorial.m_upgradeAnchor = Clickable(tutorial.m_afterMoonAnchor, "TutorialWardUpgradeBtn", tutorial.onClickUpgradeWard);
+		tutorial.m_upgradeWardTip = Clickable(tutorial.gameObject, "TutorialWardTipBtn", tutorial.onClickUpgradeWardTip);
+		tutorial.m_skillAnchor = Child(tutorial.gameObject, "TutorialSkill");
+		tutorial.m_cellBtn = Clickable(tutorial.m_skillAnchor, "TutorialCellBtn", tutorial.onClickCell);
+		tutorial.m_upgradeBtn = Clickable(tutorial.m_skillAnchor, "TutorialUpgradeBtn", tutorial.onClickUpgrade);
+		tutorial.m_equipBtn = Clickable(tutorial.m_skillAnchor, "TutorialEquipBtn", tutorial.onClickEquip);
+		tutorial.m_closeCellAnchor = Clickable(tutorial.m_skillAnchor, "TutorialCloseCellBtn", tutorial.onClickCloseCell);
+		tutorial.m_quitAnchor = Clickable(tutorial.m_skillAnchor, "TutorialQuitBtn", tutorial.onClickQuit);
+		MoonTutorialPanel moon = tutorial.m_moonPanel;
+		moon.m_moonAnchor = Child(moon.gameObject, "TutorialMoon");
+		moon.m_moonNumber = Add<UILabel>(moon.m_moonAnchor, "TutorialMoonNum");
+		moon.m_des = Add<UILabel>(moon.m_moonAnchor, "TutorialMoonText");
+		moon.buyBtn = Clickable(moon.m_moonAnchor, "TutorialMoonBtn", moon.onClick).GetComponent<UIButton>();
+		moon.m_fly = Fly(moon.gameObject, "TutorialMoonFly");
+		moon.m_tweens = new UITweener[0];
+		moon.gameObject.SetActive(false);
+		skill.m_upgradeEffect = Child(skill.m_anchor, "WardUpgradeEffect");
+		card.m_SkillLevelUpPartical = Child(card.gameObject, "SkillUpgradeEffect");
+
+
+		// The achievements: a list of cells, each with its progress, reward and claim button
+		UIAchivePanel achive = GameObject.Find("UIAchivePanel").GetComponent<UIAchivePanel>();
+		achive.m_tween = achive.m_anchor.AddComponent<ShowSimpleUIEffect>();
+		achive.m_grid = Add<UIGrid>(achive.m_dragPanel.gameObject, "AchiveGrid");
+		achive.m_list = achive.m_grid.gameObject;
+		achive.m_moonNum = Add<UILabel>(achive.m_anchor, "AchiveMoonNum");
+		achive.m_flyGold = Fly(achive.m_anchor, "AchiveFly");
+		achive.m_flyTween = achive.m_flyGold.GetComponent<TweenPosition>();
+		achive.m_flyTexture = achive.m_flyGold.GetComponent<UISprite>();
+		Clickable(achive.m_anchor, "AchiveCloseBtn", achive.hide);
+		UIAchiveCell achiveCell = achive.m_cellPrefab.GetComponent<UIAchiveCell>();
+		achiveCell.m_title = Add<UILabel>(achive.m_cellPrefab, "AchiveTitle");
+		achiveCell.m_progress = Add<UILabel>(achive.m_cellPrefab, "AchiveProgress");
+		achiveCell.m_rewardNum = Add<UILabel>(achive.m_cellPrefab, "AchiveReward");
+		achiveCell.m_btn = Clickable(achive.m_cellPrefab, "AchiveClaimBtn", achiveCell.onClick).GetComponent<UIButton>();
+
+		// The SMS gift pack of three items, with its claim button
+		UIGift gift = GameObject.Find("UIGift").GetComponent<UIGift>();
+		gift.m_anchor = Child(gift.gameObject, "GiftAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
+		gift.m_tween = gift.m_anchor.GetComponent<ShowSimpleUIEffect>();
+		gift.m_iconTweens = new UITweener[0];
+		gift.m_flys = new FlyIcon[0];
+		gift.m_buttons = new[] { Clickable(gift.m_anchor, "GiftClaimBtn", gift.onClaim).GetComponent<UIButton>() };
+		Clickable(gift.m_anchor, "GiftCloseBtn", gift.hide);
+
+		// The character who gives an item at its stage
+		UIUnlockItem unlockItem = GameObject.Find("UIUnlockItem").GetComponent<UIUnlockItem>();
+		unlockItem.m_anchor = Child(unlockItem.gameObject, "UnlockItemAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
+		unlockItem.m_tween = unlockItem.m_anchor.GetComponent<ShowSimpleUIEffect>();
+		unlockItem.m_bottomTween = Add<ShowSimpleUIEffect>(unlockItem.m_anchor, "UnlockItemBottom");
+		unlockItem.m_name = Add<UILabel>(unlockItem.m_anchor, "UnlockItemName");
+		unlockItem.m_giveTip = Add<UILabel>(unlockItem.m_anchor, "UnlockItemTip");
+		unlockItem.m_text = Add<UILabel>(unlockItem.m_anchor, "UnlockItemText");
+		unlockItem.m_fly = Fly(unlockItem.gameObject, "UnlockItemFly");
+		unlockItem.m_flySprite = unlockItem.m_fly.GetComponent<UISprite>();
+		Clickable(unlockItem.m_anchor, "UnlockItemOkBtn", unlockItem.onClick);
+
+		UIStorePanel store = GameObject.Find("UIStorePanel").GetComponent<UIStorePanel>();
+		store.m_anchor.AddComponent<UIPanel>();
+		store.m_tween = store.m_anchor.AddComponent<ShowSimpleUIEffect>();
+		store.m_grid = Add<UIGrid>(store.m_anchor, "StoreList");
+		store.m_smsGrid = Add<UIGrid>(store.m_anchor, "StoreSmsList");
+		store.m_listAnchors = new[] { store.m_grid.gameObject, store.m_smsGrid.gameObject };
+		store.m_toggleBtns = new[] { Clickable(store.m_anchor, "StorePageBtn", store.onClickPage).GetComponent<UIButton>(), Clickable(store.m_anchor, "StoreSmsBtn", store.onClickSms).GetComponent<UIButton>() };
+		store.m_pageBtns = new[] { store.m_toggleBtns[0].gameObject, store.m_toggleBtns[1].gameObject };
+		store.m_skillTweens = new UITweener[0];
+		Clickable(store.m_anchor, "StoreCloseBtn", store.onClose);
+		StoreCell(store.m_prefab);
+
+		UIBuyItem buy = GameObject.Find("UIBuyItem").GetComponent<UIBuyItem>();
+		BuyItem(buy);
+		UIBuyItem buyMoon = Root("UIBuyMoon", typeof(UIBuyItem)).GetComponent<UIBuyItem>();
+		buyMoon.m_isBuyMoon = true;
+		BuyItem(buyMoon);
+
+		UIInventory inventory = GameObject.Find("UIInventory").GetComponent<UIInventory>();
+		inventory.m_hideObj = Child(inventory.gameObject, "InventoryAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
+		inventory.m_pos = inventory.m_hideObj.GetComponent<ShowSimpleUIEffect>();
+		inventory.m_grid = Add<UIGrid>(inventory.m_hideObj, "InventoryList");
+		inventory.m_MoonScrapNum = Add<UILabel>(inventory.m_hideObj, "InventoryMoonNum");
+		inventory.m_showItems = new[] { "PlusStep_7", "AddEatColor", "PlusTime", "ExtraScore", "Resort", "Hammer", "ChocoStoper", "TimeStoper", "HammerBig", "MoonScrap_100", "MoonScrap_1000" };
+		Clickable(inventory.m_hideObj, "InventoryCloseBtn", inventory.onClose);
+		inventory.m_prefab = Template(inventory.gameObject, "ItemCell", typeof(UIItemCell));
+		inventory.m_prefabMoonScrap = Template(inventory.gameObject, "MoonScrapCell", typeof(UIItemCell));
+		ItemCell(inventory.m_prefab);
+		ItemCell(inventory.m_prefabMoonScrap);
+	}
+
+	// An icon that flies to its target with its position tween
+	static FlyIcon Fly(GameObject parent, string name)
+	{
+		FlyIcon fly = Child(parent, name, typeof(UISprite), typeof(TweenPosition), typeof(FlyIcon)).GetComponent<FlyIcon>();
+		fly.m_tweens = new UITweener[] { fly.GetComponent<TweenPosition>() };
+		fly.m_flyTime = 1;
+		return fly;
+	}
+
+	static ZalsarixConfig Sms(string productId, string goodId, string price)
+	{
+		ZalsarixConfig config = new ZalsarixConfig();
+		config.m_productId = productId;
+		config.m_goodId = goodId;
+		config.m_price = "￥" + price;
+		return config;
+	}
+
+	// A cell of a list: its labels by name, and a button that runs its handler in each clone
+	static void StoreCell(GameObject cell)
+	{
+		UIStoreCell store = cell.GetComponent<UIStoreCell>();
+		store.m_name = Add<UILabel>(cell, "StoreName");
+		store.m_price = Add<UILabel>(cell, "StorePrice");
+		store.m_moonNum = Add<UILabel>(cell, "StoreMoon");
+		EventDelegate.Set(cell.AddComponent<UIButton>().onClick, store.onClick);
+	}
+
+	static void ItemCell(GameObject cell)
+	{
+		UIItemCell item = cell.GetComponent<UIItemCell>();
+		item.m_name = Add<UILabel>(cell, "ItemName");
+		item.m_price = Add<UILabel>(cell, "ItemPrice");
+		item.m_number = Add<UINumWithBg>(cell, "ItemNum");
+		item.m_number.m_num = Add<UILabel>(item.m_number.gameObject, "ItemNumText");
+		item.m_number.m_shortBg = Child(item.m_number.gameObject, "ItemNumBg", typeof(UISprite));
+		EventDelegate.Set(cell.AddComponent<UIButton>().onClick, item.onClick);
+	}
+
+	static void BuyItem(UIBuyItem buy)
+	{
+		buy.m_anchor = Child(buy.gameObject, buy.name + "Anchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
+		buy.m_tween = buy.m_anchor.GetComponent<ShowSimpleUIEffect>();
+		buy.m_name = Add<UILabel>(buy.m_anchor, "BuyName");
+		buy.m_num = Add<UILabel>(buy.m_anchor, "BuyNum");
+		buy.m_price = Add<UILabel>(buy.m_anchor, "BuyPrice");
+		buy.m_coinNum = Add<UILabel>(buy.m_anchor, "BuyCoinNum");
+		buy.m_playlist = new ShowSimpleUIEffect[0];
+		buy.m_flyIcon = Fly(buy.m_anchor, "BuyFly");
+		Clickable(buy.m_anchor, "BuyAddBtn", buy.onClickAdd);
+		Clickable(buy.m_anchor, "BuySubBtn", buy.onClickSub);
+		buy.m_buyBtn = Clickable(buy.m_anchor, "BuyBtn", buy.onClickBuy);
+		Clickable(buy.m_anchor, "BuyCloseBtn", buy.onClose);
 	}
 
 	static T Add<T>(GameObject parent, string name) where T : Component
@@ -284,14 +563,22 @@ public static class Scenes
 
 	static void Game()
 	{
-		Root("CameraUI", typeof(Camera), typeof(UICamera));
-		Root("Camera", typeof(Camera));
+		Camera ui = Root("CameraUI", typeof(Camera), typeof(UICamera)).GetComponent<Camera>();
+		// The board camera: orthographic, 10 units high, the board centred on the origin
+		Camera board = Root("Camera", typeof(Camera)).GetComponent<Camera>();
+		board.transform.position = new Vector3(0, 0, -10);
+		board.orthographicSize = 5;
 		Root("FlyEffect", typeof(UISprite), typeof(TweenPosition));
 		foreach (Type type in new[] { typeof(GameQuestHandler), typeof(GameBgController), typeof(SpecialBlockGeneratingEffect), typeof(MoonScrapCopy), typeof(SetGameEndData),
 			typeof(GameRay), typeof(UIQuestPanel), typeof(UIBuyItem), typeof(UIBuyConnect), typeof(UIUnlockItem), typeof(UIPlayerLevelUp), typeof(UIGift), typeof(UITip), typeof(UIPopup), typeof(UILoading) })
 		{
 			Root(type.Name, type);
 		}
+		UnityEngine.Object.FindObjectOfType<GameRay>().m_rayTestCamera = new[] { ui };
+		UnityEngine.Object.FindObjectOfType<SpecialBlockGeneratingEffect>().m_camrea = board;
+		UnityEngine.Object.FindObjectOfType<SpecialBlockGeneratingEffect>().m_uiCamera = ui;
+		UnityEngine.Object.FindObjectOfType<MoonScrapCopy>().m_camrea = board;
+		UnityEngine.Object.FindObjectOfType<MoonScrapCopy>().m_uiCamera = ui;
 		FillAll();
 	}
 

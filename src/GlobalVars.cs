@@ -91,6 +91,11 @@ public static class GlobalVars
     public static void Init()
     {
         SaveDataInJson save = SaveDataInJson.Instance;
+        // A save wiped for another device has lost the key that loading a save puts in.
+        if (!save.HasKeyInt("maxHeart"))
+        {
+            save.SetInt("maxHeart", 5);
+        }
         MaxHeartCount = save.GetInt("maxHeart");
         HeartCount = save.HasKeyInt("HeartCount") ? save.GetInt("HeartCount") : MaxHeartCount;
         if (save.GetString(Constants.GetHeartTimeData) != string.Empty)

@@ -34,6 +34,7 @@ public class ShowSimpleUIEffect : MonoBehaviour
 
     public void ShowEffect()
     {
+        enabled = true;
         m_isShow = true;
         m_onHidden = null;
         m_played = 0f;
@@ -43,6 +44,7 @@ public class ShowSimpleUIEffect : MonoBehaviour
 
     public void HideEffect(UIWindow.WindowEffectFinished onHidden)
     {
+        enabled = true;
         m_isShow = false;
         m_onHidden = onHidden;
         m_played = 0f;

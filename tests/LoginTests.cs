@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using KiiCorp.Cloud.Storage;
 using UnityEngine;
@@ -8,7 +10,8 @@ using Xunit;
 
 public class LoginTests
 {
-	// What a new process of the player starts without: the services CapsApplication makes once
+	// What a new process of the player starts without: the services CapsApplication makes once, the
+	// save in memory, the Facebook and Kii sessions and the map's passing flags
 	static void NewProcess()
 	{
 		foreach (Type type in new[] { typeof(TextTable), typeof(PlayerLvlDataManager), typeof(NotificationManager), typeof(SkillManager), typeof(SocialManager), typeof(CloudStore) })
@@ -20,6 +23,11 @@ public class LoginTests
 		}
 		typeof(SaveDataInJson).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
+		GlobalVars.m_isWinNewLevel = false;
+		GlobalVars.GetHeartTime = new DateTime(1970, 1, 1);
+		MapController.m_isPressPlay = false;
+		MapController.m_headNeedMove = false;
+		MapController.m_newStageNumber = -1;
 		typeof(FacebookPlatform).GetField("m_isinit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		KiiUser.LogOut();
@@ -161,6 +169,17 @@ public class LoginTests
 				Assert.Equal(7, GlobalVars.AvailabeStageCount);
 				Assert.Equal(420, DataManager.Instance.Gold);
 				Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+
+				play.Run("click SettingBtn", "click LogoutBtn", "wait 4");
+				screen = play.Run("show");
+				Assert.Contains("AccountLabel: \"Guest\"", screen);
+				Assert.Contains("(FacebookBtn)", screen);
+				Assert.True(LoginManager.Instance.IsAnonymous);
+				Assert.False(FB.IsLoggedIn);
+				Assert.Equal(guest, LoginManager.Instance.UserName);
+				Assert.Equal(1, GlobalVars.AvailabeStageCount);
+				Assert.Equal(150, DataManager.Instance.Gold);
+				Assert.Equal(1, (int)Player(play, guest)["level"]);
 			}
 			finally
 			{
@@ -181,8 +200,7 @@ public class LoginTests
 			store["players"]["fb200"]["device"] = "anns-new-phone";
 			File.WriteAllText(Path.Combine(play.DataPath, "kii_store.json"), store.ToJsonString());
 
-			Restart(play, false);
-			play.Run("click PlayBtn", "wait 2");
+			play.Run("click AchiveBtn", "wait 3");
 			string screen = play.Run("show");
 			Assert.Contains("[ChangeDevicePanel]", screen);
 			Assert.True(LoginManager.Instance.IsChangeDevice);
@@ -216,6 +234,135 @@ public class LoginTests
 			play.Run("click ClearDataBtn", "wait 3");
 			Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
 			Assert.Equal(1, GlobalVars.AvailabeStageCount);
+		}
+	}
+
+	const string Codes = "{\"rewardCodes\":[{\"RewardCode\":\"GOLD1234\",\"RewardType\":0,\"CodeType\":1,\"Name\":\"launch\",\"Value1\":\"100\",\"Value2\":\"0\",\"StartTime\":\"2020-01-01\",\"EndTime\":\"2099-01-01\"},"
+		+ "{\"RewardCode\":\"HEART123\",\"RewardType\":1,\"CodeType\":0,\"Name\":\"hearts\",\"Value1\":\"2\",\"Value2\":\"0\",\"StartTime\":\"2020-01-01\",\"EndTime\":\"2099-01-01\"}]}";
+
+	// The reward code window from the map's settings; what the message box says about the code
+	static string Redeem(Play play, string code)
+	{
+		play.Run("click SettingBtn", "click RewardCodeBtn", "type CodeInput " + code, "click OKBtn", "wait 1");
+		string screen = play.Run("show");
+		play.Run("click OKBtn", "wait 1");
+		return screen;
+	}
+
+	[Fact]
+	public void ARewardCodeFromTheServerGrantsItsGoldOrHeartsOnce()
+	{
+		using (Play play = Start())
+		{
+			World(play, "{}", Codes);
+			play.Run("click PlayBtn", "wait 3", "click SettingBtn", "click RewardCodeBtn", "click OKBtn");
+			Assert.Contains("[UIRewardCode]", play.Run("show"));
+			play.Run("click CloseBtn");
+			Assert.Contains(Localization.Get("RewardCodeNotExist"), Redeem(play, "GOLD"));
+			Assert.Contains(Localization.Get("RewardCodeNotExist"), Redeem(play, "NONE1234"));
+			Assert.Contains(string.Format(Localization.Get("RewardCodeGold"), 100), Redeem(play, "GOLD1234"));
+			Assert.Equal(250, DataManager.Instance.Gold);
+			Assert.Contains(string.Format(Localization.Get("RewardCodeHeart"), 2, 7), Redeem(play, "HEART123"));
+			Assert.Equal(7, GlobalVars.HeartCount);
+			Assert.Contains(Localization.Get("RewardHasBeenUsed"), Redeem(play, "GOLD1234"));
+			Assert.Equal(250, DataManager.Instance.Gold);
+		}
+	}
+
+	[Fact]
+	public void ABugReportFromTheRateUsWindowReachesTheServer()
+	{
+		using (Play play = Start())
+		{
+			play.Run("click PlayBtn", "wait 3", "click SettingBtn", "click RateBtn", "click Button2");
+			Assert.Contains("Id: \"" + string.Format(Localization.Get("user_id"), GlobalVars.GetDeviceID()) + "\"", play.Run("show"));
+			play.Run("type InputLabel The jelly does not fall", "click OKBtn", "wait 1");
+			string screen = play.Run("show");
+			Assert.Contains("MessageLabel: \"" + Localization.Get("SendReportSuccess") + "\"", screen);
+			Assert.DoesNotContain("[UIReport]", screen);
+			JsonObject report = (JsonObject)Assert.Single(Store(play)["buckets"]["JellyCraftGameBugBucket"].AsArray());
+			Assert.Equal("The jelly does not fall", (string)report["Content"]);
+			Assert.Equal(GlobalVars.GetDeviceID(), (string)report["userNumAccount"]);
+		}
+	}
+
+	const string FriendsAndRequests = "{\"me\":\"200\",\"users\":{\"200\":{\"name\":\"Ann\",\"friends\":[\"300\",\"400\"]},\"300\":{\"name\":\"Bob\",\"friends\":[\"200\"]},\"400\":{\"name\":\"Cid\",\"friends\":[\"200\"]}},"
+		+ "\"requests\":[{\"id\":\"1_200\",\"from\":\"300\",\"to\":\"200\",\"data\":\"askheart\"},{\"id\":\"2_200\",\"from\":\"400\",\"to\":\"200\",\"data\":\"giveheart\"}],\"lastId\":2}";
+	const string FriendsAccounts = "{\"players\":{\"fb300\":{\"level\":7,\"cLevel\":7,\"device\":\"bobs-phone\",\"scores\":[900,800],\"stars\":[3,2]},"
+		+ "\"fb400\":{\"level\":3,\"cLevel\":3,\"device\":\"cids-phone\",\"scores\":[500,400],\"stars\":[1,1]}}}";
+
+	// The app requests the social graph holds from one user to another, by their data
+	static string[] Requests(Play play, string from, string to)
+	{
+		JsonArray requests = JsonNode.Parse(File.ReadAllText(Path.Combine(play.DataPath, "facebook_graph.json")))["requests"].AsArray();
+		return requests.Where(r => (string)r["from"] == from && (string)r["to"] == to).Select(r => (string)r["data"]).ToArray();
+	}
+
+	[Fact]
+	public void FriendsShowOnTheMapAndTheStageAndTheMailboxGivesAndTakesHearts()
+	{
+		using (Play play = Start())
+		{
+			World(play, FriendsAndRequests, FriendsAccounts);
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2");
+			GlobalVars.HeartCount = 3;
+			GlobalVars.GetHeartTime = DateTime.UtcNow;
+			GlobalVars.StageScoreArray[0] = 700;
+			play.Run("click PlayBtn", "wait 3");
+			Assert.NotNull(GameObject.Find("FirstFriendIcon3D7"));
+			Assert.NotNull(GameObject.Find("FirstFriendIcon3D3"));
+
+			string screen = play.Run("click Stage1", "wait 1", "show");
+			Assert.Matches("name: \"Bob\"\\s+index_number: \"1\"\\s+score_number: \"900\"", screen);
+			Assert.Matches("name: \"Ann\"\\s+index_number: \"2\"\\s+score_number: \"700\"", screen);
+			Assert.Matches("name: \"Cid\"\\s+index_number: \"3\"\\s+score_number: \"500\"", screen);
+			Assert.Equal(2, Regex.Matches(screen, "\\(status_btn\\)").Count);
+			screen = play.Run("click status_btn", "wait 1", "show");
+			Assert.Equal(new[] { "giveheart" }, Requests(play, "200", "300"));
+			Assert.Single(Regex.Matches(screen, "\\(status_btn\\)"));
+
+			screen = play.Run("click CloseBtn", "wait 1", "click MailBtn", "wait 1", "show");
+			Assert.Contains("MailName: \"Bob\"", screen);
+			Assert.Contains("MailText: \"" + Localization.Get("Asking_for_heart") + "\"", screen);
+			Assert.Contains("MailName: \"Cid\"", screen);
+			Assert.Contains("MailText: \"" + Localization.Get("Have_given_heart") + "\"", screen);
+			play.Run("click MailSelectAllBtn", "click MailAcceptBtn", "wait 1", "click MailCloseBtn", "wait 1");
+			Assert.Equal(4, GlobalVars.HeartCount);
+			Assert.Equal(new[] { "giveheart", "giveheart" }, Requests(play, "200", "300"));
+			Assert.Empty(Requests(play, "300", "200"));
+			Assert.Empty(Requests(play, "400", "200"));
+			screen = play.Run("show");
+			Assert.Contains("(MailBtn)", screen);
+			Assert.DoesNotContain("MailNum", screen);
+		}
+	}
+
+	[Fact]
+	public void FriendsAreAskedForHeartsAndInvitedFromTheMap()
+	{
+		using (Play play = Start())
+		{
+			World(play, Friends, FriendsAccounts);
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2");
+			GlobalVars.AvailabeStageCount = 6;
+			GlobalVars.HeadStagePos = 6;
+			GlobalVars.HeartCount = 0;
+			GlobalVars.GetHeartTime = DateTime.UtcNow;
+			play.Run("click PlayBtn", "wait 3");
+			Assert.Contains("[InvitePanel]", play.Run("show"));
+			play.Run("click InviteBtn", "wait 1");
+			Assert.Equal(new[] { "" }, Requests(play, "200", "400"));
+			Assert.DoesNotContain("[InvitePanel]", play.Run("show"));
+
+			string screen = play.Run("click HeartBtn", "click Buy1HeartBtn", "wait 1", "show");
+			Assert.Contains("[AskFriendsAnchor]", screen);
+			Assert.Contains("FriendName: \"Bob\"", screen);
+			Assert.Contains("FriendName: \"Cid\"", screen);
+			play.Run("click AskSelectAllBtn", "click AskBtn", "wait 1");
+			Assert.Equal(new[] { "", "askheart" }, Requests(play, "200", "400"));
+			Assert.Equal(new[] { "", "askheart" }, Requests(play, "200", "300"));
+			Assert.False(LoginManager.Instance.canAskForHeart(LoginManager.Instance.SocialFriends["fb300"]));
+			Assert.DoesNotContain("[AskFriendsAnchor]", play.Run("show"));
 		}
 	}
 }

@@ -65,6 +65,16 @@ namespace UnityEngine
 					return culture.Name.Contains("-") ? new RegionInfo(culture.Name).TwoLetterISORegionName : "";
 				case "currentActivity":
 					return new AndroidJavaObject("android.app.Activity");
+				case "DoBilling":
+					// No SMS billing here: the billing plug-in reports to the game that the payment failed
+					foreach (Transform root in Object.FindObjectsOfType<Transform>())
+					{
+						if (root.parent == null)
+						{
+							root.gameObject.BroadcastMessage("OnTianhuiPayResult", "fail", SendMessageOptions.DontRequireReceiver);
+						}
+					}
+					return null;
 			}
 			return null;
 		}

@@ -9,8 +9,11 @@ namespace UnityEngine
 {
 	// One node a line, two spaces of indent per level: "Name: Component, Component(field=value; field=value)".
 	// The first line is the root; every node has a Transform. The result is an asset: Instantiate puts it in the scene.
+	// A reference value "@Path/Below/Root" is that node (its GameObject or its component of the member's type); "@A|@B" an array.
 	internal static class PlainView
 	{
+		static List<Action> s_refs = new List<Action>();
+
 		internal static GameObject Build(string text)
 		{
 			List<Transform> path = new List<Transform>();
@@ -38,6 +41,9 @@ namespace UnityEngine
 			{
 				Engine.s_assetDepth--;
 			}
+			List<Action> refs = s_refs;
+			s_refs = new List<Action>();
+			foreach (Action resolve in refs) resolve();
 			return path[0].gameObject;
 		}
 
@@ -85,17 +91,37 @@ namespace UnityEngine
 				PropertyInfo p = t.GetProperty(name, flags);
 				if (p != null && p.CanWrite)
 				{
-					p.SetValue(c, Parse(value, p.PropertyType));
+					if (value.StartsWith("@")) s_refs.Add(() => p.SetValue(c, Reference(c.transform, value, p.PropertyType)));
+					else p.SetValue(c, Parse(value, p.PropertyType));
 					return;
 				}
 				FieldInfo f = t.GetField(name, flags);
 				if (f != null)
 				{
-					f.SetValue(c, Parse(value, f.FieldType));
+					if (value.StartsWith("@")) s_refs.Add(() => f.SetValue(c, Reference(c.transform, value, f.FieldType)));
+					else f.SetValue(c, Parse(value, f.FieldType));
 					return;
 				}
 			}
 			throw new InvalidDataException("No member '" + name + "' on " + c.GetType().Name + " of the view node " + c.name);
+		}
+
+		static object Reference(Transform node, string value, Type type)
+		{
+			if (type.IsArray)
+			{
+				string[] items = value.Split('|');
+				Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+				for (int i = 0; i < items.Length; i++) array.SetValue(Reference(node, items[i].Trim(), type.GetElementType()), i);
+				return array;
+			}
+			Transform root = node;
+			while (root.parent != null) root = root.parent;
+			Transform target = root.Find(value.Substring(1));
+			if (target == null) throw new InvalidDataException("No node '" + value + "' in the view of " + node.name);
+			if (type == typeof(GameObject)) return target.gameObject;
+			if (type == typeof(Transform)) return target;
+			return target.GetComponent(type);
 		}
 
 		static object Parse(string value, Type type)

@@ -1,0 +1,222 @@
+using System;
+using System.Reflection;
+using KiiCorp.Cloud.Storage;
+using UnityEngine;
+using Xunit;
+
+public class StoreTests
+{
+	// A new process of the player (the services CapsApplication makes once), signed in as a guest on the map
+	static Play Start()
+	{
+		return Start(1);
+	}
+
+	static Play Start(int availableStages)
+	{
+		foreach (Type type in new[] { typeof(TextTable), typeof(PlayerLvlDataManager), typeof(NotificationManager), typeof(SkillManager), typeof(SocialManager), typeof(CloudStore) })
+		{
+			PropertyInfo property = type.GetProperty("Singleton") ?? type.GetProperty("Instance");
+			FieldInfo field = type.GetField("Singleton") ?? type.GetField("Instance");
+			if (property != null) property.SetValue(null, null);
+			else field.SetValue(null, null);
+		}
+		typeof(SaveDataInJson).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(FacebookPlatform).GetField("m_isinit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		KiiUser.LogOut();
+		GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
+		GlobalVars.OnCancelFunc = null;
+		GlobalVars.OnPurchaseFunc = null;
+		Unibiller.TestPaid = false;
+		Play play = new Play();
+		GlobalVars.AvailabeStageCount = availableStages;
+		GlobalVars.HeadStagePos = availableStages;
+		for (int i = 0; i < availableStages - 1; i++)
+		{
+			GlobalVars.StageStarArray[i] = 3;
+		}
+		play.Run("click PlayBtn", "wait 3");
+		return play;
+	}
+
+	[Fact]
+	public void StoreListsGoldPacksAndAnUnpaidPurchaseGrantsNothing()
+	{
+		using (Play play = Start())
+		{
+			int gold = DataManager.Instance.Gold;
+			string store = play.Run("click StoreBtn", "show");
+			Assert.Contains("StoreName: \"60 Coins\"", store);
+			Assert.Contains("StorePrice: \"$ 0.99\"", store);
+			Assert.Contains("StoreName: \"4000 Coins\"", store);
+			Assert.Contains("StorePrice: \"$ 49.99\"", store);
+
+			string bought = play.Run("click StoreCell(Clone)", "wait 1", "show");
+			Assert.Contains("The purchase did not go through.", bought);
+			Assert.False(UIWindowManager.Singleton.GetUIWindow("UIBuying").Visible);
+			Assert.Equal(gold, DataManager.Instance.Gold);
+
+			bool cancelled = false;
+			GlobalVars.OnCancelFunc = () => cancelled = true;
+			play.Run("click OKBtn", "click StoreCloseBtn");
+			Assert.True(cancelled);
+			Assert.False(UIStorePanel.Instance.IsShow);
+		}
+	}
+
+	[Fact]
+	public void BuyingAnItemWithGoldSpendsGoldAndCountsIt()
+	{
+		using (Play play = Start())
+		{
+			int gold = DataManager.Instance.Gold;
+			string buy = play.Run("click InventoryBtn", "click ItemCell(Clone)", "click BuyAddBtn", "show");
+			Assert.Contains("BuyName: \"+15 Seconds\"", buy);
+			Assert.Contains("BuyNum: \"2\"", buy);
+			Assert.Contains("BuyPrice: \"120\"", buy);
+			play.Run("click BuySubBtn", "click BuyAddBtn", "click BuyBtn", "wait 3");
+			Assert.Equal(2, DataManager.Instance.getItemNumber("PlusTime"));
+			Assert.Equal(gold - 120, DataManager.Instance.Gold);
+			Assert.Contains("ItemNumText: \"2\"", play.Run("show"));
+
+			// Too little gold for three more: the store opens instead
+			play.Run("click ItemCell(Clone)", "click BuyAddBtn", "click BuyAddBtn", "click BuyBtn");
+			Assert.True(UIStorePanel.Instance.IsShow);
+			Assert.Equal(2, DataManager.Instance.getItemNumber("PlusTime"));
+			// Closing the store runs its cancel callback, which brings the purchase back
+			Assert.Contains("[UIBuyItemAnchor]", play.Run("click StoreCloseBtn", "show"));
+			play.Run("click BuyCloseBtn");
+
+			// At 99 owned the inventory refuses
+			DataManager.Instance.giveItemIns("PlusTime", 97);
+			string full = play.Run("click ItemCell(Clone)", "show");
+			Assert.DoesNotContain("[UIBuyItemAnchor]", full);
+			Assert.Contains("PopupText: \"You already have 99 of this item.\"", full);
+		}
+	}
+
+	[Fact]
+	public void SkillsUpgradeWithMoonScrapsAndEquipInTheSlots()
+	{
+		using (Play play = Start(3))
+		{
+			// First open: the tutorial gives moon scraps and upgrades the ward for free; hearts come sooner
+			int interval = CapsConfig.Instance.GetHeartInterval;
+			Assert.Contains("(TutorialGetItBtn)", play.Run("click SkillBtn", "wait 2", "show"));
+			play.Run("click TutorialGetItBtn", "wait 1", "click TutorialMoonBtn", "wait 2");
+			Assert.Equal(50, SaveDataInJson.Instance.getAntiCheatValue("moonCoin", 0));
+			Assert.Contains("WardLevel: \"Lv.1\"", play.Run("click TutorialWardUpgradeBtn", "wait 3", "show"));
+			Assert.True(CapsConfig.Instance.GetHeartInterval < interval);
+			play.Run("click TutorialWardTipBtn", "wait 1");
+			Assert.Equal(2, SaveDataInJson.Instance.GetInt("skillFtue"));
+
+			// Select the first skill (level 1): level 2 costs 80 moon scraps, so with 50 the moon packs are offered
+			Assert.Contains("SkillPrice: \"80\"", play.Run("click SkillCell(Clone)", "wait 1", "show"));
+			Assert.Equal(1, SkillManager.GetSkill(SkillType.AddLinear).m_curLevel);
+			Assert.Contains("BuyName: \"100 Moon Scraps\"", play.Run("click SkillUpgradeBtn", "wait 1", "show"));
+			Assert.Equal(1, SkillManager.GetSkill(SkillType.AddLinear).m_curLevel);
+			play.Run("click BuyCloseBtn");
+
+			// With 100 the server upgrades it and keeps the 20 left
+			SaveDataInJson.Instance.saveAntiCheat("moonCoin", new AntiCheat(100));
+			play.Run("click SkillUpgradeBtn", "wait 3");
+			Assert.Equal(2, SkillManager.GetSkill(SkillType.AddLinear).m_curLevel);
+			Assert.Equal(20, SaveDataInJson.Instance.getAntiCheatValue("moonCoin", 0));
+
+			// Equip it in the first slot, then unequip it
+			play.Run("click SkillEquipBtn", "wait 2");
+			Assert.Equal(SkillType.AddLinear, GlobalVars.m_Player.m_SkillSlot[0]);
+			play.Run("click SkillEquipBtn", "wait 2");
+			Assert.Equal(SkillType.SK_Invalid, GlobalVars.m_Player.m_SkillSlot[0]);
+		}
+	}
+
+	[Fact]
+	public void AFinishedAchievementIsClaimedOnceThroughTheServer()
+	{
+		using (Play play = Start())
+		{
+			string list = play.Run("click AchiveBtn", "wait 3", "show");
+			Assert.Contains("AchiveTitle: \"Daily Visit\"", list);
+			Assert.Contains("AchiveProgress: \"0/5\"", list);
+			int moon = SaveDataInJson.Instance.getAntiCheatValue("moonCoin", 0);
+
+			// The first cell is the finished daily visit: its 5 moon scraps come once
+			string claimed = play.Run("click AchiveClaimBtn", "wait 3", "show");
+			Assert.Equal(moon + 5, SaveDataInJson.Instance.getAntiCheatValue("moonCoin", 0));
+			Assert.Contains("AchiveReward: \"Collected\"", claimed);
+			play.Run("click AchiveClaimBtn", "wait 3");
+			Assert.Equal(moon + 5, SaveDataInJson.Instance.getAntiCheatValue("moonCoin", 0));
+
+			// Reopened, the claimed one sinks below the one ready next
+			string again = play.Run("click AchiveCloseBtn", "wait 1", "click AchiveBtn", "wait 3", "show");
+			Assert.True(again.IndexOf("Stargazer I") < again.IndexOf("Daily Visit"));
+		}
+	}
+
+	[Fact]
+	public void TheGiftPackBoughtBySmsIsAnsweredUnpaid()
+	{
+		using (Play play = Start())
+		{
+			Assert.Contains("[GiftAnchor]", play.Run("click GiftBtn", "wait 1", "show"));
+			string answer = play.Run("click GiftClaimBtn", "wait 2", "show");
+			Assert.Contains("MessageLabel: \"The purchase did not go through.\"", answer);
+			Assert.False(UIWindowManager.Singleton.GetUIWindow("UIBuying").Visible);
+			Assert.Equal(0, DataManager.Instance.getItemNumber("Hammer"));
+			Assert.Equal(0, SaveDataInJson.Instance.GetInt("buyPack"));
+		}
+	}
+
+	[Fact]
+	public void VipIsSoldThroughTheSmsChannelAndAnsweredUnpaid()
+	{
+		using (Play play = Start())
+		{
+			// A build whose payment channel is SMS: the skill panel then shows the VIP strip
+			ZalsaRixSDK.Singleton.enabled = true;
+			SaveDataInJson.Instance.SetInt("skillFtue", 3);
+			string strip = play.Run("click SkillBtn", "wait 2", "show");
+			Assert.Contains("(SkillVipBuyBtn)", strip);
+			string answer = play.Run("click SkillVipBuyBtn", "wait 2", "show");
+			Assert.Contains("MessageLabel: \"The purchase did not go through.\"", answer);
+			Assert.Equal(0, VIP.Singleton.GetCurrentLevel());
+			Assert.Equal(5, GlobalVars.MaxHeartCount);
+		}
+	}
+
+	[Fact]
+	public void VipDailyItemsAreClaimedOncePerServerDay()
+	{
+		using (Play play = Start())
+		{
+			ZalsaRixSDK.Singleton.enabled = true;
+			SaveDataInJson.Instance.SetInt("skillFtue", 3);
+			SaveDataInJson.Instance.SetInt("vip", 1);
+			int hammers = DataManager.Instance.getItemNumber("Hammer");
+			string vip = play.Run("click SkillBtn", "wait 2", "click SkillVipBtn", "wait 2", "show");
+			Assert.Contains("[UIVIP]", vip);
+			play.Run("click ReceiveBtn", "wait 4");
+			Assert.Equal(hammers + 1, DataManager.Instance.getItemNumber("Hammer"));
+			Assert.True(VIP.Singleton.IsGotDailyAwards());
+			play.Run("click ReceiveBtn", "wait 4");
+			Assert.Equal(hammers + 1, DataManager.Instance.getItemNumber("Hammer"));
+		}
+	}
+
+	[Fact]
+	public void ACharacterGivesAnItemAtItsStage()
+	{
+		using (Play play = Start(3))
+		{
+			int resorts = DataManager.Instance.getItemNumber("Resort");
+			string given = play.Run("click Stage3", "wait 2", "show");
+			System.IO.File.WriteAllText("/tmp/store/dbg.txt", given);
+			Assert.Contains("UnlockItemTip: \"2 x ", given);
+			play.Run("click UnlockItemOkBtn", "wait 2");
+			Assert.Equal(resorts + 2, DataManager.Instance.getItemNumber("Resort"));
+			Assert.Equal(3, SaveDataInJson.Instance.GetInt("unlockLevel"));
+		}
+	}
+}
