@@ -27,7 +27,7 @@ public static class Scenes
 		data.m_storeItems = new[] { "Gold_60", "Gold_330", "Gold_700", "Gold_1500", "Gold_4000" };
 		data.m_maxHeartItem = new[] { "Gold_1500", "Gold_4000" };
 		CapsAppLaugher laugher = global.AddComponent<CapsAppLaugher>();
-		laugher.m_runner = laugher;
+		laugher.m_runner = Child(global, "Runner", typeof(Runner)).GetComponent<Runner>();
 		FillAll();
 		laugher.m_kiiInit.AppID = "YOUR_KII_APP_ID";
 		laugher.m_kiiInit.AppKey = "YOUR_KII_APP_KEY";
@@ -579,6 +579,16 @@ public static class Scenes
 		UnityEngine.Object.FindObjectOfType<SpecialBlockGeneratingEffect>().m_uiCamera = ui;
 		UnityEngine.Object.FindObjectOfType<MoonScrapCopy>().m_camrea = board;
 		UnityEngine.Object.FindObjectOfType<MoonScrapCopy>().m_uiCamera = ui;
+		BuyItem(UnityEngine.Object.FindObjectOfType<UIBuyItem>());
+		UIBuyConnect connect = UnityEngine.Object.FindObjectOfType<UIBuyConnect>();
+		connect.m_anchor = Child(connect.gameObject, "BuyConnectAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
+		connect.m_tween = connect.m_anchor.GetComponent<ShowSimpleUIEffect>();
+		connect.m_icon = Add<UISprite>(connect.m_anchor, "BuyConnectIcon");
+		connect.m_slash = Child(connect.m_icon.gameObject, "BuyConnectSlash");
+		connect.m_text = Add<UILabel>(connect.m_anchor, "BuyConnectText");
+		connect.m_loading = Child(connect.m_anchor, "BuyConnectLoading");
+		connect.m_finish = Child(connect.m_anchor, "BuyConnectFinish");
+		Clickable(connect.m_finish, "BuyConnectOkBtn", connect.onClick);
 		FillAll();
 	}
 

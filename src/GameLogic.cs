@@ -335,6 +335,7 @@ public class GameLogic
     public void ResumeGame()
     {
         m_isPause = false;
+        Time.timeScale = 1;
         Bottom.ShowCoin(false);
     }
 

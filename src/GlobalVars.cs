@@ -126,6 +126,7 @@ public static class GlobalVars
         {
             m_Player.m_SkillSlot[i] = (SkillType)slots[i];
         }
+        m_Player.m_curLevel = save.GetInt("ward");
         m_Player.m_TotalExp = save.GetInt("PlayerTotalExp");
         save.readAntiCheat("PlayerMoonScrap", m_Player.m_MoonScrap);
         m_Player.m_curNeedExp = PlayerLvlDataManager.Singleton.GetLvlDataFromConfig(m_Player.m_curLevel);

@@ -68,6 +68,7 @@ public class FrameworkTests
 			GlobalVars.StageStarArray[1] = 2;
 			SaveDataInJson.Instance.SetIntArray("StageStars", GlobalVars.StageStarArray);
 			SaveDataInJson.Instance.SetInt("StageAvailableCount", 3);
+			SaveDataInJson.Instance.SetInt("ward", 2);
 			GlobalVars.AddHeart(-2);
 
 			NextRun(play);
@@ -76,6 +77,8 @@ public class FrameworkTests
 			Assert.Equal(3, GlobalVars.HeartCount);
 			Assert.Equal(5, GlobalVars.StarInTotal);
 			Assert.Equal(2, GlobalVars.StageStarArray[1]);
+			Assert.Equal(2, GlobalVars.m_Player.m_curLevel);
+			Assert.Equal(1560, CapsConfig.Instance.GetHeartInterval);
 		}
 	}
 

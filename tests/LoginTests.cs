@@ -338,15 +338,19 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void FriendsAreAskedForHeartsAndInvitedFromTheMap()
+	public void FriendsAreAskedForHeartsAndKeysAndInvitedFromTheMap()
 	{
 		using (Play play = Start())
 		{
 			World(play, Friends, FriendsAccounts);
 			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2");
-			GlobalVars.AvailabeStageCount = 6;
-			GlobalVars.HeadStagePos = 6;
-			GlobalVars.HeartCount = 0;
+			GlobalVars.AvailabeStageCount = 10;
+			GlobalVars.HeadStagePos = 10;
+			for (int i = 0; i < 9; i++)
+			{
+				GlobalVars.StageStarArray[i] = 3;
+			}
+			GlobalVars.HeartCount = 4;
 			GlobalVars.GetHeartTime = DateTime.UtcNow;
 			play.Run("click PlayBtn", "wait 3");
 			Assert.Contains("[InvitePanel]", play.Run("show"));
@@ -363,6 +367,9 @@ public class LoginTests
 			Assert.Equal(new[] { "", "askheart" }, Requests(play, "200", "300"));
 			Assert.False(LoginManager.Instance.canAskForHeart(LoginManager.Instance.SocialFriends["fb300"]));
 			Assert.DoesNotContain("[AskFriendsAnchor]", play.Run("show"));
+
+			play.Run("click CloseBtn", "wait 1", "click Stage10", "click AskFriendBtn", "wait 1", "click AskSelectAllBtn", "click AskBtn", "wait 1");
+			Assert.Equal(new[] { "", "askheart", "askKey_10" }, Requests(play, "200", "300"));
 		}
 	}
 }

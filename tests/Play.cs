@@ -1,6 +1,11 @@
 // Starts the game as the player does, on a fresh save in a folder of its own, and feeds it commands.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using Facebook;
+using KiiCorp.Cloud.Storage;
 using UnityEngine;
 using Xunit;
 
@@ -14,7 +19,36 @@ public class Play : IDisposable
 
 	public Play()
 	{
+		NewProcess();
 		Host = Host.Start(DataPath, Output);
+	}
+
+	// What a new process of the player starts with: every static field of the game from its declared
+	// value, no Facebook or Kii session, billing unpaid
+	public static void NewProcess()
+	{
+		Type[] types = typeof(GlobalVars).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
+		foreach (Type type in types)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly)
+				{
+					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				}
+			}
+		}
+		foreach (Type type in types.Where(t => t.TypeInitializer != null))
+		{
+			DynamicMethod init = new DynamicMethod("Init" + type.Name, null, Type.EmptyTypes, typeof(Play).Module, true);
+			ILGenerator il = init.GetILGenerator();
+			il.Emit(OpCodes.Call, type.TypeInitializer);
+			il.Emit(OpCodes.Ret);
+			init.Invoke(null, null);
+		}
+		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		KiiUser.LogOut();
+		Unibiller.TestPaid = false;
 	}
 
 	// Runs the commands, one a line, and returns what they printed
@@ -32,6 +66,7 @@ public class Play : IDisposable
 	public void Restart()
 	{
 		Host.Stop();
+		NewProcess();
 		Host = Host.Start(DataPath, Output);
 	}
 

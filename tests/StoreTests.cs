@@ -26,6 +26,11 @@ public class StoreTests
 		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		KiiUser.LogOut();
 		GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
+		GlobalVars.m_isWinNewLevel = false;
+		GlobalVars.GetHeartTime = new DateTime(1970, 1, 1);
+		MapController.m_isPressPlay = false;
+		MapController.m_headNeedMove = false;
+		MapController.m_newStageNumber = -1;
 		GlobalVars.OnCancelFunc = null;
 		GlobalVars.OnPurchaseFunc = null;
 		Unibiller.TestPaid = false;
@@ -212,11 +217,23 @@ public class StoreTests
 		{
 			int resorts = DataManager.Instance.getItemNumber("Resort");
 			string given = play.Run("click Stage3", "wait 2", "show");
-			System.IO.File.WriteAllText("/tmp/store/dbg.txt", given);
 			Assert.Contains("UnlockItemTip: \"2 x ", given);
 			play.Run("click UnlockItemOkBtn", "wait 2");
 			Assert.Equal(resorts + 2, DataManager.Instance.getItemNumber("Resort"));
 			Assert.Equal(3, SaveDataInJson.Instance.GetInt("unlockLevel"));
+		}
+	}
+
+	[Fact]
+	public void RemindersAreScheduledOnPauseAndCancelledOnResume()
+	{
+		using (Play play = Start())
+		{
+			AndroidJavaObject.Calls.Clear();
+			EngineHost.Pause(true);
+			Assert.Contains(AndroidJavaObject.Calls, c => c.StartsWith("com.bb.plugin.LocalMessage.setAlarm(259200-604800-1209600,1-2-3,"));
+			EngineHost.Pause(false);
+			Assert.StartsWith("com.bb.plugin.LocalMessage.cancelAlarm(0-1-2-3,", AndroidJavaObject.Calls[AndroidJavaObject.Calls.Count - 1]);
 		}
 	}
 }

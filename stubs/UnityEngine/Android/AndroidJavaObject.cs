@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine (Unity engine): AndroidJavaObject, the Java bridge, answered by this machine.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 
@@ -13,6 +14,9 @@ namespace UnityEngine
 
 		protected string m_className;
 
+		// What the game asked of the device's Java side, in order ("class.method(arg,arg)"), to read back
+		public static readonly List<string> Calls = new List<string>();
+
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			m_className = className;
@@ -20,6 +24,7 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args)
 		{
+			Record(methodName, args);
 			Answer(methodName);
 		}
 
@@ -30,7 +35,13 @@ namespace UnityEngine
 
 		public void CallStatic(string methodName, params object[] args)
 		{
+			Record(methodName, args);
 			Answer(methodName);
+		}
+
+		void Record(string methodName, object[] args)
+		{
+			Calls.Add(m_className + "." + methodName + "(" + string.Join(",", args) + ")");
 		}
 
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
