@@ -15,11 +15,6 @@ using Xunit;
 // save across runs, the anti-cheat value, config files, delayed calls, windows and purchase results.
 public class FrameworkTests
 {
-	public FrameworkTests()
-	{
-		NewProcess();
-	}
-
 	[Fact]
 	public void TheStartBringsEveryServiceUpAndLoadsEveryDataFile()
 	{
@@ -243,33 +238,7 @@ public class FrameworkTests
 	// The same save started again by a new run of the player: the game's statics start over as in a new process
 	static void NextRun(Play play)
 	{
-		play.Host.Stop();
-		NewProcess();
-		play.Host = Host.Start(play.DataPath, play.Output);
-	}
-
-	// A new process: every static field of the game starts from its declared value again
-	static void NewProcess()
-	{
-		Type[] types = typeof(GlobalVars).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToArray();
-		foreach (Type type in types)
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (!field.IsLiteral && !field.IsInitOnly)
-				{
-					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-				}
-			}
-		}
-		foreach (Type type in types.Where(t => t.TypeInitializer != null))
-		{
-			DynamicMethod init = new DynamicMethod("Init" + type.Name, null, Type.EmptyTypes, typeof(FrameworkTests).Module, true);
-			ILGenerator il = init.GetILGenerator();
-			il.Emit(OpCodes.Call, type.TypeInitializer);
-			il.Emit(OpCodes.Ret);
-			init.Invoke(null, null);
-		}
+		play.Restart();
 	}
 
 	// The receipt check the game asks of its server (ServerAddress/yhzh/invite): a receipt the billing

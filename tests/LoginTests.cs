@@ -10,32 +10,8 @@ using Xunit;
 
 public class LoginTests
 {
-	// What a new process of the player starts without: the services CapsApplication makes once, the
-	// save in memory, the Facebook and Kii sessions and the map's passing flags
-	static void NewProcess()
-	{
-		foreach (Type type in new[] { typeof(TextTable), typeof(PlayerLvlDataManager), typeof(NotificationManager), typeof(SkillManager), typeof(SocialManager), typeof(CloudStore) })
-		{
-			PropertyInfo property = type.GetProperty("Singleton") ?? type.GetProperty("Instance");
-			FieldInfo field = type.GetField("Singleton") ?? type.GetField("Instance");
-			if (property != null) property.SetValue(null, null);
-			else field.SetValue(null, null);
-		}
-		typeof(SaveDataInJson).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
-		GlobalVars.m_isWinNewLevel = false;
-		GlobalVars.GetHeartTime = new DateTime(1970, 1, 1);
-		MapController.m_isPressPlay = false;
-		MapController.m_headNeedMove = false;
-		MapController.m_newStageNumber = -1;
-		typeof(FacebookPlatform).GetField("m_isinit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		KiiUser.LogOut();
-	}
-
 	static Play Start()
 	{
-		NewProcess();
 		return new Play();
 	}
 
@@ -47,7 +23,7 @@ public class LoginTests
 		{
 			File.Delete(Path.Combine(play.DataPath, "PlayerPrefs.json"));
 		}
-		NewProcess();
+		Play.NewProcess();
 		play.Host = Host.Start(play.DataPath, play.Output);
 	}
 

@@ -48,6 +48,13 @@ public class Play : IDisposable
 		}
 		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		KiiUser.LogOut();
+		foreach (FieldInfo field in typeof(Unibiller).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+		{
+			if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+			{
+				field.SetValue(null, null);
+			}
+		}
 		Unibiller.TestPaid = false;
 	}
 

@@ -14,26 +14,6 @@ public class StoreTests
 
 	static Play Start(int availableStages)
 	{
-		foreach (Type type in new[] { typeof(TextTable), typeof(PlayerLvlDataManager), typeof(NotificationManager), typeof(SkillManager), typeof(SocialManager), typeof(CloudStore) })
-		{
-			PropertyInfo property = type.GetProperty("Singleton") ?? type.GetProperty("Instance");
-			FieldInfo field = type.GetField("Singleton") ?? type.GetField("Instance");
-			if (property != null) property.SetValue(null, null);
-			else field.SetValue(null, null);
-		}
-		typeof(SaveDataInJson).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		typeof(FacebookPlatform).GetField("m_isinit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		KiiUser.LogOut();
-		GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
-		GlobalVars.m_isWinNewLevel = false;
-		GlobalVars.GetHeartTime = new DateTime(1970, 1, 1);
-		MapController.m_isPressPlay = false;
-		MapController.m_headNeedMove = false;
-		MapController.m_newStageNumber = -1;
-		GlobalVars.OnCancelFunc = null;
-		GlobalVars.OnPurchaseFunc = null;
-		Unibiller.TestPaid = false;
 		Play play = new Play();
 		GlobalVars.AvailabeStageCount = availableStages;
 		GlobalVars.HeadStagePos = availableStages;

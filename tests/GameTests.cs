@@ -1,0 +1,362 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using KiiCorp.Cloud.Storage;
+using UnityEngine;
+using Xunit;
+
+public class GameTests
+{
+	// A fresh process of the player, signed in and on the map
+	static Play Start()
+	{
+		foreach (Type type in new[] { typeof(TextTable), typeof(PlayerLvlDataManager), typeof(NotificationManager), typeof(SkillManager), typeof(SocialManager), typeof(CloudStore) })
+		{
+			PropertyInfo property = type.GetProperty("Singleton") ?? type.GetProperty("Instance");
+			FieldInfo field = type.GetField("Singleton") ?? type.GetField("Instance");
+			if (property != null) property.SetValue(null, null);
+			else field.SetValue(null, null);
+		}
+		typeof(SaveDataInJson).GetField("m_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(FacebookPlatform).GetField("m_isinit", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		typeof(FB).GetField("s_userId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		KiiUser.LogOut();
+		GlobalVars.CurAppFlow = TAppFlow.LoginScreen;
+		GlobalVars.m_isWinNewLevel = false;
+		GlobalVars.GetHeartTime = new DateTime(1970, 1, 1);
+		MapController.m_isPressPlay = false;
+		MapController.m_headNeedMove = false;
+		MapController.m_newStageNumber = -1;
+		Play play = new Play();
+		return play;
+	}
+
+	// Stage 1 from the map, played past its target popup and tutorial
+	static Play PlayStage1()
+	{
+		Play play = Start();
+		play.Run("click PlayBtn", "wait 3", "click Stage1", "wait 1", "press UIStageInfo.OnPlayClicked", "wait 6");
+		Assert.Equal(GameState.PlayingUpdate, GameLogic.Singleton.GetGameFlow());
+		return play;
+	}
+
+	// A later stage from the map, every stage before it passed with three stars
+	static Play PlayStage(int stage)
+	{
+		Play play = Start();
+		GlobalVars.AvailabeStageCount = stage;
+		GlobalVars.HeadStagePos = stage;
+		for (int i = 0; i < stage - 1; i++)
+		{
+			GlobalVars.StageStarArray[i] = 3;
+			GlobalVars.StageScoreArray[i] = 50000;
+		}
+		play.Run("click PlayBtn", "wait 3", "click Stage" + stage, "wait 1", "press UIStageInfo.OnPlayClicked", "wait 1", "click Background", "wait 1");
+		if (UIWindowManager.Singleton.GetUIWindow<UIDialog>().Visible)
+		{
+			play.Run("press UIDialog.onClickSkip", "wait 2");
+		}
+		Assert.Equal(GameState.PlayingUpdate, GameLogic.Singleton.GetGameFlow());
+		return play;
+	}
+
+	// The cells of a line the next drag makes, after that drag
+	static List<Position> MoveLine(Play play, Action<List<Position>, int[]> seed, Func<TBlockColor, bool> colour = null)
+	{
+		List<Position> line;
+		int[] s = FindSwap(true, colour ?? (c => true), out line);
+		seed(line, s);
+		play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 2");
+		return line;
+	}
+
+	static StageData Board
+	{
+		get { return GameLogic.Singleton.PlayingStageData; }
+	}
+
+	static string Drag(int x1, int y1, int x2, int y2)
+	{
+		Vector3 a = GameLogic.Singleton.GetCellScreenPos(x1, y1);
+		Vector3 b = GameLogic.Singleton.GetCellScreenPos(x2, y2);
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", a.x, a.y, b.x, b.y);
+	}
+
+	// The neighbour of a cell on the hexagonal board (odd columns sit half a cell lower)
+	static bool Near(int x, int y, int dir, out int nx, out int ny)
+	{
+		bool odd = (x % 2) == 1;
+		int[] dx = { 0, 1, 1, 0, -1, -1 };
+		nx = x + dx[dir];
+		ny = dir == 0 ? y - 1 : dir == 3 ? y + 1 : (dir == 1 || dir == 5) ? (odd ? y : y - 1) : (odd ? y + 1 : y);
+		return nx >= 0 && nx < Board.Width && ny >= 0 && ny < Board.Height;
+	}
+
+	// The cells of the line of 3+ through (x, y), if any
+	static List<Position> Line(int x, int y)
+	{
+		TBlockColor c = Board.BlockColors[x, y];
+		for (int d = 0; d < 3; d++)
+		{
+			List<Position> run = new List<Position> { new Position(x, y) };
+			foreach (int dir in new[] { d, d + 3 })
+			{
+				int cx = x, cy = y, nx, ny;
+				while (Near(cx, cy, dir, out nx, out ny) && Board.BlockColors[nx, ny] == c && (Board.Grid[nx, ny] & (GridFlag.Stone | GridFlag.Chocolate | GridFlag.Iron)) == 0)
+				{
+					run.Add(new Position(nx, ny));
+					cx = nx;
+					cy = ny;
+				}
+			}
+			if (run.Count >= 3 && c >= TBlockColor.EColor_Purple && c <= TBlockColor.EColor_Cyan)
+			{
+				return run;
+			}
+		}
+		return null;
+	}
+
+	static void Swap(int ax, int ay, int bx, int by)
+	{
+		TBlockColor c = Board.BlockColors[ax, ay];
+		Board.BlockColors[ax, ay] = Board.BlockColors[bx, by];
+		Board.BlockColors[bx, by] = c;
+	}
+
+	// A swap that lines up three, and the line it makes; wantLine false finds a swap that makes none
+	static int[] FindSwap(bool wantLine, out List<Position> line)
+	{
+		return FindSwap(wantLine, c => true, out line);
+	}
+
+	static int[] FindSwap(bool wantLine, Func<TBlockColor, bool> colour, out List<Position> line)
+	{
+		for (int x = 0; x < Board.Width; x++)
+		{
+			for (int y = 0; y < Board.Height; y++)
+			{
+				for (int d = 1; d <= 3; d++)
+				{
+					int nx, ny;
+					if (!Near(x, y, d, out nx, out ny) || Board.BlockColors[x, y] == Board.BlockColors[nx, ny]) continue;
+					Swap(x, y, nx, ny);
+					line = Line(x, y) ?? Line(nx, ny);
+					Swap(x, y, nx, ny);
+					if ((line != null) == wantLine && (line == null || colour(Board.BlockColors[line[1].x, line[1].y])))
+					{
+						return new[] { x, y, nx, ny };
+					}
+				}
+			}
+		}
+		line = null;
+		return null;
+	}
+
+	static void ClearFlag(GridFlag flag)
+	{
+		for (int x = 0; x < Board.Width; x++)
+		{
+			for (int y = 0; y < Board.Height; y++)
+			{
+				Board.Grid[x, y] &= ~flag;
+			}
+		}
+	}
+
+	[Fact]
+	public void AMoveStageIsWonByDragsAndTheNextStageOpens()
+	{
+		using (Play play = PlayStage1())
+		{
+			// Jelly left only under the line the next drag makes
+			List<Position> line;
+			int[] s = FindSwap(true, out line);
+			ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble);
+			foreach (Position p in line)
+			{
+				Board.Grid[p.x, p.y] |= GridFlag.Jelly;
+			}
+			string before = play.Run("show");
+			Assert.Contains("StepDrawer: \"25\"", before);
+			string after = play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 1", "show");
+			Assert.Contains("StepDrawer: \"24\"", after);
+			Assert.DoesNotContain("ScoreDrawer: \"0\"", after);
+			// More lines until the score reaches the first star
+			for (int i = 0; i < 20 && !UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible; i++)
+			{
+				if (GameLogic.Singleton.GetGameFlow() == GameState.PlayingUpdate)
+				{
+					s = FindSwap(true, out line);
+					play.Run(Drag(s[0], s[1], s[2], s[3]));
+				}
+				play.Run("wait 2");
+			}
+			string end = play.Run("wait 20", "show");
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible, end);
+			Assert.Contains("WinScore", end);
+			string map = play.Run("click NextBtn", "wait 10", "click AreaBtn", "wait 5", "show");
+			Assert.NotNull(GameObject.Find("Stage2"));
+			Assert.True(GlobalVars.StageStarArray[0] > 0);
+			Assert.True(GlobalVars.AvailabeStageCount >= 2);
+		}
+	}
+
+	[Fact]
+	public void ASwapWithoutALineSwapsBackAndCostsNoMove()
+	{
+		using (Play play = PlayStage1())
+		{
+			List<Position> line;
+			int[] s = FindSwap(false, out line);
+			TBlockColor a = Board.BlockColors[s[0], s[1]];
+			string after = play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 1", "show");
+			Assert.Equal(a, Board.BlockColors[s[0], s[1]]);
+			Assert.Contains("StepDrawer: \"25\"", after);
+		}
+	}
+
+	[Fact]
+	public void AStageLostOnMovesContinuesWithFiveMovesThenFailsToRetry()
+	{
+		using (Play play = PlayStage1())
+		{
+			Board.StepLimit = 1;
+			List<Position> line;
+			int[] s = FindSwap(true, out line);
+			string lost = play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 5", "show");
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible, lost);
+			Assert.Contains("ContinueBtn", lost);
+			// Bought with coins, then used at once
+			string more = play.Run("click ContinueBtn", "wait 1", "click BuyBtn", "wait 3", "show");
+			Assert.True(5 == Board.StepLimit, more);
+			Assert.Contains("StepDrawer: \"5\"", more);
+			Board.StepLimit = 1;
+			s = FindSwap(true, out line);
+			play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 5");
+			int fails = StageData.dswwwewex(1);
+			string retry = play.Run("click GiveUpBtn", "wait 3", "show");
+			Assert.Equal(fails + 1, StageData.dswwwewex(1));
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIRetry>().Visible || UIWindowManager.Singleton.GetUIWindow<UIFailedFTUE>().Visible, retry);
+		}
+	}
+
+	[Fact]
+	public void TheTargetPopupTapStartsEarlyAndQuitEndsTheStageMidway()
+	{
+		using (Play play = Start())
+		{
+			string popup = play.Run("click PlayBtn", "wait 3", "click Stage1", "wait 1", "press UIStageInfo.OnPlayClicked", "wait 1", "show");
+			Assert.Contains("[UIStageTarget]", popup);
+			Assert.Equal(GameState.Prepare, GameLogic.Singleton.GetGameFlow());
+			play.Run("click Background", "wait 0.5");
+			Assert.Equal(GameState.PlayingUpdate, GameLogic.Singleton.GetGameFlow());
+			string quit = play.Run("click QuitBtn", "wait 1", "show");
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible, quit);
+			play.Run("click GiveUpBtn", "wait 3");
+			Assert.Equal(GameState.GameOver, GameLogic.Singleton.GetGameFlow());
+		}
+	}
+
+	[Fact]
+	public void JellyFruitAndCollectGoalsAreMetOnTheirStages()
+	{
+		// Jelly left only under the next line
+		using (Play play = PlayStage(5))
+		{
+			MoveLine(play, (line, s) => { ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble); foreach (Position p in line) Board.Grid[p.x, p.y] |= GridFlag.Jelly; });
+			Assert.Equal(0, Board.GetJellyCount());
+			Assert.True(GameLogic.Singleton.IsLevelFinish(false));
+		}
+		// Both fruits brought onto the exits of the bottom row
+		using (Play play = PlayStage(3))
+		{
+			Assert.False(GameLogic.Singleton.IsLevelFinish(false));
+			MoveLine(play, (line, s) =>
+			{
+				int x = 0;
+				foreach (TBlockColor nut in new[] { TBlockColor.EColor_Nut1, TBlockColor.EColor_Nut2 })
+				{
+					while (line.Exists(p => p.x == x)) x++;
+					Board.BlockColors[x, 8] = nut;
+					x++;
+				}
+			});
+			string screen = play.Run("show");
+			Assert.True(Board.Nut1Count >= 1);
+			Assert.True(Board.Nut2Count >= 1);
+			Assert.True(GameLogic.Singleton.IsLevelFinish(false), screen);
+		}
+		// The named colours collected: one line short of the count
+		using (Play play = PlayStage(4))
+		{
+			StageData cd = GlobalVars.CurStageData;
+			MoveLine(play, (line, s) =>
+			{
+				int slot = cd.CollectColors[0] == Board.BlockColors[line[1].x, line[1].y] ? 0 : 1;
+				Board.CollectCount[1 - slot] = cd.CollectCount[1 - slot];
+				Board.CollectCount[slot] = cd.CollectCount[slot] - 3;
+			}, c => c == cd.CollectColors[0] || c == cd.CollectColors[1]);
+			Assert.True(GameLogic.Singleton.IsLevelFinish(false), string.Join(",", Board.CollectCount) + " of " + string.Join(",", cd.CollectCount) + " " + string.Join(",", cd.CollectColors));
+		}
+	}
+
+	static int Stripes()
+	{
+		return GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir0) + GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir1)
+			+ GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_StripeDir2);
+	}
+
+	[Fact]
+	public void FourInALineMakeAStripe()
+	{
+		using (Play play = PlayStage1())
+		{
+			int before = Stripes();
+			MoveLine(play, (line, s) =>
+			{
+				// One more block of the colour beyond an end of the line makes it four
+				TBlockColor c = Board.BlockColors[line[1].x, line[1].y];
+				foreach (Position p in line)
+				{
+					for (int d = 0; d < 6; d++)
+					{
+						int nx, ny;
+						if (!Near(p.x, p.y, d, out nx, out ny) || line.Exists(q => q.x == nx && q.y == ny) || (nx == s[0] && ny == s[1]) || (nx == s[2] && ny == s[3]))
+						{
+							continue;
+						}
+						TBlockColor old = Board.BlockColors[nx, ny];
+						Board.BlockColors[nx, ny] = c;
+						Swap(s[0], s[1], s[2], s[3]);
+						List<Position> four = Line(line[0].x, line[0].y);
+						Swap(s[0], s[1], s[2], s[3]);
+						if (four != null && four.Count == 4)
+						{
+							return;
+						}
+						Board.BlockColors[nx, ny] = old;
+					}
+				}
+			});
+			Assert.True(Stripes() > before, play.Run("show"));
+		}
+	}
+
+	[Fact]
+	public void ALineLowersDoubleJellyAndOpensACage()
+	{
+		using (Play play = PlayStage1())
+		{
+			List<Position> cleared = MoveLine(play, (line, s) =>
+			{
+				ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble);
+				Board.Grid[line[1].x, line[1].y] |= GridFlag.JellyDouble;
+				Board.Grid[line[2].x, line[2].y] |= GridFlag.Cage;
+			});
+			Assert.Equal(GridFlag.Jelly, Board.Grid[cleared[1].x, cleared[1].y] & (GridFlag.Jelly | GridFlag.JellyDouble));
+			Assert.Equal((GridFlag)0, Board.Grid[cleared[2].x, cleared[2].y] & GridFlag.Cage);
+		}
+	}
+}
