@@ -265,7 +265,7 @@ public class GameTests
 		// Jelly left only under the next line
 		using (Play play = PlayStage(5))
 		{
-			MoveLine(play, (line, s) => { ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble); foreach (Position p in line) Board.Grid[p.x, p.y] |= GridFlag.Jelly; });
+			MoveLine(play, (line, s) => { ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble | GridFlag.Cage); foreach (Position p in line) Board.Grid[p.x, p.y] |= GridFlag.Jelly; });
 			Assert.Equal(0, Board.GetJellyCount());
 			Assert.True(GameLogic.Singleton.IsLevelFinish(false));
 		}
@@ -357,6 +357,42 @@ public class GameTests
 			});
 			Assert.Equal(GridFlag.Jelly, Board.Grid[cleared[1].x, cleared[1].y] & (GridFlag.Jelly | GridFlag.JellyDouble));
 			Assert.Equal((GridFlag)0, Board.Grid[cleared[2].x, cleared[2].y] & GridFlag.Cage);
+		}
+	}
+
+	[Fact]
+	public void ClearedCellsAreFilledByFallingAndNewBlocks()
+	{
+		using (Play play = PlayStage1())
+		{
+			MoveLine(play, (line, s) => { });
+			for (int x = 0; x < Board.Width; x++)
+			{
+				for (int y = 0; y < Board.Height; y++)
+				{
+					Assert.NotEqual(TBlockColor.EColor_None, Board.BlockColors[x, y]);
+				}
+			}
+			Assert.Equal(24, Board.StepLimit);
+		}
+	}
+
+	[Fact]
+	public void AHammerBoughtInPlayClearsTheTappedCell()
+	{
+		using (Play play = PlayStage(8))
+		{
+			int gold = DataManager.Instance.Gold;
+			string target = play.Run("click UseItem2Btn", "wait 1", "click BuyBtn", "wait 3", "click UseItem2Btn", "wait 1", "show");
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIPurchaseTarget>().Visible, target);
+			Assert.True(DataManager.Instance.Gold < gold);
+			int x = 4, y = 4;
+			Board.Grid[x, y] &= ~(GridFlag.Chocolate | GridFlag.Cage | GridFlag.Stone);
+			int score = GameLogic.Singleton.GetScore();
+			Vector3 p = GameLogic.Singleton.GetCellScreenPos(x, y);
+			string hit = play.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y), "wait 3", "show");
+			Assert.False(UIWindowManager.Singleton.GetUIWindow<UIPurchaseTarget>().Visible, hit);
+			Assert.True(GameLogic.Singleton.GetScore() > score, hit);
 		}
 	}
 }
