@@ -1,5 +1,5 @@
-// A text picture of the screen: each visible window or panel with its labels, buttons and sprites, and
-// the board's blocks in rows.
+// A text picture of the screen: each visible window or panel with its labels, buttons and sprites, the
+// map's stages, and the board's blocks in rows.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -12,7 +12,25 @@ public static class ScreenText
 		{
 			Walk(root, output, null);
 		}
+		ShowMap(output);
 		Board.Show(output);
+	}
+
+	// The 3D map's stage nodes: each stage's map point and the stars lit on it
+	static void ShowMap(TextWriter output)
+	{
+		GameObject stages = GameObject.Find("StageObjs");
+		if (stages == null)
+		{
+			return;
+		}
+		output.WriteLine("[Map]");
+		foreach (Transform stage in stages.transform)
+		{
+			Transform point = stage.Find("StageObj/Point");
+			int stars = Enumerable.Range(1, 3).Count(s => stage.Find("Star" + s) != null && stage.Find("Star" + s).gameObject.activeSelf);
+			output.WriteLine("  " + stage.name + " <" + (point == null ? "" : point.GetComponent<MeshAtlas>().spriteName) + ">" + (stars > 0 ? " " + stars + " stars" : ""));
+		}
 	}
 
 	static void Walk(Transform node, TextWriter output, string indent)

@@ -842,7 +842,8 @@ public class CloudStore
             GlobalVars.StageScoreArray[index] = Math.Max(GlobalVars.StageScoreArray[index], Instance.Progress.Score[index]);
             GlobalVars.StageStarArray[index] = Math.Max(GlobalVars.StageStarArray[index], Instance.Progress.Star[index]);
         }
-        MapController.Instance.RefreshButtons();
+        if (MapController.Instance != null)
+            MapController.Instance.RefreshButtons();
 	}
 
     private void Login(string useraccount, string pwd, System.Action callback)

@@ -195,6 +195,8 @@ public class GameLogic
         wm.CreateWindow<UISkillEffect>(UIWindowManager.Anchor.Center, false, true);
         wm.CreateWindow<UIDialog>(UIWindowManager.Anchor.Center, false, true);
         wm.CreateWindow<UIFTUE>(UIWindowManager.Anchor.Center, false, true);
+        wm.CreateWindow<UIWait>(UIWindowManager.Anchor.Center, false, true);
+        wm.CreateWindow<UIMessageBox>(UIWindowManager.Anchor.Center, false, true);
 
         ResetStage();
         ShowStage();

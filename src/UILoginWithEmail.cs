@@ -69,6 +69,7 @@ public class UILoginWithEmail : UIWindow
                     {
                         HideWindow();
                         UIWindowManager.Singleton.GetUIWindow<UILogin>().RefreshLoginUI();
+                        CloudStore.Instance.DownloadProgressData(CloudStore.Instance.UploadProgressData);
                     }
                     else
                         m_message.text = Localization.Get(state.ToString());
@@ -87,9 +88,8 @@ public class UILoginWithEmail : UIWindow
                     {
                         HideWindow();
                         UIWindowManager.Singleton.GetUIWindow<UILogin>().RefreshLoginUI();
-                        // Starts fetching saved progress with an empty completion callback, so
-                        // nothing here waits on it.
-                        CloudStore.Instance.DownloadProgressData(()=>{ });
+                        // Fetches the progress saved at registration and applies it.
+                        CloudStore.Instance.DownloadProgressData(CloudStore.Instance.ApplyDownloadedProgressData);
                     }
                     else
                     {

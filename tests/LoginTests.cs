@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -91,6 +92,8 @@ public class LoginTests
 	{
 		using (Play play = Start())
 		{
+			GlobalVars.AvailabeStageCount = 5;
+			GlobalVars.StageStarArray[0] = 3;
 			play.Run("click EmailBtn", "type EmailInput jo@example.com", "type PasswordInput secret", "type ConfirmInput secreT");
 			Assert.Contains("MessageLabel: \"" + Localization.Get("PasswordConfirmError") + "\"", play.Run("click OKBtn", "show"));
 			play.Run("type ConfirmInput secret", "click OKBtn", "wait 1");
@@ -106,6 +109,11 @@ public class LoginTests
 			Assert.Contains("AccountLabel: \"jo@example.com\"", screen);
 			Assert.DoesNotContain("[UILoginWithEmail]", screen);
 			Assert.Equal(KiiState.LoginSuccess, CloudStore.Instance.State);
+			Assert.Equal(5, GlobalVars.AvailabeStageCount);
+			Assert.Equal(3, GlobalVars.StageStarArray[0]);
+			play.Run("click PlayBtn", "wait 3");
+			Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+			Assert.Equal(5, GlobalVars.AvailabeStageCount);
 		}
 	}
 
@@ -346,6 +354,49 @@ public class LoginTests
 
 			play.Run("click CloseBtn", "wait 1", "click Stage10", "click AskFriendBtn", "wait 1", "click AskSelectAllBtn", "click AskBtn", "wait 1");
 			Assert.Equal(new[] { "", "askheart", "askKey_10" }, Requests(play, "200", "300"));
+		}
+	}
+
+	// A helper of the game tests, which play the board as the player drags
+	static object GameHelper(string name, Type[] types, object[] args)
+	{
+		return typeof(GameTests).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static, null, types, null).Invoke(null, args);
+	}
+
+	[Fact]
+	public void WinningAStagePastAFriendOffersToShareIt()
+	{
+		using (Play play = Start())
+		{
+			World(play, Friends, "{\"players\":{\"fb300\":{\"level\":1,\"cLevel\":1,\"device\":\"bobs-phone\",\"scores\":[900],\"stars\":[1]}}}");
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2", "click PlayBtn", "wait 3", "click Stage1", "wait 1", "press UIStageInfo.OnPlayClicked", "wait 6");
+			Assert.Equal(GameState.PlayingUpdate, GameLogic.Singleton.GetGameFlow());
+			for (int i = 0; i < 25 && !UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible; i++)
+			{
+				if (GameLogic.Singleton.GetGameFlow() == GameState.PlayingUpdate)
+				{
+					object[] args = { true, null };
+					int[] s = (int[])GameHelper("FindSwap", new[] { typeof(bool), typeof(List<Position>).MakeByRefType() }, args);
+					if (i == 0)
+					{
+						GameHelper("ClearFlag", new[] { typeof(GridFlag) }, new object[] { GridFlag.Jelly | GridFlag.JellyDouble });
+						foreach (Position p in (List<Position>)args[1])
+						{
+							GameLogic.Singleton.PlayingStageData.Grid[p.x, p.y] |= GridFlag.Jelly;
+						}
+					}
+					play.Run((string)GameHelper("Drag", new[] { typeof(int), typeof(int), typeof(int), typeof(int) }, new object[] { s[0], s[1], s[2], s[3] }));
+				}
+				play.Run("wait 2");
+			}
+			string screen = play.Run("wait 20", "show");
+			Assert.Contains("ShareText: \"" + string.Format(Localization.Get("SocialShareRankFirst"), "Bob") + "\"", screen);
+			Assert.Contains("(ShareBtn)", screen);
+			screen = play.Run("click ShareBtn", "wait 2", "show");
+			Assert.Contains("MessageLabel: \"" + Localization.Get("share_success") + "\"", screen);
+			Assert.DoesNotContain("(ShareBtn)", screen);
+			JsonObject photo = (JsonObject)Assert.Single(JsonNode.Parse(File.ReadAllText(Path.Combine(play.DataPath, "facebook_graph.json")))["photos"].AsArray());
+			Assert.Equal("200", (string)photo["from"]);
 		}
 	}
 }

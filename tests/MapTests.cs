@@ -122,6 +122,32 @@ public class MapTests
 	}
 
 	[Fact]
+	public void ComingBackFromANewWinPlaysTheAreaAnimationThenWalksTheHeadToTheNextStage()
+	{
+		using (Play play = Start())
+		{
+			// Stage 1 just won with two stars, as the game leaves it for the map (the head still on stage 1)
+			Progress(2, 2);
+			GlobalVars.HeadStagePos = 1;
+			GlobalVars.m_isWinNewLevel = true;
+			string screen = play.Run("click PlayBtn", "wait 3", "show");
+			Assert.Contains("[AreaAnchor]", screen);
+			Assert.Contains("AreaSubTitle: \"Area 1\"", screen);
+			Assert.DoesNotContain("[UIMapHeart]", screen);
+			Assert.Equal("MapPoint_NotOpen_Type5", Point(3));
+			screen = play.Run("click AreaBtn", "wait 10", "show");
+			Assert.DoesNotContain("[AreaAnchor]", screen);
+			Assert.Contains("[UIMapHeart]", screen);
+			Assert.Equal(2, Stars(1));
+			Assert.Equal("CurMapPoint_Type1Num1", Point(2));
+			Assert.Equal("MapPoint_NotOpen_Type3", Point(3));
+			Assert.Equal(2, GlobalVars.HeadStagePos);
+			Assert.Equal(2, SaveDataInJson.Instance.GetInt("HeadStagePos"));
+			Assert.Equal(Stage(2).localPosition + new Vector3(0, 3, 0), GameObject.Find("HeadObj").transform.localPosition);
+		}
+	}
+
+	[Fact]
 	public void HeartsAreBoughtWithGoldComeBackOverTimeAndAreRefusedWithoutGold()
 	{
 		using (Play play = Start())
@@ -170,6 +196,42 @@ public class MapTests
 			Assert.Contains("GoldKeyPrice: \"200\"", screen);
 			Assert.Equal(50, DataManager.Instance.Gold);
 			Assert.Equal(10, GlobalVars.getUnlockStageCount());
+			Assert.Contains("[UIStageInfo]", screen.Substring(screen.LastIndexOf("> show")));
+			Assert.DoesNotContain("[UnlockStageAnchor]", screen.Substring(screen.LastIndexOf("> show")));
+		}
+	}
+
+	[Fact]
+	public void AStoryStageIsUnlockedByTheItemSearchAfterItsDailyWait()
+	{
+		using (Play play = Start())
+		{
+			Progress(10, 3, 3, 3, 3, 3, 3, 3, 3, 3);
+			play.Run("click PlayBtn", "wait 3");
+			// One item found by a search an hour ago, as the won search stage leaves it
+			SaveDataInJson.Instance.SetInt("unlockItemNumber", 1);
+			SaveDataInJson.Instance.SetString("lastSearchTime", DateTime.Now.AddSeconds(-3630).ToString());
+			string screen = play.Run("click Stage10", "show");
+			Assert.Contains("ItemNum: \"1/3\"", screen);
+			screen = play.Run("click SearchBtn", "show");
+			Assert.Contains("[UnlockSearch]", screen);
+			Assert.Contains("SearchTimer: \"22:59:", screen);
+			Assert.Contains("(SearchStartBtn) disabled", screen);
+
+			// A day later the next search starts: the search stage's info opens
+			SaveDataInJson.Instance.SetString("lastSearchTime", DateTime.Now.AddSeconds(-86410).ToString());
+			screen = play.Run("click SearchCloseBtn", "wait 1", "click SearchBtn", "show");
+			Assert.DoesNotContain("(SearchStartBtn) disabled", screen);
+			screen = play.Run("click SearchStartBtn", "wait 1", "show");
+			Assert.Contains("[UIStageInfo]", screen);
+			Assert.Equal(UnlockUseage.item, GlobalVars.m_unlockData.m_useage);
+			Assert.Equal(1, GlobalVars.m_unlockData.m_unlockItemNum);
+
+			// The third item found unlocks the stage
+			SaveDataInJson.Instance.SetInt("unlockItemNumber", 3);
+			screen = play.Run("click CloseBtn", "wait 1", "click Stage10", "click UnlockItemBtn", "wait 4", "show");
+			Assert.Equal(10, GlobalVars.getUnlockStageCount());
+			Assert.False(SaveDataInJson.Instance.HasKeyInt("unlockItemNumber"));
 			Assert.Contains("[UIStageInfo]", screen.Substring(screen.LastIndexOf("> show")));
 			Assert.DoesNotContain("[UnlockStageAnchor]", screen.Substring(screen.LastIndexOf("> show")));
 		}
