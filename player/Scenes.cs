@@ -228,15 +228,7 @@ public static class Scenes
 		unlock.m_searchPanel = search;
 
 		// The purchase through the server: waits for the answer, or shows the failure with its button
-		UIBuyConnect connect = Root("UIBuyConnect", typeof(UIBuyConnect)).GetComponent<UIBuyConnect>();
-		connect.m_anchor = Child(connect.gameObject, "BuyConnectAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
-		connect.m_tween = connect.m_anchor.GetComponent<ShowSimpleUIEffect>();
-		connect.m_icon = Add<UISprite>(connect.m_anchor, "BuyConnectIcon");
-		connect.m_slash = Child(connect.m_icon.gameObject, "BuyConnectSlash");
-		connect.m_text = Add<UILabel>(connect.m_anchor, "BuyConnectText");
-		connect.m_loading = Child(connect.m_anchor, "BuyConnectLoading");
-		connect.m_finish = Child(connect.m_anchor, "BuyConnectFinish");
-		Clickable(connect.m_finish, "BuyConnectOkBtn", connect.onClick);
+		BuyConnect(Root("UIBuyConnect", typeof(UIBuyConnect)).GetComponent<UIBuyConnect>());
 
 		// The panels of the map's buttons (their jobs are issue 7's): each wants its anchor, tweens and cell
 		UISkill skill = Root("UISkill", typeof(UISkill)).GetComponent<UISkill>();
@@ -580,15 +572,7 @@ public static class Scenes
 		UnityEngine.Object.FindObjectOfType<MoonScrapCopy>().m_camrea = board;
 		UnityEngine.Object.FindObjectOfType<MoonScrapCopy>().m_uiCamera = ui;
 		BuyItem(UnityEngine.Object.FindObjectOfType<UIBuyItem>());
-		UIBuyConnect connect = UnityEngine.Object.FindObjectOfType<UIBuyConnect>();
-		connect.m_anchor = Child(connect.gameObject, "BuyConnectAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
-		connect.m_tween = connect.m_anchor.GetComponent<ShowSimpleUIEffect>();
-		connect.m_icon = Add<UISprite>(connect.m_anchor, "BuyConnectIcon");
-		connect.m_slash = Child(connect.m_icon.gameObject, "BuyConnectSlash");
-		connect.m_text = Add<UILabel>(connect.m_anchor, "BuyConnectText");
-		connect.m_loading = Child(connect.m_anchor, "BuyConnectLoading");
-		connect.m_finish = Child(connect.m_anchor, "BuyConnectFinish");
-		Clickable(connect.m_finish, "BuyConnectOkBtn", connect.onClick);
+		BuyConnect(UnityEngine.Object.FindObjectOfType<UIBuyConnect>());
 		FillAll();
 	}
 
@@ -599,6 +583,19 @@ public static class Scenes
 		Child(button, "Number", number);
 		Child(button, "Point", typeof(MeshAtlas));
 		Child(button, "labelBg", typeof(MeshAtlas));
+	}
+
+	// The purchase through the server: waits for the answer, or shows the failure with its button
+	static void BuyConnect(UIBuyConnect connect)
+	{
+		connect.m_anchor = Child(connect.gameObject, "BuyConnectAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
+		connect.m_tween = connect.m_anchor.GetComponent<ShowSimpleUIEffect>();
+		connect.m_icon = Add<UISprite>(connect.m_anchor, "BuyConnectIcon");
+		connect.m_slash = Child(connect.m_icon.gameObject, "BuyConnectSlash");
+		connect.m_text = Add<UILabel>(connect.m_anchor, "BuyConnectText");
+		connect.m_loading = Child(connect.m_anchor, "BuyConnectLoading");
+		connect.m_finish = Child(connect.m_anchor, "BuyConnectFinish");
+		Clickable(connect.m_finish, "BuyConnectOkBtn", connect.onClick);
 	}
 
 	static GameObject Root(string name, params Type[] components)
