@@ -689,6 +689,7 @@ public class GameLogic
         if (GlobalVars.m_unlockData.m_useage == UnlockUseage.item)
         {
             SaveDataInJson.Instance.SetInt("unlockItemNumber", GlobalVars.m_unlockData.m_unlockItemNum + 1);
+            SaveDataInJson.Instance.SetString("lastSearchTime", System.DateTime.Now.ToString());
         }
         else
         {

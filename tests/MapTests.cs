@@ -208,32 +208,93 @@ public class MapTests
 		{
 			Progress(10, 3, 3, 3, 3, 3, 3, 3, 3, 3);
 			play.Run("click PlayBtn", "wait 3");
-			// One item found by a search an hour ago, as the won search stage leaves it
-			SaveDataInJson.Instance.SetInt("unlockItemNumber", 1);
-			SaveDataInJson.Instance.SetString("lastSearchTime", DateTime.Now.AddSeconds(-3630).ToString());
-			string screen = play.Run("click Stage10", "show");
-			Assert.Contains("ItemNum: \"1/3\"", screen);
-			screen = play.Run("click SearchBtn", "show");
+			// The character's item of stage 10 was given before
+			SaveDataInJson.Instance.SetInt("unlockLevelInGame", 10);
+			string screen = play.Run("click Stage10", "click SearchBtn", "show");
 			Assert.Contains("[UnlockSearch]", screen);
-			Assert.Contains("SearchTimer: \"22:59:", screen);
-			Assert.Contains("(SearchStartBtn) disabled", screen);
-
-			// A day later the next search starts: the search stage's info opens
-			SaveDataInJson.Instance.SetString("lastSearchTime", DateTime.Now.AddSeconds(-86410).ToString());
-			screen = play.Run("click SearchCloseBtn", "wait 1", "click SearchBtn", "show");
 			Assert.DoesNotContain("(SearchStartBtn) disabled", screen);
 			screen = play.Run("click SearchStartBtn", "wait 1", "show");
 			Assert.Contains("[UIStageInfo]", screen);
 			Assert.Equal(UnlockUseage.item, GlobalVars.m_unlockData.m_useage);
-			Assert.Equal(1, GlobalVars.m_unlockData.m_unlockItemNum);
+
+			// The search stage won: the first item is found and the next search waits a day
+			play.Run("press UIStageInfo.OnPlayClicked", "wait 1", "click Background", "wait 1");
+			typeof(GameLogic).GetField("m_score", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(GameLogic.Singleton, 4000);
+			play.Run("wait 20", "click NextBtn", "wait 10");
+			Assert.Equal(1, SaveDataInJson.Instance.GetInt("unlockItemNumber"));
+			Assert.Equal(0, GlobalVars.getUnlockStageCount());
+			screen = play.Run("click Stage10", "show");
+			Assert.Contains("ItemNum: \"1/3\"", screen);
+			screen = play.Run("click SearchBtn", "show");
+			Assert.Matches("SearchTimer: \"(24:0:0|23:59:)", screen);
+			Assert.Contains("(SearchStartBtn) disabled", screen);
+
+			// A day later the next search starts
+			SaveDataInJson.Instance.SetString("lastSearchTime", DateTime.Now.AddSeconds(-86410).ToString());
+			screen = play.Run("click SearchCloseBtn", "wait 1", "click SearchBtn", "show");
+			Assert.DoesNotContain("(SearchStartBtn) disabled", screen);
 
 			// The third item found unlocks the stage
 			SaveDataInJson.Instance.SetInt("unlockItemNumber", 3);
-			screen = play.Run("click CloseBtn", "wait 1", "click Stage10", "click UnlockItemBtn", "wait 4", "show");
+			screen = play.Run("click SearchCloseBtn", "wait 1", "click UnlockCloseBtn", "wait 1", "click Stage10", "click UnlockItemBtn", "wait 4", "show");
 			Assert.Equal(10, GlobalVars.getUnlockStageCount());
 			Assert.False(SaveDataInJson.Instance.HasKeyInt("unlockItemNumber"));
 			Assert.Contains("[UIStageInfo]", screen.Substring(screen.LastIndexOf("> show")));
 			Assert.DoesNotContain("[UnlockStageAnchor]", screen.Substring(screen.LastIndexOf("> show")));
+		}
+	}
+
+	[Fact]
+	public void AStoryStageIsUnlockedWithTheKeysOfThreeFriends()
+	{
+		using (Play play = Start())
+		{
+			// Ann's three friends each sent her a key to stage 10, Bob twice
+			string key = "\"to\":\"200\",\"data\":\"giveKey_10\"}";
+			File.WriteAllText(Path.Combine(play.DataPath, "facebook_graph.json"), "{\"me\":\"200\",\"users\":{\"200\":{\"name\":\"Ann\",\"friends\":[\"300\",\"400\",\"500\"]},"
+				+ "\"300\":{\"name\":\"Bob\",\"friends\":[\"200\"]},\"400\":{\"name\":\"Cid\",\"friends\":[\"200\"]},\"500\":{\"name\":\"Dee\",\"friends\":[\"200\"]}},"
+				+ "\"requests\":[{\"id\":\"1_200\",\"from\":\"300\"," + key + ",{\"id\":\"2_200\",\"from\":\"300\"," + key + ",{\"id\":\"3_200\",\"from\":\"400\"," + key + "],\"lastId\":3}");
+			Progress(10, 3, 3, 3, 3, 3, 3, 3, 3, 3);
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2", "click PlayBtn", "wait 3");
+			string screen = play.Run("click Stage10", "wait 2", "show");
+			Assert.Contains("BronzeKeyNum: \"2/3\"", screen);
+			Assert.Contains("(AskFriendBtn)", screen);
+			Assert.DoesNotContain("(UnlockBronzeBtn)", screen);
+
+			string graph = File.ReadAllText(Path.Combine(play.DataPath, "facebook_graph.json"));
+			File.WriteAllText(Path.Combine(play.DataPath, "facebook_graph.json"), graph.Replace("],\"lastId\":3", ",{\"id\":\"4_200\",\"from\":\"500\"," + key + "],\"lastId\":4"));
+			screen = play.Run("click UnlockCloseBtn", "wait 1", "click Stage10", "wait 2", "show");
+			Assert.Contains("BronzeKeyNum: \"3/3\"", screen);
+			screen = play.Run("click UnlockBronzeBtn", "wait 4", "show");
+			Assert.Equal(10, GlobalVars.getUnlockStageCount());
+			Assert.Contains("[UIStageInfo]", screen.Substring(screen.LastIndexOf("> show")));
+		}
+	}
+
+	[Fact]
+	public void TheStoryStageUnlockWindowTakesItsCoinsOrOpensTheStore()
+	{
+		using (Play play = Start())
+		{
+			Progress(10, 3, 3, 3, 3, 3, 3, 3, 3, 3);
+			play.Run("click PlayBtn", "wait 3", "click Stage10", "click UnlockCloseBtn", "wait 1");
+			UIUnlockStoryStage unlock = UIWindowManager.Singleton.CreateWindow<UIUnlockStoryStage>();
+			unlock.ShowWindow();
+			string screen = play.Run("wait 1", "show");
+			Assert.Contains("StarProgress: \"15/27\"", screen);
+			Assert.Contains("UnlockCost: \"100\"", screen);
+			screen = play.Run("click UnlockBtn", "wait 1", "show");
+			Assert.Equal(50, DataManager.Instance.Gold);
+			Assert.Equal(10, SaveDataInJson.Instance.GetInt("UnlockedStoryStage"));
+			Assert.Contains("[UIStageInfo]", screen);
+
+			// Too few coins: the store opens, and cancelling it brings the window back
+			unlock.ShowWindow();
+			play.Run("wait 1", "click UnlockBtn", "wait 1");
+			Assert.True(UIStorePanel.Instance.IsShow);
+			Assert.Equal(50, DataManager.Instance.Gold);
+			UIStorePanel.Instance.onClose();
+			Assert.Contains("[UIUnlockStoryStage]", play.Run("wait 2", "show"));
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using KiiCorp.Cloud.Storage;
 using UnityEngine;
@@ -214,6 +215,45 @@ public class StoreTests
 			Assert.Contains(AndroidJavaObject.Calls, c => c.StartsWith("com.bb.plugin.LocalMessage.setAlarm(259200-604800-1209600,1-2-3,"));
 			EngineHost.Pause(false);
 			Assert.StartsWith("com.bb.plugin.LocalMessage.cancelAlarm(0-1-2-3,", AndroidJavaObject.Calls[AndroidJavaObject.Calls.Count - 1]);
+		}
+	}
+
+	[Fact]
+	public void TheHammerTipShowsOnceWhenFewMovesAndJellyAreLeft()
+	{
+		using (Play play = Start(7))
+		{
+			SaveDataInJson.Instance.SetInt("unlockLevel", 7);
+			play.Run("click Stage7", "wait 1", "press UIStageInfo.OnPlayClicked", "wait 1", "click Background", "wait 1");
+			Assert.Equal(GameState.PlayingUpdate, GameLogic.Singleton.GetGameFlow());
+			// Six moves and three jellies left, away from the line the next drag makes
+			StageData board = GameLogic.Singleton.PlayingStageData;
+			object[] args = { true, null };
+			MethodInfo find = typeof(GameTests).GetMethod("FindSwap", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(bool), typeof(List<Position>).MakeByRefType() }, null);
+			MethodInfo drag = typeof(GameTests).GetMethod("Drag", BindingFlags.Static | BindingFlags.NonPublic);
+			int[] s = (int[])find.Invoke(null, args);
+			List<Position> line = (List<Position>)args[1];
+			int jelly = 0;
+			for (int x = 0; x < board.Width; x++)
+			{
+				for (int y = 0; y < board.Height; y++)
+				{
+					board.Grid[x, y] &= ~(GridFlag.Jelly | GridFlag.JellyDouble);
+					if (jelly < 3 && board.Grid[x, y] != 0 && !line.Exists(p => p.x == x && p.y == y) && (board.Grid[x, y] & GridFlag.Stone) == 0)
+					{
+						board.Grid[x, y] |= GridFlag.Jelly;
+						jelly++;
+					}
+				}
+			}
+			board.StepLimit = 6;
+			Assert.DoesNotContain("itemTipLabel", play.Run("show"));
+			// After the move the tip shows; hidden after its time, it does not come back this stage
+			string tip = play.Run((string)drag.Invoke(null, new object[] { s[0], s[1], s[2], s[3] }), "wait 1", "show");
+			Assert.Contains("itemTipLabel: \"Only a few moves left: a hammer clears any cell.\"", tip);
+			Assert.DoesNotContain("itemTipLabel", play.Run("wait 3", "show"));
+			s = (int[])find.Invoke(null, args);
+			Assert.DoesNotContain("itemTipLabel", play.Run((string)drag.Invoke(null, new object[] { s[0], s[1], s[2], s[3] }), "wait 1", "show"));
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace UnityEngine
 		internal string m_methodName;
 		internal bool m_done;
 		// What the routine last yielded, the frame it did and, for WaitForSeconds, the time to resume
-		object m_wait;
+		internal object m_wait;
 		int m_frame;
 		float m_until;
 

@@ -200,7 +200,7 @@ namespace UnityEngine
 		}
 
 		// A scene is built by the host's builder; a single load first destroys every root not kept.
-		// Loads asked for meanwhile (in Awake of the new scene) wait for the next frame's end
+		// Loads asked for meanwhile (in Awake of the new scene, or by the resumed coroutine) wait for the next frame's end
 		static void ProcessLoads()
 		{
 			var loads = s_loads.ToArray();
@@ -241,6 +241,11 @@ namespace UnityEngine
 					}
 				}
 				op.m_done = true;
+				// As in Unity, a coroutine waiting on the load goes on in the frame the scene comes in
+				foreach (Coroutine c in s_coroutines.ToArray())
+				{
+					if (c.m_wait == op && !c.m_done && !c.m_owner.m_destroyed) c.Step();
+				}
 			}
 		}
 
