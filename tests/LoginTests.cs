@@ -283,11 +283,12 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void FriendsShowOnTheMapAndTheStageAndTheMailboxGivesAndTakesHearts()
+	public void FriendsShowOnTheMapAndTheStageAndTheMailboxGivesAndTakesHeartsAndKeys()
 	{
 		using (Play play = Start())
 		{
-			World(play, FriendsAndRequests, FriendsAccounts);
+			// Cid also asks Ann for a key to stage 10
+			World(play, FriendsAndRequests.Replace("],\"lastId\":2", ",{\"id\":\"3_200\",\"from\":\"400\",\"to\":\"200\",\"data\":\"askKey_10\"}],\"lastId\":3"), FriendsAccounts);
 			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2");
 			GlobalVars.HeartCount = 3;
 			GlobalVars.GetHeartTime = DateTime.UtcNow;
@@ -310,11 +311,13 @@ public class LoginTests
 			Assert.Contains("MailText: \"" + Localization.Get("Asking_for_heart") + "\"", screen);
 			Assert.Contains("MailName: \"Cid\"", screen);
 			Assert.Contains("MailText: \"" + Localization.Get("Have_given_heart") + "\"", screen);
+			Assert.Contains("MailText: \"" + Localization.Get("Asking_for_key") + "\"", screen);
 			play.Run("click MailSelectAllBtn", "click MailAcceptBtn", "wait 1", "click MailCloseBtn", "wait 1");
 			Assert.Equal(4, GlobalVars.HeartCount);
 			Assert.Equal(new[] { "giveheart", "giveheart" }, Requests(play, "200", "300"));
 			Assert.Empty(Requests(play, "300", "200"));
 			Assert.Empty(Requests(play, "400", "200"));
+			Assert.Equal(new[] { "giveKey_10" }, Requests(play, "200", "400"));
 			screen = play.Run("show");
 			Assert.Contains("(MailBtn)", screen);
 			Assert.DoesNotContain("MailNum", screen);
