@@ -442,17 +442,7 @@ public static class Scenes
 		gift.m_buttons = new[] { Clickable(gift.m_anchor, "GiftClaimBtn", gift.onClaim).GetComponent<UIButton>() };
 		Clickable(gift.m_anchor, "GiftCloseBtn", gift.hide);
 
-		// The character who gives an item at its stage
-		UIUnlockItem unlockItem = GameObject.Find("UIUnlockItem").GetComponent<UIUnlockItem>();
-		unlockItem.m_anchor = Child(unlockItem.gameObject, "UnlockItemAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
-		unlockItem.m_tween = unlockItem.m_anchor.GetComponent<ShowSimpleUIEffect>();
-		unlockItem.m_bottomTween = Add<ShowSimpleUIEffect>(unlockItem.m_anchor, "UnlockItemBottom");
-		unlockItem.m_name = Add<UILabel>(unlockItem.m_anchor, "UnlockItemName");
-		unlockItem.m_giveTip = Add<UILabel>(unlockItem.m_anchor, "UnlockItemTip");
-		unlockItem.m_text = Add<UILabel>(unlockItem.m_anchor, "UnlockItemText");
-		unlockItem.m_fly = Fly(unlockItem.gameObject, "UnlockItemFly");
-		unlockItem.m_flySprite = unlockItem.m_fly.GetComponent<UISprite>();
-		Clickable(unlockItem.m_anchor, "UnlockItemOkBtn", unlockItem.onClick);
+		UnlockItem(GameObject.Find("UIUnlockItem").GetComponent<UIUnlockItem>());
 
 		UIStorePanel store = GameObject.Find("UIStorePanel").GetComponent<UIStorePanel>();
 		store.m_anchor.AddComponent<UIPanel>();
@@ -483,6 +473,20 @@ public static class Scenes
 		inventory.m_prefabMoonScrap = Template(inventory.gameObject, "MoonScrapCell", typeof(UIItemCell));
 		ItemCell(inventory.m_prefab);
 		ItemCell(inventory.m_prefabMoonScrap);
+	}
+
+	// The character who gives an item at its stage, with the button that takes it
+	static void UnlockItem(UIUnlockItem unlockItem)
+	{
+		unlockItem.m_anchor = Child(unlockItem.gameObject, "UnlockItemAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
+		unlockItem.m_tween = unlockItem.m_anchor.GetComponent<ShowSimpleUIEffect>();
+		unlockItem.m_bottomTween = Add<ShowSimpleUIEffect>(unlockItem.m_anchor, "UnlockItemBottom");
+		unlockItem.m_name = Add<UILabel>(unlockItem.m_anchor, "UnlockItemName");
+		unlockItem.m_giveTip = Add<UILabel>(unlockItem.m_anchor, "UnlockItemTip");
+		unlockItem.m_text = Add<UILabel>(unlockItem.m_anchor, "UnlockItemText");
+		unlockItem.m_fly = Fly(unlockItem.gameObject, "UnlockItemFly");
+		unlockItem.m_flySprite = unlockItem.m_fly.GetComponent<UISprite>();
+		Clickable(unlockItem.m_anchor, "UnlockItemOkBtn", unlockItem.onClick);
 	}
 
 	// An icon that flies to its target with its position tween
@@ -573,6 +577,7 @@ public static class Scenes
 		UnityEngine.Object.FindObjectOfType<MoonScrapCopy>().m_uiCamera = ui;
 		BuyItem(UnityEngine.Object.FindObjectOfType<UIBuyItem>());
 		BuyConnect(UnityEngine.Object.FindObjectOfType<UIBuyConnect>());
+		UnlockItem(UnityEngine.Object.FindObjectOfType<UIUnlockItem>());
 		FillAll();
 	}
 

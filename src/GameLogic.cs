@@ -197,6 +197,7 @@ public class GameLogic
         wm.CreateWindow<UIFTUE>(UIWindowManager.Anchor.Center, false, true);
         wm.CreateWindow<UIWait>(UIWindowManager.Anchor.Center, false, true);
         wm.CreateWindow<UIMessageBox>(UIWindowManager.Anchor.Center, false, true);
+        wm.CreateWindow<UIMapHeart>(UIWindowManager.Anchor.TopLeft, false, false);
 
         ResetStage();
         ShowStage();

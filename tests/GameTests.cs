@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using KiiCorp.Cloud.Storage;
 using UnityEngine;
@@ -40,8 +41,8 @@ public class GameTests
 		return play;
 	}
 
-	// A later stage from the map, every stage before it passed with three stars
-	static Play PlayStage(int stage)
+	// A later stage from the map, every stage before it passed with three stars; before runs in its stage info
+	static Play PlayStage(int stage, Action<Play> before = null)
 	{
 		Play play = Start();
 		GlobalVars.AvailabeStageCount = stage;
@@ -51,7 +52,14 @@ public class GameTests
 			GlobalVars.StageStarArray[i] = 3;
 			GlobalVars.StageScoreArray[i] = 50000;
 		}
-		play.Run("click PlayBtn", "wait 3", "click Stage" + stage, "wait 1", "press UIStageInfo.OnPlayClicked", "wait 1", "click Background", "wait 1");
+		play.Run("click PlayBtn", "wait 3", "click Stage" + stage, "wait 1");
+		// A stage without a seed of its own gets a new board each time: the test's is fixed
+		GlobalVars.CurStageData.Seed = GlobalVars.CurStageData.Seed != 0 ? GlobalVars.CurStageData.Seed : stage;
+		if (before != null)
+		{
+			before(play);
+		}
+		play.Run("press UIStageInfo.OnPlayClicked", "wait 1", "click Background", "wait 1");
 		if (UIWindowManager.Singleton.GetUIWindow<UIDialog>().Visible)
 		{
 			play.Run("press UIDialog.onClickSkip", "wait 2");
@@ -75,7 +83,7 @@ public class GameTests
 		get { return GameLogic.Singleton.PlayingStageData; }
 	}
 
-	static string Drag(int x1, int y1, int x2, int y2)
+	internal static string Drag(int x1, int y1, int x2, int y2)
 	{
 		Vector3 a = GameLogic.Singleton.GetCellScreenPos(x1, y1);
 		Vector3 b = GameLogic.Singleton.GetCellScreenPos(x2, y2);
@@ -125,12 +133,17 @@ public class GameTests
 	}
 
 	// A swap that lines up three, and the line it makes; wantLine false finds a swap that makes none
-	static int[] FindSwap(bool wantLine, out List<Position> line)
+	internal static int[] FindSwap(bool wantLine, out List<Position> line)
 	{
-		return FindSwap(wantLine, c => true, out line);
+		return FindSwap(wantLine, (List<Position> l) => true, out line);
 	}
 
 	static int[] FindSwap(bool wantLine, Func<TBlockColor, bool> colour, out List<Position> line)
+	{
+		return FindSwap(wantLine, l => colour(Board.BlockColors[l[1].x, l[1].y]), out line);
+	}
+
+	static int[] FindSwap(bool wantLine, Func<List<Position>, bool> fits, out List<Position> line)
 	{
 		for (int x = 0; x < Board.Width; x++)
 		{
@@ -143,7 +156,7 @@ public class GameTests
 					Swap(x, y, nx, ny);
 					line = Line(x, y) ?? Line(nx, ny);
 					Swap(x, y, nx, ny);
-					if ((line != null) == wantLine && (line == null || colour(Board.BlockColors[line[1].x, line[1].y])))
+					if ((line != null) == wantLine && (line == null || fits(line)))
 					{
 						return new[] { x, y, nx, ny };
 					}
@@ -393,6 +406,275 @@ public class GameTests
 			string hit = play.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", p.x, p.y), "wait 3", "show");
 			Assert.False(UIWindowManager.Singleton.GetUIWindow<UIPurchaseTarget>().Visible, hit);
 			Assert.True(GameLogic.Singleton.GetScore() > score, hit);
+		}
+	}
+
+	[Fact]
+	public void ChocolateSpreadsAfterAMoveClearingNoneAndClearingItMeetsItsGoal()
+	{
+		using (Play play = PlayStage(8))
+		{
+			// The item this stage gives stops the clock until it is taken
+			Assert.Equal(0f, Time.timeScale);
+			play.Run("click UnlockItemOkBtn", "wait 1");
+			Assert.Equal(1f, Time.timeScale);
+			// A line in the top rows, far from the chocolate of the bottom rows
+			List<Position> line;
+			int[] s = FindSwap(true, l => l.TrueForAll(p => p.y <= 2), out line);
+			int before = Board.ChocolateCount;
+			play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 2");
+			Assert.Equal(before + 1, Board.ChocolateCount);
+			// All chocolate gone but one piece next to the next line
+			Position choco = new Position();
+			s = FindSwap(true, l => l.Exists(p => NextTo(p, GridFlag.Chocolate, out choco)), out line);
+			ClearFlag(GridFlag.Chocolate);
+			Board.Grid[choco.x, choco.y] |= GridFlag.Chocolate;
+			play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 2");
+			Assert.Equal(0, Board.ChocolateCount);
+			Assert.True(GameLogic.Singleton.IsLevelFinish(false));
+		}
+	}
+
+	// A neighbour of p with the flag
+	static bool NextTo(Position p, GridFlag flag, out Position cell)
+	{
+		for (int d = 0; d < 6; d++)
+		{
+			int nx, ny;
+			if (Near(p.x, p.y, d, out nx, out ny) && (Board.Grid[nx, ny] & flag) != 0)
+			{
+				cell = new Position(nx, ny);
+				return true;
+			}
+		}
+		cell = new Position();
+		return false;
+	}
+
+	[Fact]
+	public void ATimedStageEndsOnTimeAndTheTimeStopperHoldsTheClock()
+	{
+		using (Play play = PlayStage(6))
+		{
+			// The stage's gift, a time stopper, used at once
+			play.Run("click UnlockItemOkBtn", "wait 1");
+			float time = GameLogic.Singleton.GetTimeRemain();
+			play.Run("click UseItem3Btn", "wait 1", "click UseItemBtn", "wait 5");
+			Assert.Equal(time, GameLogic.Singleton.GetTimeRemain());
+			string end = play.Run("wait 70", "show");
+			Assert.Contains("SecNumber: \"0\"", end);
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible, end);
+			Assert.Contains("Item_AfterPlusTime", end);
+		}
+	}
+
+	// A line on a board of stripes, which clears most of the board
+	static void StripedMove(Play play)
+	{
+		MoveLine(play, (line, s) =>
+		{
+			foreach (Position p in AllCells())
+			{
+				Board.BlockSpecials[p.x, p.y] = TSpecialBlock.ESpecial_StripeDir0 + (p.x + p.y) % 3;
+			}
+		});
+	}
+
+	[Fact]
+	public void AScoreStageIsWonOnReachingItsScore()
+	{
+		using (Play play = PlayStage(2))
+		{
+			for (int i = 0; i < 10 && GameLogic.Singleton.GetScore() < GlobalVars.CurStageData.StarScore[0]; i++)
+			{
+				Assert.False(GameLogic.Singleton.IsLevelFinish(true));
+				StripedMove(play);
+			}
+			string end = play.Run("wait 20", "show");
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible, end);
+			Assert.Contains("WinScore", end);
+			Assert.True(GlobalVars.StageStarArray[1] > 0);
+		}
+	}
+
+	// A board where no two neighbours along a line share a colour (four of the stage's colours, by the
+	// column and the row counted along the slant), then the cells given in the fifth colour
+	static void Paint(params int[] cells)
+	{
+		for (int x = 0; x < Board.Width; x++)
+		{
+			for (int y = 0; y < Board.Height; y++)
+			{
+				Board.BlockColors[x, y] = Board.Colors[((x + 2 * (y - (x - (x & 1)) / 2)) % 4 + 4) % 4];
+				Board.BlockSpecials[x, y] = TSpecialBlock.ESpecial_Normal;
+			}
+		}
+		for (int i = 0; i < cells.Length; i += 2)
+		{
+			Board.BlockColors[cells[i], cells[i + 1]] = Board.Colors[4];
+		}
+	}
+
+	static Position Find(TSpecialBlock special)
+	{
+		for (int x = 0; x < Board.Width; x++)
+		{
+			for (int y = 0; y < Board.Height; y++)
+			{
+				if (Board.BlockSpecials[x, y] == special)
+				{
+					return new Position(x, y);
+				}
+			}
+		}
+		return new Position(-1, -1);
+	}
+
+	[Fact]
+	public void FiveInALineMakeAnEatAColorThatClearsTheColourItIsSwappedWith()
+	{
+		using (Play play = PlayStage1())
+		{
+			// Column 4 all of one colour but (4,3), which the block at (3,3) replaces
+			Paint(4, 1, 4, 2, 4, 4, 4, 5, 3, 3);
+			play.Run(Drag(3, 3, 4, 3), "wait 2");
+			Assert.Equal(1, GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_EatAColor));
+			// Swapped with a neighbour: jelly only under the blocks of the neighbour's colour goes
+			Position e = Find(TSpecialBlock.ESpecial_EatAColor);
+			int nx = 0, ny = 0;
+			for (int d = 0; d < 6 && !(Near(e.x, e.y, d, out nx, out ny) && Board.BlockSpecials[nx, ny] == TSpecialBlock.ESpecial_Normal); d++)
+			{
+			}
+			TBlockColor c = Board.BlockColors[nx, ny];
+			ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble);
+			for (int x = 0; x < Board.Width; x++)
+			{
+				for (int y = 0; y < Board.Height; y++)
+				{
+					if (Board.BlockColors[x, y] == c && (x != nx || y != ny))
+					{
+						Board.Grid[x, y] |= GridFlag.Jelly;
+					}
+				}
+			}
+			Assert.True(Board.GetJellyCount() >= 5);
+			play.Run(Drag(e.x, e.y, nx, ny), "wait 2");
+			Assert.Equal(0, Board.GetJellyCount());
+		}
+	}
+
+	[Fact]
+	public void CrossingLinesMakeABombThatClearsItsNeighbours()
+	{
+		using (Play play = PlayStage1())
+		{
+			// A column and a slant line cross at (4,3), which the block at (3,3) fills
+			Paint(4, 2, 4, 4, 3, 2, 5, 3, 3, 3);
+			play.Run(Drag(3, 3, 4, 3), "wait 2");
+			Assert.Equal(1, GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_Bomb));
+			// A bomb at (4,2) in the next line: jelly only on its other neighbours
+			Paint(4, 2, 4, 4, 3, 3);
+			Board.BlockSpecials[4, 2] = TSpecialBlock.ESpecial_Bomb;
+			ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble);
+			foreach (int[] p in new[] { new[] { 4, 1 }, new[] { 5, 1 }, new[] { 5, 2 }, new[] { 3, 2 }, new[] { 3, 1 } })
+			{
+				Board.Grid[p[0], p[1]] |= GridFlag.Jelly;
+			}
+			play.Run(Drag(3, 3, 4, 3), "wait 2");
+			Assert.Equal(0, Board.GetJellyCount());
+		}
+	}
+
+	[Fact]
+	public void ResortBoughtInPlayShufflesTheBlocksButKeepsCantResortCells()
+	{
+		using (Play play = PlayStage(4))
+		{
+			Board.Grid[4, 4] |= GridFlag.CantResort;
+			TBlockColor kept = Board.BlockColors[4, 4];
+			TBlockColor[,] before = (TBlockColor[,])Board.BlockColors.Clone();
+			string colours = string.Join(",", AllCells().Select(p => Board.BlockColors[p.x, p.y]).OrderBy(c => c));
+			string used = play.Run("click UseItem1Btn", "wait 1", "click BuyBtn", "wait 3", "click UseItem1Btn", "wait 1", "click UseItemBtn", "wait 1", "show");
+			Assert.Equal(kept, Board.BlockColors[4, 4]);
+			Assert.Equal(colours, string.Join(",", AllCells().Select(p => Board.BlockColors[p.x, p.y]).OrderBy(c => c)));
+			int moved = 0;
+			foreach (Position p in AllCells())
+			{
+				moved += before[p.x, p.y] != Board.BlockColors[p.x, p.y] ? 1 : 0;
+			}
+			Assert.True(moved > 20, used);
+			Assert.Equal(0, DataManager.Instance.getItemNumber("Resort"));
+		}
+	}
+
+	static IEnumerable<Position> AllCells()
+	{
+		for (int x = 0; x < Board.Width; x++)
+		{
+			for (int y = 0; y < Board.Height; y++)
+			{
+				yield return new Position(x, y);
+			}
+		}
+	}
+
+	[Fact]
+	public void BoostersPickedInTheStageInfoActAtTheStart()
+	{
+		using (Play play = PlayStage(11, p =>
+		{
+			foreach (string id in new[] { "PlusStep_7", "AddEatColor", "ExtraScore" })
+			{
+				DataManager.Instance.giveItemIns(id, 1);
+			}
+			p.Run("click Item0", "click Item1", "click Item2");
+		}))
+		{
+			string start = play.Run("wait 3", "show");
+			Assert.Contains("StepDrawer: \"37\"", start);
+			Assert.Equal(1, GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_EatAColor));
+			Assert.Equal(0, DataManager.Instance.getItemNumber("ExtraScore"));
+			// Every score a fifth more: 24 a block, 48 a cover, 72 a special
+			MoveLine(play, (line, s) => { });
+			Assert.Equal(0, GameLogic.Singleton.GetScore() % 24);
+		}
+	}
+
+	[Fact]
+	public void AnEquippedSkillFiresAtItsTriggerAndShowsItsEffect()
+	{
+		using (Play play = PlayStage(2, p =>
+		{
+			SkillManager.GetSkill(SkillType.FirstShot).m_curLevel = 1;
+			GlobalVars.m_Player.m_SkillSlot[0] = SkillType.FirstShot;
+		}))
+		{
+			Assert.True(UIWindowManager.Singleton.GetUIWindow<UISkillEffect>().Visible);
+			Assert.Equal(1, GameLogic.Singleton.GetSpecialBlockCount(TSpecialBlock.ESpecial_EatAColor));
+			Assert.Contains("SkillIcon <Skill_FirstShot>", play.Run("show"));
+		}
+	}
+
+	[Fact]
+	public void TheColourDifficultyFollowsTheStageAndItsQuestsAreTracked()
+	{
+		using (Play play = PlayStage(2))
+		{
+			// The stage's tactic at its level; its score quest (2500) open
+			Assert.NotNull(asdfewq.mInstance.wqqqq1212);
+			DifficultyType start = DifficultyManager.mInstance.mDifficulty;
+			int[] rates = asdfewq.mInstance.wqqqq1212.dsqwq;
+			Assert.Contains("questTip1 <Quest_Star>", play.Run("show"));
+			// The target far ahead of the moves spent: the colours get harder, the score quest is met
+			for (int i = 0; i < 3 && DifficultyManager.mInstance.mDifficulty == start && GameLogic.Singleton.GetGameFlow() == GameState.PlayingUpdate; i++)
+			{
+				StripedMove(play);
+			}
+			Assert.True(GameLogic.Singleton.GetScore() >= 2500);
+			Assert.True(DifficultyManager.mInstance.mDifficulty < start, start + " -> " + DifficultyManager.mInstance.mDifficulty);
+			Assert.NotSame(rates, asdfewq.mInstance.wqqqq1212.dsqwq);
+			Assert.Equal(1, GameQuestHandler.Instance.CheckList[0].m_state);
+			Assert.Contains("questTip1 <Quest_StarON>", play.Run("show"));
 		}
 	}
 }

@@ -224,15 +224,14 @@ public class StoreTests
 		using (Play play = Start(7))
 		{
 			SaveDataInJson.Instance.SetInt("unlockLevel", 7);
-			play.Run("click Stage7", "wait 1", "press UIStageInfo.OnPlayClicked", "wait 1", "click Background", "wait 1");
+			play.Run("click Stage7", "wait 1");
+			GlobalVars.CurStageData.Seed = 7;
+			play.Run("press UIStageInfo.OnPlayClicked", "wait 1", "click Background", "wait 1");
 			Assert.Equal(GameState.PlayingUpdate, GameLogic.Singleton.GetGameFlow());
 			// Six moves and three jellies left, away from the line the next drag makes
 			StageData board = GameLogic.Singleton.PlayingStageData;
-			object[] args = { true, null };
-			MethodInfo find = typeof(GameTests).GetMethod("FindSwap", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(bool), typeof(List<Position>).MakeByRefType() }, null);
-			MethodInfo drag = typeof(GameTests).GetMethod("Drag", BindingFlags.Static | BindingFlags.NonPublic);
-			int[] s = (int[])find.Invoke(null, args);
-			List<Position> line = (List<Position>)args[1];
+			List<Position> line;
+			int[] s = GameTests.FindSwap(true, out line);
 			int jelly = 0;
 			for (int x = 0; x < board.Width; x++)
 			{
@@ -249,11 +248,11 @@ public class StoreTests
 			board.StepLimit = 6;
 			Assert.DoesNotContain("itemTipLabel", play.Run("show"));
 			// After the move the tip shows; hidden after its time, it does not come back this stage
-			string tip = play.Run((string)drag.Invoke(null, new object[] { s[0], s[1], s[2], s[3] }), "wait 1", "show");
+			string tip = play.Run(GameTests.Drag(s[0], s[1], s[2], s[3]), "wait 1", "show");
 			Assert.Contains("itemTipLabel: \"Only a few moves left: a hammer clears any cell.\"", tip);
 			Assert.DoesNotContain("itemTipLabel", play.Run("wait 3", "show"));
-			s = (int[])find.Invoke(null, args);
-			Assert.DoesNotContain("itemTipLabel", play.Run((string)drag.Invoke(null, new object[] { s[0], s[1], s[2], s[3] }), "wait 1", "show"));
+			s = GameTests.FindSwap(true, out line);
+			Assert.DoesNotContain("itemTipLabel", play.Run(GameTests.Drag(s[0], s[1], s[2], s[3]), "wait 1", "show"));
 		}
 	}
 }
