@@ -258,6 +258,7 @@ public static class Scenes
 		{
 			Root(type.Name, type);
 		}
+		QuestPanel(GameObject.Find("UIQuestPanel").GetComponent<UIQuestPanel>());
 		MapPanels();
 		FriendPanels();
 		FillAll();
@@ -487,6 +488,32 @@ public static class Scenes
 		unlockItem.m_fly = Fly(unlockItem.gameObject, "UnlockItemFly");
 		unlockItem.m_flySprite = unlockItem.m_fly.GetComponent<UISprite>();
 		Clickable(unlockItem.m_anchor, "UnlockItemOkBtn", unlockItem.onClick);
+	}
+
+	// The quests of a stage with their rewards, opened from its info
+	static void QuestPanel(UIQuestPanel quest)
+	{
+		quest.m_panelAnchor = Child(quest.gameObject, "QuestAnchor", typeof(UIPanel));
+		quest.m_tween = quest.m_panelAnchor.AddComponent<ShowSimpleUIEffect>();
+		quest.m_panelAnchor.SetActive(false);
+		quest.m_detialIcons = new UISprite[3];
+		quest.m_detialDes = new UILabel[3];
+		quest.m_finishAnchor = new GameObject[3];
+		quest.m_rewardAnchor = new GameObject[3];
+		quest.m_rewards = new UILabel[3];
+		quest.m_progressAnchor = new GameObject[3];
+		quest.m_progressLabel = new UILabel[3];
+		for (int i = 0; i < 3; i++)
+		{
+			quest.m_detialIcons[i] = Add<UISprite>(quest.m_panelAnchor, "QuestIcon" + i);
+			quest.m_detialDes[i] = Add<UILabel>(quest.m_panelAnchor, "QuestDes" + i);
+			quest.m_finishAnchor[i] = Child(quest.m_panelAnchor, "QuestFinished" + i);
+			quest.m_rewardAnchor[i] = Child(quest.m_panelAnchor, "QuestOpen" + i);
+			quest.m_rewards[i] = Add<UILabel>(quest.m_rewardAnchor[i], "QuestGold" + i);
+			quest.m_progressAnchor[i] = Child(quest.m_panelAnchor, "QuestProgress" + i);
+			quest.m_progressLabel[i] = Add<UILabel>(quest.m_progressAnchor[i], "QuestProgressNum" + i);
+		}
+		Clickable(quest.m_panelAnchor, "QuestCloseBtn", quest.hide);
 	}
 
 	// An icon that flies to its target with its position tween

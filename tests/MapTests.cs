@@ -299,6 +299,25 @@ public class MapTests
 	}
 
 	[Fact]
+	public void TheStageInfoOpensTheStageQuestsWithTheOnesMet()
+	{
+		using (Play play = Start())
+		{
+			Progress(2, 3);
+			GlobalVars.StageQuestStarArray[0] = 1;
+			string screen = play.Run("click PlayBtn", "wait 3", "click Stage1", "click QuestDetailBtn", "wait 1", "show");
+			Assert.Contains("[QuestAnchor]", screen);
+			Assert.Contains("QuestIcon0 <Quest_Win>", screen);
+			Assert.Contains("QuestDes0: \"Win within 15 moves\"", screen);
+			Assert.NotNull(GameObject.Find("QuestFinished0"));
+			Assert.Null(GameObject.Find("QuestFinished1"));
+			Assert.DoesNotContain("QuestGold0", screen);
+			Assert.Contains("QuestGold1: \"10\"", screen);
+			Assert.DoesNotContain("[QuestAnchor]", play.Run("click QuestCloseBtn", "wait 1", "show"));
+		}
+	}
+
+	[Fact]
 	public void TheBackKeyClosesTheTopWindowAndOtherwiseAsksToQuit()
 	{
 		using (Play play = Start())
