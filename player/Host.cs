@@ -1,6 +1,7 @@
 // The host's loop: boots the game, runs frames at a fixed step and turns typed commands into input.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,6 +17,8 @@ public class Host
 
 	public static Host Start(string dataPath, TextWriter output)
 	{
+		// The device's runtime parses numbers with a dot whatever its language; the language stays the UI culture's
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Directory.CreateDirectory(dataPath);
 		EngineHost.Reset();
 		EngineHost.PersistentDataPath = dataPath;
@@ -71,14 +74,17 @@ public class Host
 
 	static float Num(string word)
 	{
-		return float.Parse(word, System.Globalization.CultureInfo.InvariantCulture);
+		return float.Parse(word, CultureInfo.InvariantCulture);
 	}
 
-	// Press and release on the active object of that name; an object with a collider and no NGUI
-	// handler is pressed at its place on the screen, so the game's own raycast finds it
+	// Press and release on the active object of that name ("NAME N": the Nth of that name that show
+	// numbers); an object with a collider and no NGUI handler is pressed at its place on the screen, so
+	// the game's own raycast finds it
 	public void Click(string name)
 	{
-		GameObject go = GameObject.Find(name);
+		string[] words = name.Split(' ');
+		int n;
+		GameObject go = words.Length == 2 && int.TryParse(words[1], out n) ? ScreenText.Named(words[0]).ElementAtOrDefault(n - 1) : GameObject.Find(name);
 		if (go == null)
 		{
 			m_out.WriteLine("no active object " + name);

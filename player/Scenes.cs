@@ -26,6 +26,11 @@ public static class Scenes
 		data.m_useItems = new[] { "PlusStep_7", "AddEatColor", "PlusTime", "ExtraScore", "Resort", "Hammer", "ChocoStoper", "TimeStoper", "HammerBig" };
 		data.m_storeItems = new[] { "Gold_60", "Gold_330", "Gold_700", "Gold_1500", "Gold_4000" };
 		data.m_maxHeartItem = new[] { "Gold_1500", "Gold_4000" };
+		// The SMS payment channel: on with GAME_SMS=1, as the carrier-billing build runs; off, Unibill sells
+		ZalsaRixSDK sms = Child(global, "ZalsaRixSDK", typeof(ZalsaRixSDK)).GetComponent<ZalsaRixSDK>();
+		sms.enabled = Environment.GetEnvironmentVariable("GAME_SMS") == "1";
+		sms.m_configs = new[] { Sms("com.ark.jellycraft.gold60", "101", "6"), Sms("com.ark.jellycraft.gold330", "102", "30"), Sms("com.ark.jellycraft.gold700", "103", "60"),
+			Sms("com.ark.jellycraft.gold1500", "104", "128"), Sms("com.ark.jellycraft.gold4000", "105", "328"), Sms("", "106", "10"), Sms("", "116", "10"), Sms("", "119", "6"), Sms("", "120", "6") };
 		CapsAppLaugher laugher = global.AddComponent<CapsAppLaugher>();
 		laugher.m_runner = Child(global, "Runner", typeof(Runner)).GetComponent<Runner>();
 		FillAll();
@@ -241,10 +246,7 @@ public static class Scenes
 		skill.m_toturial = Add<SkillPanelTutorial>(skill.gameObject, "m_toturial");
 		skill.m_toturial.m_moonPanel = Add<MoonTutorialPanel>(skill.m_toturial.gameObject, "m_moonPanel");
 		skill.m_toturial.m_moonPanel.m_tutorial = skill.m_toturial;
-		UIStorePanel store = Root("UIStorePanel", typeof(UIStorePanel)).GetComponent<UIStorePanel>();
-		store.m_anchor = Child(store.gameObject, "StoreAnchor");
-		Child(store.m_anchor, "okBtn");
-		store.m_prefab = Template(store.gameObject, "StoreCell", typeof(UIStoreCell));
+		StorePanel();
 		UIAchivePanel achive = Root("UIAchivePanel", typeof(UIAchivePanel)).GetComponent<UIAchivePanel>();
 		achive.m_anchor = Child(achive.gameObject, "AchiveAnchor");
 		achive.m_dragPanel = Add<UIPanel>(achive.m_anchor, "AchiveList");
@@ -307,13 +309,9 @@ public static class Scenes
 	}
 
 	// The wiring the store, item, skill, VIP and achievement panels need: their panels, the cells they clone,
-	// the tween arrays the code plays and the payment channels (the SMS one present but off, so Unibill sells)
+	// the tween arrays the code plays and the receipt check (off)
 	static void MapPanels()
 	{
-		ZalsaRixSDK sms = Root("ZalsaRixSDK", typeof(ZalsaRixSDK)).GetComponent<ZalsaRixSDK>();
-		sms.enabled = false;
-		sms.m_configs = new[] { Sms("com.ark.jellycraft.gold60", "101", "6"), Sms("com.ark.jellycraft.gold330", "102", "30"), Sms("com.ark.jellycraft.gold700", "103", "60"),
-			Sms("com.ark.jellycraft.gold1500", "104", "128"), Sms("com.ark.jellycraft.gold4000", "105", "328"), Sms("", "106", "10"), Sms("", "116", "10"), Sms("", "119", "6"), Sms("", "120", "6") };
 		Root("PayVerification", typeof(PayVerification)).GetComponent<PayVerification>().enabled = false;
 
 		UIPopup popup = GameObject.Find("UIPopup").GetComponent<UIPopup>();
@@ -445,18 +443,6 @@ public static class Scenes
 
 		UnlockItem(GameObject.Find("UIUnlockItem").GetComponent<UIUnlockItem>());
 
-		UIStorePanel store = GameObject.Find("UIStorePanel").GetComponent<UIStorePanel>();
-		store.m_anchor.AddComponent<UIPanel>();
-		store.m_tween = store.m_anchor.AddComponent<ShowSimpleUIEffect>();
-		store.m_grid = Add<UIGrid>(store.m_anchor, "StoreList");
-		store.m_smsGrid = Add<UIGrid>(store.m_anchor, "StoreSmsList");
-		store.m_listAnchors = new[] { store.m_grid.gameObject, store.m_smsGrid.gameObject };
-		store.m_toggleBtns = new[] { Clickable(store.m_anchor, "StorePageBtn", store.onClickPage).GetComponent<UIButton>(), Clickable(store.m_anchor, "StoreSmsBtn", store.onClickSms).GetComponent<UIButton>() };
-		store.m_pageBtns = new[] { store.m_toggleBtns[0].gameObject, store.m_toggleBtns[1].gameObject };
-		store.m_skillTweens = new UITweener[0];
-		Clickable(store.m_anchor, "StoreCloseBtn", store.onClose);
-		StoreCell(store.m_prefab);
-
 		UIBuyItem buy = GameObject.Find("UIBuyItem").GetComponent<UIBuyItem>();
 		BuyItem(buy);
 		UIBuyItem buyMoon = Root("UIBuyMoon", typeof(UIBuyItem)).GetComponent<UIBuyItem>();
@@ -474,6 +460,24 @@ public static class Scenes
 		inventory.m_prefabMoonScrap = Template(inventory.gameObject, "MoonScrapCell", typeof(UIItemCell));
 		ItemCell(inventory.m_prefab);
 		ItemCell(inventory.m_prefabMoonScrap);
+	}
+
+	// The store of the map and the game: its two pages of packs, each a list of the cell it clones
+	static void StorePanel()
+	{
+		UIStorePanel store = Root("UIStorePanel", typeof(UIStorePanel)).GetComponent<UIStorePanel>();
+		store.m_anchor = Child(store.gameObject, "StoreAnchor", typeof(UIPanel));
+		Child(store.m_anchor, "okBtn");
+		store.m_prefab = Template(store.gameObject, "StoreCell", typeof(UIStoreCell));
+		store.m_tween = store.m_anchor.AddComponent<ShowSimpleUIEffect>();
+		store.m_grid = Add<UIGrid>(store.m_anchor, "StoreList");
+		store.m_smsGrid = Add<UIGrid>(store.m_anchor, "StoreSmsList");
+		store.m_listAnchors = new[] { store.m_grid.gameObject, store.m_smsGrid.gameObject };
+		store.m_toggleBtns = new[] { Clickable(store.m_anchor, "StorePageBtn", store.onClickPage).GetComponent<UIButton>(), Clickable(store.m_anchor, "StoreSmsBtn", store.onClickSms).GetComponent<UIButton>() };
+		store.m_pageBtns = new[] { store.m_toggleBtns[0].gameObject, store.m_toggleBtns[1].gameObject };
+		store.m_skillTweens = new UITweener[0];
+		Clickable(store.m_anchor, "StoreCloseBtn", store.onClose);
+		StoreCell(store.m_prefab);
 	}
 
 	// The character who gives an item at its stage, with the button that takes it
@@ -605,6 +609,7 @@ public static class Scenes
 		BuyItem(UnityEngine.Object.FindObjectOfType<UIBuyItem>());
 		BuyConnect(UnityEngine.Object.FindObjectOfType<UIBuyConnect>());
 		UnlockItem(UnityEngine.Object.FindObjectOfType<UIUnlockItem>());
+		StorePanel();
 		FillAll();
 	}
 

@@ -1,5 +1,6 @@
 // A text picture of the screen: each visible window or panel with its labels, buttons and sprites, the
 // map's stages, and the board's blocks in rows.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -14,6 +15,12 @@ public static class ScreenText
 		}
 		ShowMap(output);
 		Board.Show(output);
+	}
+
+	// The active objects of that name in the order the screen is walked; `click NAME N` takes the Nth
+	public static List<GameObject> Named(string name)
+	{
+		return Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(t => t.GetComponentsInChildren<Transform>()).Where(t => t.name == name).Select(t => t.gameObject).ToList();
 	}
 
 	// The 3D map's stage nodes: each stage's map point and the stars lit on it
@@ -55,7 +62,8 @@ public static class ScreenText
 			UISprite sprite = node.GetComponent<UISprite>();
 			if (node.GetComponent<UIButton>() != null)
 			{
-				output.WriteLine(indent + "(" + node.name + ")" + (node.GetComponent<UIButton>().isEnabled ? "" : " disabled"));
+				List<GameObject> same = Named(node.name);
+				output.WriteLine(indent + "(" + node.name + (same.Count > 1 ? " " + (same.IndexOf(node.gameObject) + 1) : "") + ")" + (node.GetComponent<UIButton>().isEnabled ? "" : " disabled"));
 			}
 			if (label != null && !string.IsNullOrEmpty(label.text))
 			{

@@ -225,7 +225,8 @@ public class CapsApplication
 
     /// <summary>
     /// Credits the coins of the store item productId (twice the coins on the first charge, plus
-    /// its moon bonus when the purchase asked for it). isPurchase counts it as paid money;
+    /// its moon bonus when the purchase asked for it). isPurchase counts it as paid money and for the
+    /// charge achievement;
     /// notify closes the buying popup, tells the player and runs the purchase callback.
     /// </summary>
     public void addMoney(string productId, bool isPurchase, bool notify)
@@ -245,6 +246,7 @@ public class CapsApplication
             {
                 SaveDataInJson.Instance.SetInt("PurchaseInTotal", SaveDataInJson.Instance.GetInt("PurchaseInTotal") + item.m_storePrice);
                 DataManager.Instance.PaidCoins += coins;
+                DataManager.Instance.addAchivementTarget(AchievementType.Charge, 1);
                 if (CapsConfig.EnableGA)
                 {
                     GA.API.Business.NewEvent("Purchase:" + productId, "USD", item.m_storePrice);

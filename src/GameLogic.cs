@@ -731,11 +731,22 @@ public class GameLogic
     }
 
     /// <summary>
-    /// Stars and best score kept, the next stage opened.
+    /// Stars and best score kept, the next stage opened; the achievements of stages cleared, stars
+    /// and three-star stages count what is new.
     /// </summary>
     private void SaveResults(int stars)
     {
         int index = GlobalVars.CurStageNum - 1;
+        int gained = Mathf.Max(stars - GlobalVars.StageStarArray[index], 0);
+        if (GlobalVars.StageStarArray[index] == 0)
+        {
+            DataManager.Instance.addAchivementTarget(AchievementType.Stage, 1);
+        }
+        if (stars == 3 && gained > 0)
+        {
+            DataManager.Instance.addAchivementTarget(AchievementType.ARC, 1);
+        }
+        DataManager.Instance.addAchivementTarget(AchievementType.Star, gained);
         GlobalVars.StageStarArray[index] = Mathf.Max(GlobalVars.StageStarArray[index], stars);
         GlobalVars.StageScoreArray[index] = Mathf.Max(GlobalVars.StageScoreArray[index], m_score);
         if (GlobalVars.CurStageNum == GlobalVars.AvailabeStageCount && GlobalVars.AvailabeStageCount <= GlobalVars.TotalStageCount)
@@ -833,13 +844,14 @@ public class GameLogic
 
     /// <summary>
     /// The player gives the stage up (UIGameEnd, after a failure or a quit): the failure is
-    /// counted and UIRetry offers the stage again.
+    /// counted, the map plays no new stage's opening, and UIRetry offers the stage again.
     /// </summary>
     public void GiveUp()
     {
         m_gameState = GameState.GameOver;
         m_stageStep = StageStep.End;
         m_gameFinishBlock = true;
+        GlobalVars.m_isWinNewLevel = false;
         StageData.SetFailCount(GlobalVars.CurStageNum, StageData.dswwwewex(GlobalVars.CurStageNum) + 1);
         asdfewq.mInstance.ppqwqea();
         asdfewq.mInstance.qqvfdtrt();

@@ -137,7 +137,7 @@ public class GameQuestHandler : MonoBehaviour {
 
     /// <summary>
     /// End of the stage: quests still open have failed; the done ones are kept as bits of
-    /// GlobalVars.StageQuestStarArray[level].
+    /// GlobalVars.StageQuestStarArray[level], and those done for the first time pay their reward.
     /// </summary>
     public void save(int level)
     {
@@ -151,6 +151,11 @@ public class GameQuestHandler : MonoBehaviour {
             if (m_checkList[i].m_state == 1)
             {
                 GlobalVars.StageQuestStarArray[level] |= 1 << i;
+                if (!m_checkList[i].m_hasFinishBefore)
+                {
+                    DataManager.Instance.addGold(m_checkList[i].m_data.m_reward);
+                    DataManager.Instance.addLocalGold(m_checkList[i].m_data.m_reward);
+                }
             }
         }
         SaveDataInJson.Instance.SetIntArray("qeustStars", GlobalVars.StageQuestStarArray);

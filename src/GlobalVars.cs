@@ -120,6 +120,7 @@ public static class GlobalVars
         CloudCollectNum = save.GetInt("CollectGoldCloudNum");
         WindMillRotaion = save.GetInt("WindMillRotationSpeed");
         isRate = save.GetInt("IsRate") == 1;
+        UseSFX = PlayerPrefs.GetInt("UseSFX", 1) == 1;
 
         int[] slots = save.GetIntArray("SkillSlot", "ArkEncodingIntArrayData", m_Player.m_SkillSlot.Length);
         for (int i = 0; i < m_Player.m_SkillSlot.Length; i++)

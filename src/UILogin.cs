@@ -63,6 +63,7 @@ public class UILogin : UIWindow
 
     public void showFacebookBtn()
     {
+        SaveDataInJson.Instance.DeleteKey("user_name", "ArkEncodingData");
         RefreshLoginUI();
         FacebookPanel.Instance.show();
     }

@@ -47,6 +47,7 @@ public class UISetting : UIWindow
     private void OnSoundClicked()
     {
         GlobalVars.UseSFX = !GlobalVars.UseSFX;
+        PlayerPrefs.SetInt("UseSFX", GlobalVars.UseSFX ? 1 : 0);
         Refresh();
     }
 

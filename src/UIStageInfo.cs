@@ -111,6 +111,7 @@ public class UIStageInfo : UIWindow
     {
         base.OnHide();
         UIWindowManager.Singleton.GetUIWindow<UIFriendStageInfo>().HideWindow();
+        UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().ShowStoreAndMailBtn();
     }
 
     public void OnCloseClicked()

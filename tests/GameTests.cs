@@ -269,6 +269,8 @@ public class GameTests
 			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIGameEnd>().Visible, quit);
 			play.Run("click GiveUpBtn", "wait 3");
 			Assert.Equal(GameState.GameOver, GameLogic.Singleton.GetGameFlow());
+			// The newest stage left unwon: the map plays no area opening
+			Assert.DoesNotContain("[AreaAnchor]", play.Run("click RetryCloseBtn", "wait 10", "show"));
 		}
 	}
 

@@ -172,30 +172,71 @@ public class LoginTests
 		}
 	}
 
+	// Ann on the map with her Facebook account, which then moves to another device: the next sync
+	// shows the change-device panel
+	static Play MovedAway()
+	{
+		Play play = Start();
+		World(play, Friends, "{}");
+		play.Run("click FacebookBtn", "click ConnectBtn", "wait 2", "click PlayBtn", "wait 3");
+		Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+		JsonObject store = Store(play);
+		store["players"]["fb200"]["device"] = "anns-new-phone";
+		File.WriteAllText(Path.Combine(play.DataPath, "kii_store.json"), store.ToJsonString());
+
+		play.Run("click AchiveBtn", "wait 3");
+		string screen = play.Run("show");
+		Assert.Contains("[ChangeDevicePanel]", screen);
+		Assert.True(LoginManager.Instance.IsChangeDevice);
+		Assert.Equal(TAppFlow.LoginScreen, GlobalVars.CurAppFlow);
+		return play;
+	}
+
 	[Fact]
 	public void AnAccountMovedToAnotherDeviceAsksToMoveItBack()
 	{
-		using (Play play = Start())
+		using (Play play = MovedAway())
 		{
-			World(play, Friends, "{}");
-			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2", "click PlayBtn", "wait 3");
-			Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
-			JsonObject store = Store(play);
-			store["players"]["fb200"]["device"] = "anns-new-phone";
-			File.WriteAllText(Path.Combine(play.DataPath, "kii_store.json"), store.ToJsonString());
-
-			play.Run("click AchiveBtn", "wait 3");
-			string screen = play.Run("show");
-			Assert.Contains("[ChangeDevicePanel]", screen);
-			Assert.True(LoginManager.Instance.IsChangeDevice);
-			Assert.Equal(TAppFlow.LoginScreen, GlobalVars.CurAppFlow);
-
 			play.Run("click MoveAccountBtn", "wait 2");
 			Assert.DoesNotContain("[ChangeDevicePanel]", play.Run("show"));
 			Assert.False(LoginManager.Instance.IsChangeDevice);
 			Assert.Equal(GlobalVars.GetDeviceID(), (string)Player(play, "fb200")["device"]);
 			play.Run("click PlayBtn", "wait 3");
 			Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+		}
+	}
+
+	[Fact]
+	public void ClosingTheChangeDevicePanelGoesOnHereAsAGuest()
+	{
+		using (Play play = MovedAway())
+		{
+			play.Run("click PlayAsGuestBtn", "wait 2", "click FacebookCloseBtn", "click PlayBtn", "wait 3");
+			Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+			Assert.False(LoginManager.Instance.IsChangeDevice);
+			Assert.Equal(GlobalVars.GetDeviceID(), LoginManager.Instance.UserName);
+			Assert.Equal("anns-new-phone", (string)Player(play, "fb200")["device"]);
+		}
+	}
+
+	[Fact]
+	public void AFreshSaveOnTheSameDeviceGetsTheGuestsProgressBackFromTheCloud()
+	{
+		using (Play play = Start())
+		{
+			string guest = GlobalVars.GetDeviceID();
+			World(play, "{}", "{\"players\":{\"" + guest + "\":{\"level\":3,\"cLevel\":3,\"gold\":200,\"device\":\"" + guest + "\",\"scores\":[900,800],\"stars\":[3,2]}}}");
+			// Coins won on this device since its last sync
+			DataManager.Instance.addGold(5);
+			DataManager.Instance.addLocalGold(5);
+			play.Run("click PlayBtn", "wait 3");
+			JsonObject record = Player(play, guest);
+			Assert.Equal(3, GlobalVars.AvailabeStageCount);
+			Assert.Equal(2, GlobalVars.StageStarArray[1]);
+			Assert.Equal(3, (int)record["level"]);
+			Assert.Equal(800, (int)record["scores"][1]);
+			Assert.Equal(205, (int)record["gold"]);
+			Assert.Equal(205, DataManager.Instance.Gold);
 		}
 	}
 
@@ -301,10 +342,10 @@ public class LoginTests
 			Assert.Matches("name: \"Bob\"\\s+index_number: \"1\"\\s+score_number: \"900\"", screen);
 			Assert.Matches("name: \"Ann\"\\s+index_number: \"2\"\\s+score_number: \"700\"", screen);
 			Assert.Matches("name: \"Cid\"\\s+index_number: \"3\"\\s+score_number: \"500\"", screen);
-			Assert.Equal(2, Regex.Matches(screen, "\\(status_btn\\)").Count);
+			Assert.Equal(2, Regex.Matches(screen, "\\(status_btn( \\d)?\\)").Count);
 			screen = play.Run("click status_btn", "wait 1", "show");
 			Assert.Equal(new[] { "giveheart" }, Requests(play, "200", "300"));
-			Assert.Single(Regex.Matches(screen, "\\(status_btn\\)"));
+			Assert.Single(Regex.Matches(screen, "\\(status_btn( \\d)?\\)"));
 
 			screen = play.Run("click CloseBtn", "wait 1", "click MailBtn", "wait 1", "show");
 			Assert.Contains("MailName: \"Bob\"", screen);

@@ -24,6 +24,11 @@ public class PlayerTests
 			Assert.Contains("[UIMapHeart]", shows[7]);
 			Assert.Contains("Stage1 <MapPoint_Type2Num1> 2 stars", shows[7]);
 			Assert.Contains("Stage2 <CurMapPoint_Type1Num1>", shows[7]);
+			// The quest met (within 15 moves) paid its 10 coins; the achievements count the stage and its stars
+			Assert.Contains("CoinNum: \"160\"", shows[7]);
+			Assert.Equal(1, DataManager.Instance.getAchivementState(AchievementType.Stage).m_target);
+			Assert.Equal(2, DataManager.Instance.getAchivementState(AchievementType.Star).m_target);
+			Assert.Equal(0, DataManager.Instance.getAchivementState(AchievementType.ARC).m_target);
 			Assert.True(play.Host.Quitted);
 		}
 	}

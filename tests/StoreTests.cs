@@ -58,7 +58,7 @@ public class StoreTests
 		{
 			int gold = DataManager.Instance.Gold;
 			string buy = play.Run("click InventoryBtn", "click ItemCell(Clone)", "click BuyAddBtn", "show");
-			Assert.Contains("BuyName: \"+15 Seconds\"", buy);
+			Assert.Contains("BuyName: \"+20 Seconds\"", buy);
 			Assert.Contains("BuyNum: \"2\"", buy);
 			Assert.Contains("BuyPrice: \"120\"", buy);
 			play.Run("click BuySubBtn", "click BuyAddBtn", "click BuyBtn", "wait 3");

@@ -65,6 +65,7 @@ public static class FB
             {
                 s_userId = user;
                 s_token = Guid.NewGuid().ToString("N");
+                FBGraph.User(graph, user)["installed"] = true;
                 graph["session"] = new JsonObject { ["user"] = s_userId, ["token"] = s_token };
                 FBGraph.Save(graph);
                 JsonObject text = new JsonObject { ["user_id"] = s_userId, ["access_token"] = s_token, ["granted_scopes"] = scope };
@@ -94,7 +95,8 @@ public static class FB
         Call(callback, graph => Graph(graph, query, method));
     }
 
-    // Sends a request from the user to each recipient (all friends when to is null).
+    // Sends a request from the user to each recipient (all friends when to is null; with the filter
+    // "app_non_users", the friends who never signed in to the app).
     public static void AppRequest(string message, string[] to = null, List<object> filters = null, string[] excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate callback = null)
     {
         Call(callback, delegate(JsonObject graph)
@@ -105,7 +107,11 @@ public static class FB
             else
             {
                 foreach (JsonNode friend in FBGraph.User(graph, s_userId)["friends"] as JsonArray ?? new JsonArray())
-                    recipients.Add((string)friend);
+                {
+                    JsonObject user = FBGraph.User(graph, (string)friend);
+                    if (filters == null || !filters.Contains("app_non_users") || user == null || (bool?)user["installed"] != true)
+                        recipients.Add((string)friend);
+                }
             }
             if (excludeIds != null)
                 recipients.RemoveAll(id => Array.IndexOf(excludeIds, id) >= 0);

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Facebook
 {
-    // { "me": id, "session": {user, token}, "users": {id: {name, friends: [id]...}}, "requests": [...], "photos": [...], "feed": [...] }
+    // { "me": id, "session": {user, token}, "users": {id: {name, friends: [id], installed: true once signed in to the app}}, "requests": [...], "photos": [...], "feed": [...] }
     internal static class FBGraph
     {
         internal const string FileName = "facebook_graph.json";

@@ -166,8 +166,8 @@ namespace KiiCorp.Cloud.Storage
             return result;
         }
 
-        // login/logout/force and a new account keep the uploaded progress; bind/change to an existing
-        // account keep the stored one. A login or logout from a device other than the account's fails.
+        // login/logout/force and a new account keep the uploaded progress, the stored record's higher; bind/change
+        // to an existing account keep the stored one. A login or logout from a device other than the account's fails.
         static JsonObject SyncUser(JsonObject root, JsonObject players, JsonObject a)
         {
             string action = S(a, "action");
@@ -193,6 +193,8 @@ namespace KiiCorp.Cloud.Storage
 
             bool keepStored = rec != null && (action == "bind" || action == "change");
             JsonObject next = keepStored ? Overlay(uploaded, rec) : Overlay(rec, uploaded);
+            if (rec != null && !keepStored)
+                KeepProgress(next, rec, a);
             next.Put("device", device);
             players.Put(user, next);
 
@@ -218,6 +220,24 @@ namespace KiiCorp.Cloud.Storage
                     answer.Put(key, S(next, key));
             }
             return answer;
+        }
+
+        // An existing record keeps its higher level and each stage's higher score and stars; its gold moves
+        // by what the client earned or spent since the last sync.
+        static void KeepProgress(JsonObject next, JsonObject rec, JsonObject a)
+        {
+            foreach (string key in new string[] { "level", "cLevel" })
+                next.Put(key, Math.Max(I(rec, key), I(next, key)));
+            foreach (string key in new string[] { "scores", "stars" })
+            {
+                JsonArray stored = A(rec, key);
+                JsonArray uploaded = A(next, key);
+                JsonArray best = new JsonArray();
+                for (int i = 0; i < Math.Max(stored.Length, uploaded.Length); i++)
+                    best.Put(Math.Max(i < stored.Length ? Convert.ToInt32(stored.Get(i)) : 0, i < uploaded.Length ? Convert.ToInt32(uploaded.Get(i)) : 0));
+                next.Put(key, best);
+            }
+            next.Put("gold", Gold(rec, a));
         }
 
         static JsonObject GetFriends(JsonObject players, JsonObject a)

@@ -1,5 +1,6 @@
 // Stand-in for Kii Cloud SDK (KiiCorp.Cloud.Storage): KiiUser, accounts kept in the store file's "users".
 using System;
+using System.Text.RegularExpressions;
 using JsonOrg;
 
 namespace KiiCorp.Cloud.Storage
@@ -82,10 +83,18 @@ namespace KiiCorp.Cloud.Storage
             s_token = Guid.NewGuid().ToString("N");
         }
 
+        // The cloud takes a password of 4 to 50 characters.
+        static void CheckPassword(string password)
+        {
+            if (password == null || password.Length < 4 || password.Length > 50)
+                throw new CloudException(400, "INVALID_INPUT_DATA password");
+        }
+
         public void Register(string password, KiiUserCallback callback)
         {
             KiiAsync.Post(delegate()
             {
+                CheckPassword(password);
                 KiiStore.Use(delegate(JsonObject root)
                 {
                     if (Record(root, m_name) != null)
@@ -180,6 +189,8 @@ namespace KiiCorp.Cloud.Storage
         {
             ChangeCurrent(delegate(JsonObject root, JsonObject record)
             {
+                if (newEmail == null || !Regex.IsMatch(newEmail, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+                    throw new CloudException(400, "INVALID_INPUT_DATA email");
                 JsonObject users = KiiStore.Section(root, "users");
                 foreach (string name in users.m_keys)
                 {
@@ -195,6 +206,7 @@ namespace KiiCorp.Cloud.Storage
         {
             ChangeCurrent(delegate(JsonObject root, JsonObject record)
             {
+                CheckPassword(newPassword);
                 if ((string)record.Get("password") != oldPassword)
                     throw new CloudException(400, "invalid_grant");
                 record.Put("password", newPassword);

@@ -65,7 +65,7 @@ namespace UnityEngine
 
 		static object Answer(string name)
 		{
-			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo culture = CultureInfo.CurrentUICulture;
 			switch (name)
 			{
 				case "getCpuTime":
