@@ -204,6 +204,7 @@ public class FrameworkTests
 				Assert.False(buying.Visible);
 				Assert.Equal(new[] { 1, 0 }, calls);
 				Assert.Equal(gold + 2 * 60, DataManager.Instance.Gold);
+				Assert.Equal(1, DataManager.Instance.getAchivementState(AchievementType.Charge).m_target);
 				Assert.StartsWith("test-receipt-com.ark.jellycraft.gold60", server.Receipt);
 				Assert.Empty((Hashtable)SaveDataInJson.Instance.m_ht["rece"]);
 			}
