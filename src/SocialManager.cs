@@ -29,9 +29,12 @@ public class SocialManager {
             case SocialPlatformEnum.Facebook:
                 m_plateform = new FacebookPlatform();break;
             case SocialPlatformEnum.Twitter:
-                break;
             case SocialPlatformEnum.Wechat:
-                break;
+                // Only Facebook is built: the others keep it, or start it when none runs yet
+                if (m_plateform == null) {
+                    m_plateform = new FacebookPlatform();
+                }
+                plateform = SocialPlatformEnum.Facebook;break;
         }
         m_currentPlatform = plateform;
         // LoadLatestConnectPlatform reads the value back under the same key.

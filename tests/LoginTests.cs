@@ -172,6 +172,21 @@ public class LoginTests
 		}
 	}
 
+	[Fact]
+	public void TwitterOrWechatKeepsFacebookAsThePlatform()
+	{
+		using (Play play = Start())
+		{
+			SocialManager.Instance.ChangePlatform(SocialPlatformEnum.Wechat);
+			Assert.True(SocialManager.Instance.IsPlateform(SocialPlatformEnum.Facebook));
+			PlayerPrefs.SetInt("socialplateform", (int)SocialPlatformEnum.Twitter);
+			World(play, Friends, "{}");
+			Restart(play, false);
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2");
+			Assert.Contains("AccountLabel: \"Ann\"", play.Run("show"));
+		}
+	}
+
 	// Ann on the map with her Facebook account, which then moves to another device: the next sync
 	// shows the change-device panel
 	static Play MovedAway()
