@@ -25,7 +25,7 @@ public class FacebookPlatform:SocialPlatform {
     const string ICON_URL = "";
     #region field
     /// <summary>
-    /// 登陆成功后调用
+    /// 登陆结束后调用，是否登陆看IsLogin
     /// </summary>
     private Action m_LoginCallback;
 
@@ -246,6 +246,7 @@ public class FacebookPlatform:SocialPlatform {
         yield return new WaitForEndOfFrame();
         tex.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         byte[] b = tex.EncodeToPNG();
+        UnityEngine.Object.Destroy(tex);
         // The wait window opens only after the pixels are read, so it does not appear in the
         // screenshot.
         UIWait wait = UIWindowManager.Singleton.GetUIWindow<UIWait>();
@@ -263,12 +264,15 @@ public class FacebookPlatform:SocialPlatform {
     private void onShareLogin(FBResult result) {
         if (FB.IsLoggedIn) {
             share(m_shareTitle, m_shareDes, m_shareCallback);
+        } else {
+            UIWindowManager.Singleton.GetUIWindow<UIWait>().EndWait();
+            callShareCallback(false);
         }
     }
 
     /// <summary>
     /// With an existing session the callback fires at once; otherwise it is stored for
-    /// OnFacebookLogin, which calls it only when the login result has no error.
+    /// OnFacebookLogin, which calls it when the login ends, so the caller reads IsLogin.
     /// </summary>
     public override void Login(Action callback) {
         base.Login(callback);
@@ -283,10 +287,11 @@ public class FacebookPlatform:SocialPlatform {
     }
 
     private void OnFacebookLogin(FBResult result) {
-        if (string.IsNullOrEmpty(result.Error)) {
-            m_LoginCallback();
-        }else {
+        if (string.IsNullOrEmpty(result.Error) == false) {
             Debug.LogError(result.Error);
+        }
+        if (m_LoginCallback != null) {
+            m_LoginCallback();
         }
     }
 
@@ -302,8 +307,10 @@ public class FacebookPlatform:SocialPlatform {
     private void onGetUser(FBResult result) {
 
         Debug.Log(result.Text);
-        Hashtable table = (Hashtable)JSON.JsonDecode(result.Text);
-        m_userName = table["name"].ToString();
+        if (string.IsNullOrEmpty(result.Error)) {
+            Hashtable table = (Hashtable)JSON.JsonDecode(result.Text);
+            m_userName = table["name"].ToString();
+        }
         m_getUserCallback();
     }
 
@@ -384,9 +391,9 @@ public class FacebookPlatform:SocialPlatform {
     }
 
     private void onAskFriend(FBResult result) {
-        // Success here means only that the response text is non-empty; the stored user list is
+        // Success here means a non-empty response that is not a cancel; the stored user list is
         // dropped after the callback.
-        bool success = string.IsNullOrEmpty(result.Text) == false;
+        bool success = string.IsNullOrEmpty(result.Text) == false && result.Text.Contains("cancelled") == false;
         if (m_askFriendCallback != null) {
             m_askFriendCallback(success, m_askUsers);
         }
@@ -401,14 +408,11 @@ public class FacebookPlatform:SocialPlatform {
 
     private void onGetFriendsRequest(FBResult result) {
         Debug.Log(result.Text);
-        // Clears the stored list first, so it holds only the latest response; an empty response
-        // returns before the callback.
+        // Clears the stored list first, so it holds only the latest response; an empty or error
+        // response without a data list leaves it empty and still calls back.
         m_receivesRequest.Clear();
-        if (string.IsNullOrEmpty(result.Text)) {
-            return;
-        }
         Dictionary<string, object> dict = Facebook.MiniJSON.Json.Deserialize(result.Text) as Dictionary<string, object>;
-        List<object> requests = dict["data"] as List<object>;
+        List<object> requests = dict != null && dict.ContainsKey("data") ? dict["data"] as List<object> : new List<object>();
         for (int i = 0; i < requests.Count; i++) {
             Dictionary<string, object> one = requests[i] as Dictionary<string, object>;
             // Keeps only requests that carry a data value; the sender id gets the "fb" prefix to
@@ -480,7 +484,7 @@ public class FacebookPlatform:SocialPlatform {
         if (users != null) {
             Me.Id = users["id"].ToString();
             Me.Name = users["name"].ToString();
-            Me.Email = users["email"].ToString();
+            Me.Email = users.ContainsKey("email") ? users["email"].ToString() : null;
             Me.Gender = users["gender"].ToString();
             Me.Locale = users["locale"].ToString();
 

@@ -187,6 +187,67 @@ public class LoginTests
 		}
 	}
 
+	[Fact]
+	public void AFailedFacebookLoginEndsTheWait()
+	{
+		using (Play play = Start())
+		{
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2");
+			Assert.DoesNotContain("[UIWait]", play.Run("show"));
+		}
+	}
+
+	[Fact]
+	public void AFacebookLoginWithoutACallbackSignsIn()
+	{
+		using (Play play = Start())
+		{
+			World(play, Friends, "{}");
+			StringWriter errors = new StringWriter();
+			TextWriter stderr = Console.Error;
+			Console.SetError(errors);
+			try
+			{
+				SocialManager.Instance.CurrentPlatform.Login(null);
+				play.Run("wait 1");
+			}
+			finally
+			{
+				Console.SetError(stderr);
+			}
+			Assert.True(FB.IsLoggedIn);
+			Assert.DoesNotContain("Exception", errors.ToString());
+		}
+	}
+
+	[Fact]
+	public void FailedFacebookQueriesStillCallBack()
+	{
+		using (Play play = Start())
+		{
+			bool user = false, requests = false;
+			SocialManager.Instance.CurrentPlatform.getUser(() => user = true);
+			SocialManager.Instance.CurrentPlatform.getFriendsRequest(() => requests = true);
+			play.Run("wait 1");
+			Assert.True(user);
+			Assert.True(requests);
+		}
+	}
+
+	[Fact]
+	public void AShareWhoseLoginFailsEndsTheWaitAndFails()
+	{
+		using (Play play = Start())
+		{
+			bool? shared = null;
+			SocialManager.Instance.CurrentPlatform.share(string.Empty, "won", ok => shared = ok);
+			string screen = play.Run("wait 2", "show");
+			Assert.DoesNotContain("[UIWait]", screen);
+			Assert.Contains("MessageLabel: \"" + Localization.Get("share_fail") + "\"", screen);
+			Assert.False(shared);
+		}
+	}
+
 	// Ann on the map with her Facebook account, which then moves to another device: the next sync
 	// shows the change-device panel
 	static Play MovedAway()
