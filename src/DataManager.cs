@@ -662,7 +662,7 @@ public class DataManager : MonoBehaviour
 
         c = new AntiCheat(-110, 11);
         SaveDataInJson.Instance.readAntiCheat("itemc_" + id, c, 0);
-        c.RealValue += n;
+        c.RealValue = 0;
         SaveDataInJson.Instance.saveAntiCheat("itemc_" + id, c);
 
     }

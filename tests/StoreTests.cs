@@ -219,6 +219,19 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void AddingItemsAfterSomeWereUsedRaisesTheCountByThatMany()
+	{
+		using (Play play = new Play())
+		{
+			DataManager data = DataManager.Instance;
+			data.giveItemIns("Hammer", 3);
+			data.subItemNumber("Hammer", 1);
+			data.addItemNumber("Hammer", 2);
+			Assert.Equal(4, data.getItemNumber("Hammer"));
+		}
+	}
+
+	[Fact]
 	public void TheHammerTipShowsOnceWhenFewMovesAndJellyAreLeft()
 	{
 		using (Play play = Start(7))
