@@ -63,7 +63,7 @@ public class Notify : MonoBehaviour
 	
 	void OnApplicationPause(bool pauseStatus)
 	{
-		if (pauseStatus)
+		if (pauseStatus && enabled)
 		{
 			CancelAllNotify();
 			

@@ -219,6 +219,18 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void NoRemindersAreScheduledOnPauseWhenTurnedOff()
+	{
+		using (Play play = Start())
+		{
+			play.Run("click SettingBtn", "click NotifyBtn");
+			AndroidJavaObject.Calls.Clear();
+			EngineHost.Pause(true);
+			Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Contains("setAlarm"));
+		}
+	}
+
+	[Fact]
 	public void AddingItemsAfterSomeWereUsedRaisesTheCountByThatMany()
 	{
 		using (Play play = new Play())
