@@ -154,7 +154,7 @@ public class Utils
 	{	
 		if(PlayerPrefs.HasKey(key) == false)
 			return null;
-		return Utils.ParseIntArray(PlayerPrefs.GetString(key).Split(','));
+		return Utils.ParseIntArray(PlayerPrefs.GetString(key).Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries));
 	}
 
 
