@@ -44,7 +44,7 @@ public class Utils
 	{
 		float[] fa = new float[ss.Length];
 		for(int i = 0; i < ss.Length; i++)
-			fa[i] = float.Parse(ss[i]);
+			fa[i] = float.Parse(ss[i], System.Globalization.CultureInfo.InvariantCulture);
 		return fa;
 	}
 

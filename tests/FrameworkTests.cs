@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -212,6 +213,26 @@ public class FrameworkTests
 			{
 				Unibiller.TestPaid = false;
 			}
+		}
+	}
+
+	[Fact]
+	public void TacticBreakpointsReadTheSameWhereTheDecimalMarkIsAComma()
+	{
+		using (Play play = new Play())
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			StageColorMode mode = new StageColorMode("TestTactic7");
+			try
+			{
+				mode.SetRangeConfig("0.75,0.8,0.8", "0.7,0.75,0.75", "0.9,0.95,0.95", "0.85,0.9,0.9", "1.0,1.05,1.05", "0.95,1.0,1.0", "1.2,1.25,1.25", "1.15,1.2,1.2", "0,0.5,1");
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+			Assert.Equal(new[] { 0f, 0.5f, 1f }, (float[])typeof(StageColorMode).GetField("processPoints", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mode));
 		}
 	}
 
