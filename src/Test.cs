@@ -31,7 +31,7 @@ public class Test : MonoBehaviour {
             lined_count++;
             Debug.Log(lined_count);
             mCurrentLine.SetPosition(0, p);
-            mCurrentLine.SetVertexCount(20);
+            mCurrentLine.SetVertexCount(lined_count + 1);
             return;
         }
         else if(Input.GetMouseButtonUp(0))
@@ -61,11 +61,11 @@ public class Test : MonoBehaviour {
                     lined_count++;
                     Debug.Log(lined_count);
                     mCurrentLine.SetVertexCount(lined_count + 1);
-                    mCurrentLine.SetPosition(lined_count, targets[i].transform.position);
+                    mCurrentLine.SetPosition(lined_count - 1, targets[i].transform.position);
                     break;
                 }
             }
-            mCurrentLine.SetPosition(lined_count+1, p);
+            mCurrentLine.SetPosition(lined_count, p);
         }
 	}
 

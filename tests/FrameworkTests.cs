@@ -217,6 +217,29 @@ public class FrameworkTests
 	}
 
 	[Fact]
+	public void ALineDraggedOverATargetRunsThroughIt()
+	{
+		using (Play play = new Play())
+		{
+			Camera camera = new GameObject("LineCamera").AddComponent<Camera>();
+			camera.transform.position = new Vector3(0, 0, -10);
+			GameObject model = new GameObject("LineModel");
+			model.AddComponent<LineRenderer>();
+			GameObject target = new GameObject("LineTarget");
+			target.transform.position = camera.ScreenToWorldPoint(new Vector3(480, 480, 10));
+			Test test = new GameObject("LineTest").AddComponent<Test>();
+			test.mCamera = camera;
+			test.linemodel = model;
+			test.targets = new[] { target };
+
+			play.Run("drag 320 480 480 480");
+			Vector3[] points = (Vector3[])typeof(LineRenderer).GetField("m_positions", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameObject.Find("LineModel(Clone)").GetComponent<LineRenderer>());
+			Assert.Equal(3, points.Length);
+			Assert.Equal(target.transform.position, points[1]);
+		}
+	}
+
+	[Fact]
 	public void TacticBreakpointsReadTheSameWhereTheDecimalMarkIsAComma()
 	{
 		using (Play play = new Play())
