@@ -73,16 +73,16 @@ public class BGCheat : MonoBehaviour
         }
         current_y += 0.1f;
         GUI.Label(getRect(0, current_y, 0.2f, 0.1f), "width");
-        m_mwg[m_currentIndex].Width = (float)Convert.ToDouble(GUI.TextField(getRect(0.2f, current_y, 0.2f, 0.1f), m_mwg[m_currentIndex].Width.ToString()));
+        float.TryParse(GUI.TextField(getRect(0.2f, current_y, 0.2f, 0.1f), m_mwg[m_currentIndex].Width.ToString()), out m_mwg[m_currentIndex].Width);
 
 
         current_y += 0.1f;
         GUI.Label(getRect(0, current_y, 0.2f, 0.1f), "up");
-        m_mwg[m_currentIndex].Up = (float)Convert.ToDouble(GUI.TextField(getRect(0.2f, current_y, 0.2f, 0.1f), m_mwg[m_currentIndex].Up.ToString()));
+        float.TryParse(GUI.TextField(getRect(0.2f, current_y, 0.2f, 0.1f), m_mwg[m_currentIndex].Up.ToString()), out m_mwg[m_currentIndex].Up);
 
         current_y += 0.1f;
         GUI.Label(getRect(0, current_y, 0.2f, 0.1f), "down");
-        m_mwg[m_currentIndex].Down = (float)Convert.ToDouble(GUI.TextField(getRect(0.2f, current_y, 0.2f, 0.1f), m_mwg[m_currentIndex].Down.ToString()));
+        float.TryParse(GUI.TextField(getRect(0.2f, current_y, 0.2f, 0.1f), m_mwg[m_currentIndex].Down.ToString()), out m_mwg[m_currentIndex].Down);
 
         current_y += 0.1f;
         m_mwg[m_currentIndex].bInvert = GUI.Toggle(getRect(0, current_y, 0.2f, 0.1f), m_mwg[m_currentIndex].bInvert, "invert");

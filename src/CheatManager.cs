@@ -191,7 +191,7 @@ public class CheatManager : MonoBehaviour
 			y += 0.1f;
 		}
 
-		m_moneyNum = System.Convert.ToInt32(GUI.TextField(getRect(0.0f, y, 0.2f, 0.1f), m_moneyNum.ToString()));
+		int.TryParse(GUI.TextField(getRect(0.0f, y, 0.2f, 0.1f), m_moneyNum.ToString()), out m_moneyNum);
 		if (GUI.Button(getRect(0.2f, y, 0.2f, 0.1f), "add\nmoney"))
 		{
 			DataManager.Instance.addGold(m_moneyNum);
@@ -288,7 +288,7 @@ public class CheatManager : MonoBehaviour
 
 		y += 0.1f;
 
-		m_levelNum = System.Convert.ToInt32(GUI.TextField(getRect(0.0f, y, 0.2f, 0.1f), m_levelNum.ToString()));
+		int.TryParse(GUI.TextField(getRect(0.0f, y, 0.2f, 0.1f), m_levelNum.ToString()), out m_levelNum);
 		if (GUI.Button(getRect(0.2f, y, 0.2f, 0.1f), "set \nstage"))
 		{
 			GlobalVars.AvailabeStageCount = Mathf.Max(m_levelNum, GlobalVars.AvailabeStageCount);
@@ -300,7 +300,7 @@ public class CheatManager : MonoBehaviour
 			}
 		}
 
-		m_levelUp = System.Convert.ToInt32(GUI.TextField(getRect(0.6f, y, 0.2f, 0.1f), m_levelUp.ToString()));
+		int.TryParse(GUI.TextField(getRect(0.6f, y, 0.2f, 0.1f), m_levelUp.ToString()), out m_levelUp);
 		if (GUI.Button(getRect(0.8f, y, 0.2f, 0.1f), "Add \nLevel"))
 		{
 			GlobalVars.m_Player.m_curLevel += m_levelUp;
@@ -314,7 +314,7 @@ public class CheatManager : MonoBehaviour
 		}
 
 		y += 0.1f;
-		m_addExp = System.Convert.ToInt32(GUI.TextField(getRect(0.0f, y, 0.2f, 0.1f), m_addExp.ToString()));
+		int.TryParse(GUI.TextField(getRect(0.0f, y, 0.2f, 0.1f), m_addExp.ToString()), out m_addExp);
 		if (GUI.Button(getRect(0.2f, y, 0.2f, 0.1f), "Add \nPlayerExp"))
 		{
 			GlobalVars.m_Player.m_TotalExp += m_addExp;
@@ -431,6 +431,10 @@ public class CheatManager : MonoBehaviour
 				m_timeScale = Time.timeScale;
 				Time.timeScale = 0f;
 			}
+		}
+		else
+		{
+			m_pressTime = 0;
 		}
 	}
 }
