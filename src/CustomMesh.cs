@@ -266,4 +266,9 @@ public class CustomMesh : MonoBehaviour
 			updateUV();
 		}
 	}
+
+	void OnDestroy()
+	{
+		DestroyImmediate(m_mesh);
+	}
 }

@@ -35,4 +35,9 @@ public class ShakeWave : MonoBehaviour
 
 		m_render.sharedMaterial.SetVector("_Center", v);
 	}
+
+	void OnDestroy()
+	{
+		Destroy(m_render.sharedMaterial);
+	}
 }
