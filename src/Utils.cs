@@ -17,7 +17,7 @@ public class Utils
 	public static bool IsShowInCamera(Camera c, GameObject o)
 	{
 		Vector3 o_script = c.WorldToScreenPoint(o.transform.position);
-		if(o_script.x < 0 || o_script.y < 0)
+		if(o_script.x < 0 || o_script.y < 0 || o_script.z < 0)
 			return false;
 		if(o_script.x > Screen.width || o_script.y > Screen.height)
 			return false;
