@@ -556,7 +556,7 @@ public class LMN
                 mTargets[0] = (int)(mFx - (data.N * 3));
                 mTargets[1] = (int)(mTargets[1] + data.N * 2.1f);
             }
-            else
+            else if (mTargets.Count == 1)
             {
                 if (PlayerPrefs.GetInt("qqfdsfsfswwlkCount") <= 2)
                 {
@@ -589,7 +589,7 @@ public class LMN
                 mTargets[0] = (int)(mFx - (data.N * 3));
                 mTargets[1] = (int)(mTargets[1] + data.N * 2.1f);
             }
-            else
+            else if (mTargets.Count == 1)
             {
                 mTargets.Add((int)((mTargets[0] - mFx) * 0.7f + 5));
                 if (UnityEngine.Random.Range(0f, 1f) < 0.3f)
@@ -614,7 +614,7 @@ public class LMN
                 mTargets[0] = (int)(mFx - (data.N * 3));
                 mTargets[1] = (int)(mTargets[1] + data.N * 2.1);
             }
-            else
+            else if (mTargets.Count == 1)
             {
                 mTargets.Add((int)((mTargets[0] - mFx) * 0.7f + 5));
                 mTargets[0] = (int)mFx + UnityEngine.Random.Range(1, 3);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using KiiCorp.Cloud.Storage;
@@ -677,6 +678,25 @@ public class GameTests
 			Assert.NotSame(rates, asdfewq.mInstance.wqqqq1212.dsqwq);
 			Assert.Equal(1, GameQuestHandler.Instance.CheckList[0].m_state);
 			Assert.Contains("questTip1 <Quest_StarON>", play.Run("show"));
+		}
+	}
+
+	[Fact]
+	public void HeartsAreBoughtAfterTheLastStageIsWon()
+	{
+		using (Play play = PlayStage(12))
+		{
+			// The last stage won leaves the difficulty model no targets; hearts bought after it
+			MoveLine(play, (line, s) => { ClearFlag(GridFlag.Jelly | GridFlag.JellyDouble | GridFlag.Cage); foreach (Position p in line) Board.Grid[p.x, p.y] |= GridFlag.Jelly; });
+			play.Run("wait 20", "click NextBtn", "wait 10");
+			TextWriter stderr = Console.Error;
+			StringWriter errors = new StringWriter();
+			Console.SetError(errors);
+			GlobalVars.HeartCount = 0;
+			play.Run("click HeartBtn", "click Buy5HeartBtn", "wait 2");
+			Console.SetError(stderr);
+			Assert.Equal(5, GlobalVars.HeartCount);
+			Assert.DoesNotContain("Exception", errors.ToString());
 		}
 	}
 }
