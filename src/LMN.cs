@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class LMN 
@@ -108,7 +109,7 @@ public class LMN
             string[] vals = s.Split(' ');
             int n = int.Parse(vals[0]);
             int m = int.Parse(vals[1]);
-            float lam = float.Parse(vals[2]);
+            float lam = float.Parse(vals[2], CultureInfo.InvariantCulture);
             bool is_jump = vals[3] == "1";
             ppfessqs fail_tactics = Parseppfessqs(vals[4]);
             ppfessqs pass_tactics = Parseppfessqs(vals[5]);
@@ -140,7 +141,7 @@ public class LMN
             }
             else
             {
-                d.min = float.Parse(vals[0]);
+                d.min = float.Parse(vals[0], CultureInfo.InvariantCulture);
             }
             if (vals[1] == "NaN")
             {
@@ -148,7 +149,7 @@ public class LMN
             }
             else
             {
-                d.max = float.Parse(vals[1]);
+                d.max = float.Parse(vals[1], CultureInfo.InvariantCulture);
             }
             d.dv = int.Parse(vals[2]);
             mDVList.Add(d);

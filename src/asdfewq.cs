@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 public class asdfewq
 {
@@ -23,7 +24,7 @@ public class asdfewq
 		}
 		public string  ToString () 
 		{
-			return game_count.ToString () + ',' + qqffwewssz + ',' + rest_rate;
+			return game_count.ToString () + ',' + qqffwewssz + ',' + rest_rate.ToString (CultureInfo.InvariantCulture);
 		}
 	}
 	private static  asdfewq _mInstance;
@@ -226,11 +227,11 @@ public class asdfewq
 			return DateTime.Now;
 		}
 		string timeText = PlayerPrefs.GetString (lastPassStageTimeKey);
-		return DateTime.Parse (timeText);
+		return DateTime.Parse (timeText, CultureInfo.InvariantCulture);
 	}
 	private void  SetLastPassStageTime (DateTime t) 
 	{
-		PlayerPrefs.SetString (lastPassStageTimeKey, t.ToString ());
+		PlayerPrefs.SetString (lastPassStageTimeKey, t.ToString (CultureInfo.InvariantCulture));
 	}
 	private DateTime  GetFirstPlayTime () 
 	{
@@ -239,13 +240,13 @@ public class asdfewq
 			return DateTime.Now;
 		}
 		string timeText = PlayerPrefs.GetString (firstPlayTimeKey);
-		return DateTime.Parse (timeText);
+		return DateTime.Parse (timeText, CultureInfo.InvariantCulture);
 	}
 	public static void  qqsdfwerfdss () 
 	{
 		if (!PlayerPrefs.HasKey (firstPlayTimeKey)) 
 		{
-			PlayerPrefs.SetString (firstPlayTimeKey, DateTime.Now.ToString ());
+			PlayerPrefs.SetString (firstPlayTimeKey, DateTime.Now.ToString (CultureInfo.InvariantCulture));
 		}
 	}
 	public int  qqasdwqfz () 
@@ -289,7 +290,7 @@ public class asdfewq
 			for (int i = 0; i < entries.Length; ++i) 
 			{
 				string[] cmpts = entries[i].Split (',');
-				tacticStats.Add (int.Parse (cmpts[0]), new asdfewq.qqasadwewq (int.Parse (cmpts[1]), int.Parse (cmpts[2]), float.Parse (cmpts[3])));
+				tacticStats.Add (int.Parse (cmpts[0]), new asdfewq.qqasadwewq (int.Parse (cmpts[1]), int.Parse (cmpts[2]), float.Parse (cmpts[3], CultureInfo.InvariantCulture)));
 			}
 		}
 	}

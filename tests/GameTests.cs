@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -678,6 +679,36 @@ public class GameTests
 			Assert.NotSame(rates, asdfewq.mInstance.wqqqq1212.dsqwq);
 			Assert.Equal(1, GameQuestHandler.Instance.CheckList[0].m_state);
 			Assert.Contains("questTip1 <Quest_StarON>", play.Run("show"));
+		}
+	}
+
+	[Fact]
+	public void UnderACommaLocaleTacticStatsAndPassTimesReadBack()
+	{
+		// A stage given up with half its moves spent keeps the tactic's rest rate for the next start
+		using (Play play = PlayStage(2))
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			MoveLine(play, (line, s) => { });
+			Board.StepLimit = 10;
+			play.Run("click QuitBtn", "wait 1", "click GiveUpBtn", "wait 3");
+			int tactic = int.Parse(asdfewq.mInstance.lastTactic.Substring(10));
+			float rate = asdfewq.mInstance.qqadwerfddxzznb(tactic);
+			Assert.NotEqual(0, rate % 1);
+			play.Restart();
+			Assert.Equal(rate, asdfewq.mInstance.qqadwerfddxzznb(tactic));
+		}
+		// The last pass saved in an earlier session; the stage is won
+		using (Play play = PlayStage(2))
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			PlayerPrefs.SetString("LastPassStageTime", new DateTime(2020, 1, 31).ToString(CultureInfo.InvariantCulture));
+			for (int i = 0; i < 10 && GameLogic.Singleton.GetScore() < GlobalVars.CurStageData.StarScore[0]; i++)
+			{
+				StripedMove(play);
+			}
+			string end = play.Run("wait 20", "show");
+			Assert.Contains("WinScore", end);
 		}
 	}
 
