@@ -216,7 +216,7 @@ public class GameQuestCheck {
                         m_state = -1;
                     }
                 }
-                else if (type == GameEventType.finishMove)
+                else if (type == GameEventType.finishMove && m_conditionValue <= GameLogic.Singleton.m_currentStep)
                 {
                     m_state = 1;
                 }
@@ -232,7 +232,7 @@ public class GameQuestCheck {
                         m_state = -1;
                     }
                 }
-                else if (type == GameEventType.finishMove)
+                else if (type == GameEventType.finishMove && m_conditionValue <= GameLogic.Singleton.m_currentStep)
                 {
                     m_state = 1;
                 }

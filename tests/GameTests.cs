@@ -682,6 +682,30 @@ public class GameTests
 		}
 	}
 
+	static LevelQuest Quest(LevelQuestTargetType target)
+	{
+		return new LevelQuest { m_condition = ConditionType.withInStep, m_conditionValue = 10, m_target = target, m_blockColor = CapsColor.Random, m_blockType = BlockType.nut, m_icon = "Quest_Eat", m_des = "Quest_Eat" };
+	}
+
+	[Fact]
+	public void QuestsNotToEatOrUseWithinMovesStayOpenBeforeTheirLastMove()
+	{
+		using (Play play = PlayStage(2, p =>
+		{
+			LevelQuestDatas quests = ScriptableObject.CreateInstance<LevelQuestDatas>();
+			quests.m_quests = (LevelQuestGroup[])DataManager.Instance.m_levelQuests.m_quests.Clone();
+			quests.m_quests[1] = new LevelQuestGroup { m_quest = new[] { Quest(LevelQuestTargetType.notEat), Quest(LevelQuestTargetType.notUse) } };
+			DataManager.Instance.m_levelQuests = quests;
+		}))
+		{
+			// One move of the ten: neither quest is met or failed yet
+			MoveLine(play, (line, s) => { });
+			string screen = play.Run("show");
+			Assert.Contains("questTip1 <Quest_Star>", screen);
+			Assert.Contains("questTip2 <Quest_Star>", screen);
+		}
+	}
+
 	[Fact]
 	public void UnderACommaLocaleTacticStatsAndPassTimesReadBack()
 	{
