@@ -68,7 +68,7 @@ public class StageColorMode
     /// <summary>
     /// Uses the first breakpoint pair with processPoints[i] &lt;= process &lt;= processPoints[i+1],
     /// or segment 0 when none match; e.g. points 0,0.5,1 and process 0.7 give segment 1, so each
-    /// bound becomes the pair of its values at indices 1 and 2.
+    /// bound becomes the pair of its values at indices 1 and 2, and segmentProcess is 0.4.
     /// </summary>
     private void UpdateRangeSegment(float process)
     {
@@ -86,6 +86,7 @@ public class StageColorMode
                 break;
             }
         }
+        segmentProcess = (process - processPoints[segment]) / (processPoints[segment + 1] - processPoints[segment]);
         // Each argument is "begin,end" for one bound; an index past that bound's list turns that
         // half into NaN.
         SetRanges(Get_h_max(segment) + "," + Get_h_max(segment + 1), Get_n_min(segment) + "," + Get_n_min(segment + 1), Get_n_max(segment) + "," + Get_n_max(segment + 1), Get_e_min(segment) + "," + Get_e_min(segment + 1), Get_e_max(segment) + "," + Get_e_max(segment + 1), Get_ve_min(segment) + "," + Get_ve_min(segment + 1), Get_ve_max(segment) + "," + Get_ve_max(segment + 1), Get_vve_min(segment) + "," + Get_vve_min(segment + 1));
@@ -378,23 +379,24 @@ public class StageColorMode
 
     /// <summary>
     /// Indexed by level 0–4: rangeBegin and rangeEnd hold the bounds at the two ends of the current
-    /// segment, ranges the interpolated result.
+    /// segment, ranges the interpolated result; segmentProcess is the progress within that segment.
     /// </summary>
     ValueRange[] rangeBegin = new ValueRange[5];
     ValueRange[] rangeEnd = new ValueRange[5];
     ValueRange[] ranges = new ValueRange[5];
+    float segmentProcess;
 
     /// <summary>
-    /// Re-picks the segment, then lerps each bound by process, which Mathf.Lerp clamps to 0..1;
-    /// e.g. begin max 10, end max 20 and process 0.3 give max 13.
+    /// Re-picks the segment, then lerps each bound by segmentProcess, which Mathf.Lerp clamps to
+    /// 0..1; e.g. begin max 10, end max 20 and progress 0.3 of a segment 0..1 give max 13.
     /// </summary>
     private void UpdateRanges(float process)
     {
         UpdateRangeSegment(process);
         for (int i = 0; i < ranges.Length; i++)
         {
-            ranges[i].min = UnityEngine.Mathf.Lerp(rangeBegin[i].min, rangeEnd[i].min, process);
-            ranges[i].max = UnityEngine.Mathf.Lerp(rangeBegin[i].max, rangeEnd[i].max, process);
+            ranges[i].min = UnityEngine.Mathf.Lerp(rangeBegin[i].min, rangeEnd[i].min, segmentProcess);
+            ranges[i].max = UnityEngine.Mathf.Lerp(rangeBegin[i].max, rangeEnd[i].max, segmentProcess);
         }
     }
 

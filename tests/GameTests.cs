@@ -707,6 +707,23 @@ public class GameTests
 	}
 
 	[Fact]
+	public void TheColourRangesMeetWhereTheTacticsSegmentsMeet()
+	{
+		using (Play play = PlayStage(2, p => asdfewq.mInstance.sdsdssdsd2("TestTactic7")))
+		{
+			// Half the moves spent ends the first segment (0 to 0.5); three quarters lie in the second
+			DifficultyType start = DifficultyManager.mInstance.mDifficulty;
+			Board.StepLimit = 10;
+			asdfewq.mInstance.RefreshD();
+			string end = asdfewq.mInstance.wqqqq1212.GetDebugRange();
+			DifficultyManager.mInstance.mDifficulty = start;
+			Board.StepLimit = 5;
+			asdfewq.mInstance.RefreshD();
+			Assert.Equal(end, asdfewq.mInstance.wqqqq1212.GetDebugRange());
+		}
+	}
+
+	[Fact]
 	public void UnderACommaLocaleTacticStatsAndPassTimesReadBack()
 	{
 		// A stage given up with half its moves spent keeps the tactic's rest rate for the next start
