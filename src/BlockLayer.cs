@@ -7,5 +7,5 @@ public enum BlockLayer
 	BLOCK_ADD_COLOR = 3 , //direct child
     BLOCK_FOREST = 4,   //direct child
     BLOCK_COUNT_DOWN = 6 ,
-	BLOCK_HIGH_LIGHT = 4 ,
+	BLOCK_HIGH_LIGHT = 5 ,
 }
