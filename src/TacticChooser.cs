@@ -106,7 +106,7 @@ public class TacticChooser
         //是否可用这一模式
         public bool IsCanUse(float interval_day, int usedTimes)
         {
-            if (usedTimes > mMaxModeCount)
+            if (usedTimes >= mMaxModeCount)
                 return false;
             if (interval_day >= mMinDays && interval_day <= mMaxDays)
             {

@@ -646,7 +646,7 @@ public class UIGameHead : UIWindow
             if (whiteNum1 > 0)
             {
                 UILabel label = UIToolkits.FindChild(clearChocoBoard.transform, "WhiteChocoNum").GetComponent<UILabel>();
-                label.text = (whiteNum1 * 2).ToString();
+                label.text = whiteNum1.ToString();
                 uiItemList.Add("WhiteChocoIcon");
                 whiteIcon.SetActive(true);
                 whiteIcon.transform.LocalPositionX(0);
@@ -750,9 +750,9 @@ public class UIGameHead : UIWindow
                 }
             }
 
-            // Three slots sit at -gap, 0 and gap. Two slots place roots 0 and 1 at plus and minus
-            // gap / 2 with integer division (75 in the header, 40 elsewhere). A single slot is
-            // centred at the first index with a positive count.
+            // Three slots sit at -gap, 0 and gap. Two slots place the shown roots, in index order,
+            // at minus and plus gap / 2 with integer division (75 in the header, 40 elsewhere). A
+            // single slot is centred at the first index with a positive count.
             if(needcount == 3)
             {
                 int gap = is_in_gamehead ? 120 : 80;
@@ -763,8 +763,8 @@ public class UIGameHead : UIWindow
             else if(needcount == 2)
             {
                 int gap = is_in_gamehead ? 150 : 80;
-                collectRoot[0].transform.LocalPositionX(-gap / 2);
-                collectRoot[1].transform.LocalPositionX(gap / 2);
+                collectRoot[GlobalVars.CurStageData.CollectCount[0] > 0 ? 0 : 1].transform.LocalPositionX(-gap / 2);
+                collectRoot[GlobalVars.CurStageData.CollectCount[2] > 0 ? 2 : 1].transform.LocalPositionX(gap / 2);
             }
             else if(needcount == 1)
             {

@@ -60,7 +60,7 @@ public class ppfessqs
         }
     }
 
-    public string ToString()
+    public override string ToString()
     {
         string s = string.Empty;
         for (int i = 0; i < data.Count; ++i)
