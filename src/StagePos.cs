@@ -40,7 +40,7 @@ public class StagePos : MonoBehaviour {
 		int maxIndex = (int)(max * tex.height);
 		for(int i = minIndex; i < maxIndex; i++){
 			int firstIndex = -1;
-			int lastIndex = -1;
+			int lastIndex = tex.width;
 
 			for ( int x = 0; x < tex.width; x++){
 				if(tex.GetPixel(x,i).a > 0.5f){
@@ -79,7 +79,7 @@ public class StagePos : MonoBehaviour {
 	private float getX(float y,Texture2D tex){
 		int index = (int)(y * tex.height);
 		int firstIndex = -1;
-		int lastIndex = -1;
+		int lastIndex = tex.width;
 		
 		for ( int x = 0; x < tex.width; x++){
 			if(tex.GetPixel(x,index).a > 0.5f){
@@ -101,10 +101,10 @@ public class StagePos : MonoBehaviour {
 		Vector3 pos = getPosByDis(lerp * m_totalLen);
 		pos.z = 0;
 		GameObject obj = GameObject.Find("Stage"+stage);
-		FlipMap f = obj.GetComponent<FlipMap>();
-		f.m_moveOffset = new Vector3(pos.x <= 0.5f? -100:100,0,0);
-		pos = this.transform.TransformPoint(pos + new Vector3(-0.5f,0,0));
 		if(obj != null){
+			FlipMap f = obj.GetComponent<FlipMap>();
+			f.m_moveOffset = new Vector3(pos.x <= 0.5f? -100:100,0,0);
+			pos = this.transform.TransformPoint(pos + new Vector3(-0.5f,0,0));
 			pos = obj.transform.parent.InverseTransformPoint(pos);
 			pos.y = 2.64f;
 			pos.z -= 6f;
@@ -119,9 +119,9 @@ public class StagePos : MonoBehaviour {
 
 		GameObject obj = GameObject.Find("Stage"+stage);
 		Debug.Log(x);
-		FlipMap f = obj.GetComponent<FlipMap>();
-		f.m_moveOffset = new Vector3(x <= 0.5f? -100:100,0,0);
 		if(obj != null){
+			FlipMap f = obj.GetComponent<FlipMap>();
+			f.m_moveOffset = new Vector3(x <= 0.5f? -100:100,0,0);
 			pos = obj.transform.parent.InverseTransformPoint(pos);
 			pos.y = 2.64f;
 			obj.transform.localPosition = pos;

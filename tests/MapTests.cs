@@ -183,6 +183,24 @@ public class MapTests
 	}
 
 	[Fact]
+	public void PlacingStagesOnTheRoadSkipsStagesMissingFromTheScene()
+	{
+		using (Play play = Start())
+		{
+			GameObject road = new GameObject("Road");
+			road.AddComponent<MeshFilter>();
+			road.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { mainTexture = new Texture2D(4, 4) };
+			road.AddComponent<CustomMesh>();
+			StagePos stages = road.AddComponent<StagePos>();
+			stages.m_stageBegin = 100;
+			stages.m_stageEnd = 102;
+			stages.position();
+			stages.m_splitByDis = false;
+			stages.position();
+		}
+	}
+
+	[Fact]
 	public void AStoryStageIsUnlockedWithAGoldKeyBoughtWithGold()
 	{
 		using (Play play = Start())
