@@ -225,12 +225,12 @@ public class UINoMoreHearts : UIWindow
         }
     }
     /// <summary>
-    /// Same gold threshold as buy5Heart1, but it uses type 0, passes the discount flag, and falls
-    /// back only to the store panel.
+    /// Like buy5Heart1, but the gold needed is the price shown (45 with the discount), it uses type
+    /// 0, passes the discount flag, and falls back only to the store panel.
     /// </summary>
     void buyMaxHeart()
     {
-        if ((int)DataManager.Instance.Gold >= 60)
+        if ((int)DataManager.Instance.Gold >= (m_isDiscount ? 45 : 60))
         {
             UIBuyConnect.Instance.show("", "heart", 0, onBuyHeart, 0, m_isDiscount);
         }

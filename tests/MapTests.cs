@@ -183,6 +183,26 @@ public class MapTests
 	}
 
 	[Fact]
+	public void TheDiscountedHeartsAreBoughtOnceTheGoldReachesTheirPrice()
+	{
+		using (Play play = Start())
+		{
+			File.WriteAllText(Path.Combine(play.DataPath, "facebook_graph.json"), "{\"me\":\"200\",\"users\":{\"200\":{\"name\":\"Ann\",\"friends\":[]}}}");
+			File.WriteAllText(Path.Combine(play.DataPath, "kii_store.json"), "{\"players\":{\"fb200\":{\"level\":1,\"cLevel\":1,\"gold\":40,\"device\":\"" + SystemInfo.deviceUniqueIdentifier + "\"}}}");
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2", "click PlayBtn", "wait 3");
+			NoHearts(0);
+			Assert.Contains("coinNum: \"45\"", play.Run("click Stage1", "show"));
+			// Five coins more, as from a gold pack: the 45 coins are there
+			DataManager.Instance.addGold(5);
+			DataManager.Instance.addLocalGold(5);
+			play.Run("click Buy5HeartBtn", "wait 2");
+			Assert.False(UIStorePanel.Instance.IsShow);
+			Assert.Equal(5, GlobalVars.HeartCount);
+			Assert.Equal(0, DataManager.Instance.Gold);
+		}
+	}
+
+	[Fact]
 	public void PlacingStagesOnTheRoadSkipsStagesMissingFromTheScene()
 	{
 		using (Play play = Start())
