@@ -66,9 +66,9 @@ public class UICloudsDropItems : MonoBehaviour {
 		}else{//没有存储
 		}
 
-		if (newDay == true) {
+		if (newDay == true && vecArray.Count > 0) {
 			Random.seed = System.DateTime.Now.Second;
-			int randomi=Random.Range(1,vecArray.Count);
+			int randomi=Random.Range(1,vecArray.Count+1);
 			m_insTransform.localPosition=vecArray[randomi-1];
 		}
 
@@ -78,7 +78,7 @@ public class UICloudsDropItems : MonoBehaviour {
 	{
 		AchiveState achieve = DataManager.Instance.getAchivementState(AchievementType.CloudChaser);
 		
-		GlobalVars.CloudCollectNum++;
+		GlobalVars.CloudCollectNum = Mathf.Min(GlobalVars.CloudCollectNum + 1, 10);
 
 		SaveDataInJson.Instance.SetInt("CollectGoldCloudNum",GlobalVars.CloudCollectNum);
 
@@ -103,7 +103,6 @@ public class UICloudsDropItems : MonoBehaviour {
 		SaveDataInJson.Instance.SetString("EveryDayGoldCloud", LoginManager.Instance.ServerTime.ToString());
 		if (SaveDataInJson.Instance.HasKeyInt("CollectGoldCloudNum")) {
 			int num=SaveDataInJson.Instance.GetInt("CollectGoldCloudNum");
-			num=num+1;
 			if (num >= 10) {
 				num=10;
 			}

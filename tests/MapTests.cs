@@ -376,7 +376,7 @@ public class MapTests
 		using (Play play = Start())
 		{
 			play.Run("click PlayBtn", "wait 3", "click GoldCloud", "wait 2");
-			Assert.True(GlobalVars.CloudCollectNum >= 1);
+			Assert.Equal(1, GlobalVars.CloudCollectNum);
 			Assert.Equal(GlobalVars.CloudCollectNum, DataManager.Instance.getAchivementState(AchievementType.CloudChaser).m_target);
 			Assert.Equal(155, DataManager.Instance.Gold);
 			Assert.Null(GameObject.Find("GoldCloud"));
