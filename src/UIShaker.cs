@@ -35,8 +35,6 @@ public class UIShaker {
 		m_bStart = true;
 		m_lastShakeDir = 1;
 		m_shakeInterval = 1.0f / frequency;
-		
-		m_lastShakePos = Vector2.zero;
 	}
 	
 	public void Update()

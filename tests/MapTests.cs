@@ -385,4 +385,22 @@ public class MapTests
 			Assert.Equal(1, DataManager.Instance.getAchivementState(AchievementType.WindMill).m_target);
 		}
 	}
+
+	[Fact]
+	public void AShakeStartedDuringAnotherPutsTheCameraBack()
+	{
+		using (Play play = Start())
+		{
+			Transform camera = new GameObject("ShakenCamera").transform;
+			UIShaker shaker = new UIShaker();
+			shaker.ShakeTransforms = new Transform[] { camera };
+			play.Run("wait 1");
+			shaker.AddAShake(0.3f, 1f, 20f);
+			shaker.Update();
+			Assert.NotEqual(Vector3.zero, camera.localPosition);
+			shaker.AddAShake(0.3f, 0f, 20f);
+			shaker.Update();
+			Assert.Equal(Vector3.zero, camera.localPosition);
+		}
+	}
 }
