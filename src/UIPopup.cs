@@ -89,6 +89,9 @@ public class UIPopup : MonoBehaviour
 	}
 
 	private void close() {
+		if (m_isShow) {
+			return;
+		}
 		m_okCallback = null;
 		m_cancelCallback = null;
 		m_tween.HideEffect(onTweenOver);

@@ -403,4 +403,18 @@ public class MapTests
 			Assert.Equal(Vector3.zero, camera.localPosition);
 		}
 	}
+
+	[Fact]
+	public void APopupOpenedFromTheOkOfAnotherKeepsItsCallback()
+	{
+		using (Play play = Start())
+		{
+			bool second = false;
+			UIPopup.Instance.show("first", true, () => UIPopup.Instance.show("second", false, () => second = true));
+			play.Run("click PopupYes", "wait 1");
+			Assert.Contains("PopupText: \"second\"", play.Run("show"));
+			play.Run("click PopupOK", "wait 1");
+			Assert.True(second);
+		}
+	}
 }
