@@ -227,6 +227,7 @@ public class SkillPanelTutorial : MonoBehaviour {
 
     void setHand(GameObject go)
     {
+        m_hand.gameObject.SetActive(true);
         m_hand.localPosition = go.transform.localPosition;
     }
 

@@ -119,6 +119,25 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void TheSkillTutorialShowsItsHandAtTheCellTheUpgradeAndTheEquip()
+	{
+		using (Play play = Start(3))
+		{
+			// The first skill's tutorial, as it opens once the player reaches its stage
+			UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().m_stUI.m_skillLevel = 3;
+			SaveDataInJson.Instance.SetInt("skillFtue", 2);
+			Transform hand = UISkill.Instance.m_toturial.m_hand;
+			Assert.Contains("(TutorialMoonBtn)", play.Run("click SkillBtn", "wait 2", "show"));
+			play.Run("click TutorialMoonBtn", "wait 2");
+			Assert.True(hand.gameObject.activeSelf);
+			play.Run("click TutorialCellBtn", "wait 2");
+			Assert.True(hand.gameObject.activeSelf);
+			play.Run("click TutorialUpgradeBtn", "wait 3");
+			Assert.True(hand.gameObject.activeSelf);
+		}
+	}
+
+	[Fact]
 	public void AFinishedAchievementIsClaimedOnceThroughTheServer()
 	{
 		using (Play play = Start())
