@@ -89,7 +89,7 @@ public class CapsAppLaugher : MonoBehaviour
         }
         else if (from.Equals("game") && to.Equals("main"))
         {
-            return "UiText_loading_login_start";
+            return "UiText_loading_stage_map";
         }
         else if (from.Equals("main") && to.Equals("login"))
         {

@@ -85,7 +85,7 @@ public class UIAchivePanel : MonoBehaviour
 		}
 		m_cells[i].m_hand.SetActive(true);
         // 让后几个可以反弹
-        i = Mathf.Min(i, m_displayList.Count - 4);
+        i = Mathf.Max(0, Mathf.Min(i, m_displayList.Count - 4));
 		Vector3 pos = m_dragPanel.transform.localPosition;
 		pos.y = m_gridStartPos.x + i * m_grid.cellHeight;
 		m_dragPanel.transform.localPosition = pos;

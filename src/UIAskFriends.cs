@@ -47,6 +47,10 @@ public class UIAskFriends : MonoBehaviour
         m_tween.ShowEffect();
         m_isShow = true;
 
+        foreach (UIFriendCell cell in m_cells)
+        {
+            GameObject.Destroy(cell.gameObject);
+        }
         m_cells.Clear();
 
 		m_collider.enabled = false;

@@ -104,7 +104,7 @@ public class UIEvaluation : UIWindow
 		}));
 
 		uiwindow.ShowWindow();
-		CapsApplication.Singleton.BlurGameArea(false);
+		CapsApplication.Singleton.BlurGameArea(true);
 	}
 
 	public UIEvaluation()

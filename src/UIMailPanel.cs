@@ -60,6 +60,10 @@ public class UIMailPanel : MonoBehaviour
         {
             m_loading.SetActive(false);
             m_list.SetActive(true);
+            foreach (UIMailCell cell in m_cells)
+            {
+                Destroy(cell.gameObject);
+            }
             m_cells.Clear();
 
             LoginManager.Instance.refreshRequset();

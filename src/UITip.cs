@@ -52,12 +52,13 @@ public class UITip : MonoBehaviour
 	{
 		m_tipAnchor.SetActive(true);
 		m_tipText.text = text;
-		StartCoroutine(startToHide());
+		StopCoroutine("startToHide");
+		StartCoroutine("startToHide");
 	}
 	
 	public void hide()
 	{
-		StopCoroutine(startToHide());
+		StopCoroutine("startToHide");
 		m_tipAnchor.SetActive(false);
 	}
 	
