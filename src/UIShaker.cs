@@ -35,6 +35,12 @@ public class UIShaker {
 		m_bStart = true;
 		m_lastShakeDir = 1;
 		m_shakeInterval = 1.0f / frequency;
+		
+		foreach(Transform t in ShakeTransforms)
+		{
+			t.localPosition = new Vector3(t.localPosition.x - m_lastShakePos.x, t.localPosition.y - m_lastShakePos.y, t.localPosition.z);
+		}
+		m_lastShakePos = Vector2.zero;
 	}
 	
 	public void Update()
