@@ -6,6 +6,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Text;
 using System;
+using System.Collections.Concurrent;
 
 public class KiiRest
 {
@@ -53,8 +54,8 @@ public class KiiRest
     private string m_appid;
     private string m_appkey;
     private string m_url;
-    private string m_pwd = "12345678";
-    private Queue<KiiCallbackItem> m_callbackqueue = new Queue<KiiCallbackItem>();
+    private string m_pwd;
+    private ConcurrentQueue<KiiCallbackItem> m_callbackqueue = new ConcurrentQueue<KiiCallbackItem>();
 
     public bool IsLogin { get; set; }
     public long Unix { get; set; }
@@ -89,6 +90,7 @@ public class KiiRest
                 break;
         }
         KiiToken = PlayerPrefs.GetString("kiitoken", string.Empty);
+        m_pwd = PlayerPrefs.GetString("kiipwd", string.Empty);
     }
 
     public void Register()
@@ -338,7 +340,7 @@ public class KiiRest
                 m_callbackqueue.Enqueue(new KiiCallbackItem()
                 {
                     Callback = callback,
-                    Paras = null,
+                    Paras = new object[] { null },
                 });
             }
             else
@@ -365,9 +367,9 @@ public class KiiRest
     /// </summary>
     public void Update()
     {
-        if (m_callbackqueue.Count > 0)
+        KiiCallbackItem call;
+        if (m_callbackqueue.TryDequeue(out call))
         {
-            KiiCallbackItem call= m_callbackqueue.Dequeue();
             call.Callback.DynamicInvoke(call.Paras);
         }
     }
@@ -392,7 +394,7 @@ public class KiiRest
                 m_callbackqueue.Enqueue(new KiiCallbackItem()
                 {
                     Callback = callback,
-                    Paras = null,
+                    Paras = new object[] { null },
                 });
             }
             else
@@ -436,7 +438,7 @@ public class KiiRest
                 m_callbackqueue.Enqueue(new KiiCallbackItem()
                 {
                     Callback = callback,
-                    Paras = null,
+                    Paras = new object[] { null },
                 });
             }
             else
@@ -479,7 +481,13 @@ public class KiiRest
         if (!IsLogin)
         {
             //先登录
-            Login(null);
+            Login((res) =>
+            {
+                if (res == null)
+                    callback(null);
+                else
+                    QueryBucket(name, query, type, callback, groupId);
+            });
             return;
         }
 
@@ -560,7 +568,7 @@ public class KiiRest
     /// <param name="callback"></param>
     public void Login(Action<JsonData> callback)
     {
-        Login("10000",callback);
+        Login(PlayerPrefs.GetString("kiiaccount", string.Empty), callback);
     }
 
     private void CreateBucket(BucketType type, string name,JsonData data, Action<JsonData> callback = null, string groupId = "")
@@ -605,10 +613,26 @@ public class KiiRest
         {
                 CreateUserId((iddata) =>
                 {
+                    if (iddata == null)
+                    {
+                        m_callbackqueue.Enqueue(new KiiCallbackItem()
+                        {
+                            Callback = callback,
+                            Paras = null,
+                        });
+                        return;
+                    }
                     string uid = iddata["returnedValue"].ToString();
+                    m_pwd = Guid.NewGuid().ToString("N");
+                    PlayerPrefs.SetString("kiiaccount", uid);
+                    PlayerPrefs.SetString("kiipwd", m_pwd);
                     Register(uid, (p) =>
                         {
-                            return;
+                            Login(uid, (res) =>
+                            {
+                                PlayerPrefs.SetString("kiitoken", KiiToken);
+                                callback();
+                            });
                         });
 
                 });
@@ -616,6 +640,7 @@ public class KiiRest
         else
         {
             IsLogin = true;
+            callback();
         }
     }
 
@@ -730,6 +755,16 @@ public class KiiRest
         catch (Exception ex)
         {
             Debug.LogException(ex);
+            KiiAsyncRequestState state = result.AsyncState as KiiAsyncRequestState;
+            if (state.Callback != null)
+            {
+                m_callbackqueue.Enqueue(new KiiCallbackItem()
+                    {
+                        Callback = state.Callback,
+                        Paras = new object[] { null },
+                    }
+               );
+            }
         }
     }
 }

@@ -316,6 +316,99 @@ public class LoginTests
 		}
 	}
 
+	// The cloud's REST client of this device, on the save's settings
+	static KiiRest Rest()
+	{
+		KiiRest rest = new KiiRest();
+		rest.Init("game", "key", "us");
+		return rest;
+	}
+
+	// Runs the REST client's callbacks until done, five seconds at most
+	static void Pump(KiiRest rest, Func<bool> done)
+	{
+		for (int i = 0; i < 500 && !done(); i++)
+		{
+			rest.Update();
+			System.Threading.Thread.Sleep(10);
+		}
+	}
+
+	[Fact]
+	public void ARestDeviceAccountIsCreatedAndSignedInAndItsTokenKept()
+	{
+		using (Play play = Start())
+		{
+			KiiRest rest = Rest();
+			bool done = false;
+			rest.LoginOrCreateUser(() => done = true);
+			Pump(rest, () => done);
+			Assert.True(rest.IsLogin);
+			Assert.False(string.IsNullOrEmpty(rest.KiiToken));
+			Assert.Equal(rest.KiiToken, PlayerPrefs.GetString("kiitoken"));
+		}
+	}
+
+	[Fact]
+	public void ARestSignInWithoutTheTokenUsesTheDevicesOwnAccount()
+	{
+		using (Play play = Start())
+		{
+			KiiRest first = Rest();
+			bool done = false;
+			first.LoginOrCreateUser(() => done = true);
+			Pump(first, () => done);
+			PlayerPrefs.DeleteKey("kiitoken");
+			KiiRest again = Rest();
+			again.Login(r => done = false);
+			Pump(again, () => !done);
+			Assert.True(again.IsLogin);
+			Assert.Equal(first.UserId, again.UserId);
+		}
+	}
+
+	[Fact]
+	public void AFailedRestSignInAnswersItsCaller()
+	{
+		using (Play play = Start())
+		{
+			KiiRest rest = Rest();
+			bool called = false;
+			rest.Login(r => called = r == null);
+			Pump(rest, () => called);
+			Assert.True(called);
+			Assert.False(rest.IsLogin);
+		}
+	}
+
+	[Fact]
+	public void ARestQueryBeforeSignInAnswersItsCaller()
+	{
+		using (Play play = Start())
+		{
+			KiiRest rest = Rest();
+			bool called = false;
+			rest.QueryVersion(v => called = v == null);
+			Pump(rest, () => called);
+			Assert.True(called);
+		}
+	}
+
+	[Fact]
+	public void AFailedRestQueryAnswersItsCallerWithNothing()
+	{
+		using (Play play = Start())
+		{
+			PlayerPrefs.SetString("kiitoken", "expired");
+			KiiRest rest = Rest();
+			rest.LoginOrCreateUser(() => { });
+			bool called = false;
+			rest.QueryVersion(v => called = v == null);
+			Pump(rest, () => called);
+			Assert.True(called);
+		}
+	}
+
 	[Fact]
 	public void ADeviceClockHalfAnHourOffTheServerOpensTheClockCheck()
 	{
