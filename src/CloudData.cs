@@ -1,7 +1,7 @@
 /*
  * Wraps cloud KiiObjects for a level result, a player's overall progress, an achievement case and
  * a social friend. Each wrapper copies the stored keys into typed properties when constructed, and
- * writes them back before an asynchronous Save. When a level save returns, it pushes newer
+ * writes them back before an asynchronous Save. When a level save succeeds, it pushes newer
  * unlocked-stage counts and per-stage arrays from GlobalVars into CloudStore.Instance.Progress and
  * saves that as well. Progress keeps its per-stage stars and scores as comma-joined strings. The
  * remaining classes are plain records for announcements, versions and remote settings.
@@ -63,10 +63,13 @@ public class CloudLevelData {
 		m_gamedata["userAccount"] = UserNumAccount;
 
 		m_gamedata.Save ((data ,err)=>{
-			
+			if(err != null){
+				Debug.LogError(err);
+				return;
+			}
 			Debug.Log("[kiicloud]Save Level ["+Level+"]  star["+Star+"]  score["+Score+"]");
 
-			// Once the save returns, progress that lags the local unlocked count (for example 5
+			// Once the save succeeds, progress that lags the local unlocked count (for example 5
 			// against 7) takes 7 plus the local star and score arrays and is saved; otherwise it
 			// is left alone.
 			if(CloudStore.Instance.Progress.AvailabeLevel<GlobalVars.AvailabeStageCount)
@@ -225,8 +228,7 @@ public class CloudSocialUserData
 		m_platformFriend = data;
 
 		UserNumAccount = data["userAccount"].ToString();
-		// Platform id is read from the key "plateformId".
-		PlatformId = data["plateformId"].ToString();
+		PlatformId = data["platformId"].ToString();
 		DisplayName = data["displayName"].ToString();
 	}
 

@@ -195,31 +195,35 @@ public class CloudStore
                                                                }
                                                                callback(this.State);
                                                            });
-                                    
-                                    QueryApplicationBucket("JellyCraftGameEmailBucket",
-                                        KiiClause.Equals("email", email),
-                                        delegate(KiiQueryResult<KiiObject> existemail, KiiBucket emailbucket)
-                                        {
-                                            if (existemail != null && existemail.Count == 0)
-                                            {
-		                                        KiiObject emailobj = emailbucket.NewKiiObject();
-		                                        emailobj["email"] = email;
-		                                        emailobj["userNumAccount"] = UserNumAccount;
-		                                        emailobj.Save(delegate(KiiObject e, Exception emailerr)
-		                                            {
-		                                                if (emailerr == null)
-		                                                {
-		                                                    Debug.Log("[kiicloud] save email: " + email + " success!");
-                                                            PlayerPrefs.SetString("kiiEmail", email);
-		                                                }
-		                                                else
-		                                                {
-		                                                    Debug.LogException(emailerr);
-		                                                }
-		                                            });
-                                            }
-                                        });
                                 }
+                                else
+                                {
+                                    this.State = existmac != null ? KiiState.BindEmailSuccess : KiiState.DeleteMacAddressError;
+                                    callback(this.State);
+                                }
+                                QueryApplicationBucket("JellyCraftGameEmailBucket",
+                                    KiiClause.Equals("email", email),
+                                    delegate(KiiQueryResult<KiiObject> existemail, KiiBucket emailbucket)
+                                    {
+                                        if (existemail != null && existemail.Count == 0)
+                                        {
+		                                    KiiObject emailobj = emailbucket.NewKiiObject();
+		                                    emailobj["email"] = email;
+		                                    emailobj["userNumAccount"] = UserNumAccount;
+		                                    emailobj.Save(delegate(KiiObject e, Exception emailerr)
+		                                        {
+		                                            if (emailerr == null)
+		                                            {
+		                                                Debug.Log("[kiicloud] save email: " + email + " success!");
+                                                        PlayerPrefs.SetString("kiiEmail", email);
+		                                            }
+		                                            else
+		                                            {
+		                                                Debug.LogException(emailerr);
+		                                            }
+		                                        });
+                                        }
+                                    });
                             });
                 });
                 });
@@ -370,10 +374,19 @@ public class CloudStore
                                                                    obj["displayName"] = platformUserName;
                                                                    obj.Save(delegate(KiiObject data,Exception err)
                                                                             {
-                                                                                CurrentSocialplatformData.Name = data["displayName"].ToString();
-                                                                                CurrentSocialplatformData.PlatformId = data["platformId"].ToString();
-                                                                                KiiUser.CurrentUser["LastLoginplatform"] = (int)platform;
-                                                                                KiiUser.CurrentUser.Update();
+                                                                                if (err != null)
+                                                                                {
+                                                                                    Debug.LogException(err);
+                                                                                }
+                                                                                else
+                                                                                {
+                                                                                    CurrentSocialplatformData.Name = data["displayName"].ToString();
+                                                                                    CurrentSocialplatformData.PlatformId = data["platformId"].ToString();
+                                                                                    KiiUser.CurrentUser["LastLoginplatform"] = (int)platform;
+                                                                                    KiiUser.CurrentUser.Update();
+                                                                                }
+                                                                                if (callback != null)
+                                                                                    callback();
                                                                             });
                                                                }
                                                            }
@@ -674,6 +687,8 @@ public class CloudStore
         else
         {
             Debug.Log("Got error: " + www.error);
+            UserNumAccount = string.Empty;
+            callback();
         }
     }
 
@@ -856,7 +871,7 @@ public class CloudStore
             {
                 Debug.LogError("Failed to signup " + loginerr.ToString());
                 CloudException cex = loginerr as CloudException;
-                if (cex.Status == 400)
+                if (cex != null && cex.Status == 400)
                 {
                     this.State = KiiState.AccountPwdError;
                 }
@@ -1086,7 +1101,10 @@ public class CloudStore
         QueryApplicationBucket("JellyCraftGameConfigFileBucket", null, delegate(KiiQueryResult<KiiObject> result)
         {
             if (result == null)
+            {
+                callback();
                 return;
+            }
             Dictionary<string, int> index = ResourceManager.Index;
             int appVersion = int.Parse(GlobalVars.version);
             foreach (KiiObject data in result)
@@ -1123,6 +1141,7 @@ public class CloudStore
                     }
                 });
              }
+            callback();
         });
     }
 
@@ -1190,7 +1209,7 @@ public class CloudStore
                                                                                             CurrentLevelData = leveldata;
                                                                                         }
                                                                                         temp.Add(leveldata);
-                                                                                        leveldata.DisplayName = listfriends.FirstOrDefault(p => { return p.UserNumAccount == leveldata.UserNumAccount && p.PlatformId == leveldata.PlatformId; }).DisplayName;
+                                                                                        leveldata.DisplayName = listfriends.FirstOrDefault(p => { return p.UserNumAccount == leveldata.UserNumAccount; }).DisplayName;
                                                                                     }
                                                                                     temp = temp.OrderByDescending(p => { return p.Score; }).OrderByDescending(p => { return p.Star; }).ToList();
                                                                                     if (callback != null)
@@ -1282,7 +1301,7 @@ public class CloudStore
             }
             else
             {
-                callback(KiiState.EmailNotFound);
+                callback(string.IsNullOrEmpty(UserNumAccount) ? KiiState.LoginFailure : KiiState.EmailNotFound);
             }
         });
         

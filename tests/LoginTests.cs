@@ -117,6 +117,69 @@ public class LoginTests
 		}
 	}
 
+	// The e-mail window's register mode: the guest's cloud account takes this address and password
+	static void LinkEmail(Play play, string email)
+	{
+		play.Run("click EmailBtn", "type EmailInput " + email, "type PasswordInput secret", "type ConfirmInput secret", "click OKBtn", "wait 1");
+	}
+
+	[Fact]
+	public void ASecondEmailForTheSameAccountIsLinkedAndFound()
+	{
+		using (Play play = Start())
+		{
+			LinkEmail(play, "jo@example.com");
+			LinkEmail(play, "ann@example.com");
+			string screen = play.Run("show");
+			Assert.Contains("AccountLabel: \"ann@example.com\"", screen);
+			Assert.DoesNotContain("[UILoginWithEmail]", screen);
+			Assert.Contains(Store(play)["buckets"]["JellyCraftGameEmailBucket"].AsArray(), e => (string)e["email"] == "ann@example.com");
+		}
+	}
+
+	[Fact]
+	public void AFacebookUserNewToTheCloudIsKeptAndTheCallerAnswered()
+	{
+		using (Play play = Start())
+		{
+			LinkEmail(play, "jo@example.com");
+			bool done = false;
+			CloudStore.Instance.LoadOrCreateSocialplatformData(SocialPlatformEnum.Facebook, "200", "Ann", () => done = true);
+			play.Run("wait 1");
+			Assert.True(done);
+			Assert.Equal("Ann", CloudStore.Instance.CurrentSocialplatformData.Name);
+		}
+	}
+
+	[Fact]
+	public void AStagesRankingNamesTheFriendsFromTheCloud()
+	{
+		using (Play play = Start())
+		{
+			World(play, "{}", "{\"buckets\":{\"JellyCraftFacebookBucket\":[{\"userAccount\":\"7\",\"platformId\":\"300\",\"displayName\":\"Bob\"}],"
+				+ "\"JellyCraftGameLevelDataBucket\":[{\"Level\":1,\"Score\":900,\"StarNum\":3,\"userAccount\":\"7\"}]}}");
+			LinkEmail(play, "jo@example.com");
+			CloudStore.Instance.LoadOrCreateSocialplatformData(SocialPlatformEnum.Facebook, "200", "Ann");
+			play.Run("wait 1");
+			List<CloudLevelData> ranks = null;
+			CloudStore.Instance.GetLevelRankData(1, new List<SocialUser> { new SocialUser { Id = "300" } }, r => ranks = r);
+			play.Run("wait 1");
+			Assert.Equal("Bob", Assert.Single(ranks).DisplayName);
+		}
+	}
+
+	[Fact]
+	public void TheConfigDownloadAnswersItsCaller()
+	{
+		using (Play play = Start())
+		{
+			bool done = false;
+			CloudStore.Instance.TryToDownloadConfig(() => done = true);
+			play.Run("wait 1");
+			Assert.True(done);
+		}
+	}
+
 	[Fact]
 	public void FacebookConnectBindsTheGuestAndFetchesFriendsAndSwitchingUserAsksFirst()
 	{
