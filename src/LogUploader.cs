@@ -51,7 +51,7 @@ public class LogUploader:MonoBehaviour
         string platform = Application.platform.ToString();
         string deviceID = GlobalVars.GetDeviceID();
         string url = string.Format(urlformation, price, currency,
-            platform, deviceID, comment, other, GlobalVars.HeadStagePos, GlobalVars.version,System.DateTime.Now.ToString("yyyyMMdd_HH:mm:ss"));
+            platform, deviceID, System.Uri.EscapeDataString(comment), System.Uri.EscapeDataString(other), GlobalVars.HeadStagePos, GlobalVars.version,System.DateTime.Now.ToString("yyyyMMdd_HH:mm:ss"));
 
         this.mRequestBuff.Add(url);
     }

@@ -1053,6 +1053,8 @@ public class LoginManager : SynState
         catch (System.Exception ex)
         {
             Debug.Log("synerr " + ex.Message);
+            m_error = ex.Message;
+            moveNext();
         }
     }
     void addSyncData(JsonObject obj)
@@ -1697,7 +1699,7 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.SaveFile("ArkEncodingData");
         SaveDataInJson.Instance.SaveFile("ArkEncodingIntArrayData");
 
-        if (r.ReturnedValue.Has("success"))
+        if (((Hashtable)JSON.JsonDecode(r.ReturnedValue.GetString("returnedValue"))).ContainsKey("success"))
         {
             Application.Quit();
         }

@@ -379,6 +379,18 @@ public class LoginTests
 		}
 	}
 
+	[Fact]
+	public void AnUnreadableValueInTheCloudRecordEndsTheSyncAndTheMapOpens()
+	{
+		using (Play play = Start())
+		{
+			string guest = GlobalVars.GetDeviceID();
+			World(play, "{}", "{\"players\":{\"" + guest + "\":{\"level\":3,\"device\":\"" + guest + "\",\"vipTime\":\"\"}}}");
+			play.Run("click PlayBtn", "wait 3");
+			Assert.Equal(TAppFlow.Map, GlobalVars.CurAppFlow);
+		}
+	}
+
 	// The cloud's REST client of this device, on the save's settings
 	static KiiRest Rest()
 	{
