@@ -311,6 +311,20 @@ public class LoginTests
 		}
 	}
 
+	[Fact]
+	public void AFailedFacebookBindLeavesAGuestAfterARestart()
+	{
+		using (Play play = Start())
+		{
+			World(play, Friends, "{\"players\":{\"fb200\":{\"level\":3,\"device\":\"anns-phone\",\"vipTime\":\"\"}}}");
+			play.Run("click FacebookBtn", "click ConnectBtn", "wait 2");
+			Assert.True(LoginManager.Instance.IsAnonymous);
+			Restart(play, false);
+			Assert.True(LoginManager.Instance.IsAnonymous);
+			Assert.Contains("AccountLabel: \"Guest\"", play.Run("show"));
+		}
+	}
+
 	// Ann on the map with her Facebook account, which then moves to another device: the next sync
 	// shows the change-device panel
 	static Play MovedAway()
