@@ -124,6 +124,20 @@ public class LoginTests
 	}
 
 	[Fact]
+	public void TheDevicesCloudAccountIsFoundAgainAndUnlinkedWhenAnEmailIsLinked()
+	{
+		using (Play play = Start())
+		{
+			LinkEmail(play, "jo");
+			Restart(play, false);
+			LinkEmail(play, "jo@example.com");
+			JsonObject store = Store(play);
+			Assert.Single(store["users"].AsObject());
+			Assert.Empty(store["buckets"]["JellyCraftGameMacBucket"].AsArray());
+		}
+	}
+
+	[Fact]
 	public void ASecondEmailForTheSameAccountIsLinkedAndFound()
 	{
 		using (Play play = Start())
