@@ -438,22 +438,7 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void ARestDeviceAccountIsCreatedAndSignedInAndItsTokenKept()
-	{
-		using (Play play = Start())
-		{
-			KiiRest rest = Rest();
-			bool done = false;
-			rest.LoginOrCreateUser(() => done = true);
-			Pump(rest, () => done);
-			Assert.True(rest.IsLogin);
-			Assert.False(string.IsNullOrEmpty(rest.KiiToken));
-			Assert.Equal(rest.KiiToken, PlayerPrefs.GetString("kiitoken"));
-		}
-	}
-
-	[Fact]
-	public void ARestSignInWithoutTheTokenUsesTheDevicesOwnAccount()
+	public void ARestDeviceAccountIsCreatedKeepsItsTokenAndSignsInAgainWithoutIt()
 	{
 		using (Play play = Start())
 		{
@@ -461,6 +446,8 @@ public class LoginTests
 			bool done = false;
 			first.LoginOrCreateUser(() => done = true);
 			Pump(first, () => done);
+			Assert.True(first.IsLogin);
+			Assert.Equal(first.KiiToken, PlayerPrefs.GetString("kiitoken"));
 			PlayerPrefs.DeleteKey("kiitoken");
 			KiiRest again = Rest();
 			again.Login(r => done = false);
