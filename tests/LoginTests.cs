@@ -472,7 +472,7 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void ARestQueryBeforeSignInAnswersItsCaller()
+	public void ARestQueryAnswersItsCallerBeforeSignInAndWhenItFails()
 	{
 		using (Play play = Start())
 		{
@@ -481,18 +481,11 @@ public class LoginTests
 			rest.QueryVersion(v => called = v == null);
 			Pump(rest, () => called);
 			Assert.True(called);
-		}
-	}
-
-	[Fact]
-	public void AFailedRestQueryAnswersItsCallerWithNothing()
-	{
-		using (Play play = Start())
-		{
+			// Signed in on a token the server no longer knows: the query itself fails
 			PlayerPrefs.SetString("kiitoken", "expired");
-			KiiRest rest = Rest();
+			rest = Rest();
 			rest.LoginOrCreateUser(() => { });
-			bool called = false;
+			called = false;
 			rest.QueryVersion(v => called = v == null);
 			Pump(rest, () => called);
 			Assert.True(called);
