@@ -80,7 +80,7 @@ public class CapsApplication
         {
             m_lastPlay = LoginManager.timeStampToDate(long.Parse(PlayerPrefs.GetString("LastPlay")));
         }
-        qqfsrdgseerrd();
+        UpdateDaysSinceLastPlay();
         SaveLastPlay();
         asdfewq.mInstance.Init();
 
@@ -119,7 +119,7 @@ public class CapsApplication
     /// <summary>
     /// Days since the last session (GlobalVars.dswwe2), on server time once it is known.
     /// </summary>
-    public static void qqfsrdgseerrd()
+    public static void UpdateDaysSinceLastPlay()
     {
         if (m_lastPlay != DateTime.MinValue)
         {

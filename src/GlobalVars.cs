@@ -58,7 +58,7 @@ public static class GlobalVars
     public static Dictionary<string, ActivityItem> m_activityItems = new Dictionary<string, ActivityItem>();
 
     /// <summary>
-    /// Days since the last play, set by CapsApplication.qqfsrdgseerrd.
+    /// Days since the last play, set by CapsApplication.UpdateDaysSinceLastPlay.
     /// </summary>
     public static float dswwe2 = 0f;
 

@@ -619,7 +619,7 @@ public class asdfewq
 		if (!isServerSynced) 
 		{
 			isServerSynced = true;
-			CapsApplication.qqfsrdgseerrd ();
+			CapsApplication.UpdateDaysSinceLastPlay ();
 			ppewowoo ();
 			qqfdsewewsa ();
 		}
