@@ -16,10 +16,10 @@ public class Utils
 	}
 	public static bool IsShowInCamera(Camera c, GameObject o)
 	{
-		Vector3 o_script = c.WorldToScreenPoint(o.transform.position);
-		if(o_script.x < 0 || o_script.y < 0 || o_script.z < 0)
+		Vector3 screenPos = c.WorldToScreenPoint(o.transform.position);
+		if(screenPos.x < 0 || screenPos.y < 0 || screenPos.z < 0)
 			return false;
-		if(o_script.x > Screen.width || o_script.y > Screen.height)
+		if(screenPos.x > Screen.width || screenPos.y > Screen.height)
 			return false;
 		return true;
 	}
@@ -56,10 +56,10 @@ public class Utils
 	}
 	public static string[] ReadTextFileToArray(string path)
 	{
-		TextAsset dataFile = (TextAsset)(Resources.Load(path)) as TextAsset;
+		TextAsset dataFile = (TextAsset)Resources.Load(path);
 		if(dataFile == null)
 		{
-			dataFile = (TextAsset)(Resources.Load("Config/"+path)) as TextAsset;
+			dataFile = (TextAsset)Resources.Load("Config/"+path);
 		}
 
 		string strContents;		
