@@ -4,30 +4,30 @@ public class UIOnPress : MonoBehaviour {
 	public float duration;
 	public GameObject target;
 	public string functionName;
-	private float temp;
+	private float elapsed;
 	private bool isPressedSign;
 	// Use this for initialization
 	void Awake () {
-		temp = 0;
+		elapsed = 0;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		temp += Time.unscaledDeltaTime;
-		if (isPressedSign && temp >= duration) {
+		elapsed += Time.unscaledDeltaTime;
+		if (isPressedSign && elapsed >= duration) {
 			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-			temp = 0;
+			elapsed = 0;
 		}
 	}
 
 	public void onPress() {
-		temp = 0;
+		elapsed = 0;
 		isPressedSign = true;
 	}
 	public void onClick() {
-		if (temp <= duration) {
+		if (elapsed <= duration) {
 			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-			temp = 0;
+			elapsed = 0;
 		}
 		isPressedSign = false;
 	}
