@@ -247,10 +247,10 @@ public class MapController : MonoBehaviour {
         m_watchTime = 0;
         m_watchAchive = DataManager.Instance.getAchivementState(AchievementType.watch);
         CurState = MapState.cameraMove;
-        glgl69glgl = true;
+        m_isInitialized = true;
     }
 
-    public bool glgl69glgl;
+    public bool m_isInitialized;
     
     private bool checkKeyStage(ref int from, ref int to, out MapData data)
     {
