@@ -3,6 +3,6 @@ using UnityEngine;
 public class GoldCloudPos : MonoBehaviour {
 
 	void Awake () {
-        UICloudsDropItems.vecArray.Add(transform.localPosition);
+        UICloudsDropItems.goldCloudPositions.Add(transform.localPosition);
 	}
 }

@@ -4,7 +4,7 @@ public class UICloudsDropItems : MonoBehaviour {
 
 	private Transform m_flyCoinTarget;
 	private FlyIcon m_Add5CoinFly;
-	private GameObject cc;
+	private GameObject m_cloudCoin;
 	public bool isGoldCloud=false;
 	
 
@@ -28,11 +28,11 @@ public class UICloudsDropItems : MonoBehaviour {
 	}
 
 
-	public static List<Vector3> vecArray=new List<Vector3>();
+	public static List<Vector3> goldCloudPositions=new List<Vector3>();
 	void OnDestroy()
 	{
 		m_insTransform = null;
-		vecArray.Clear();
+		goldCloudPositions.Clear();
 	}
 	public static void checkEveryDayGoldCloud()
 	{//点击金币云朵时判断该设备玩家是否完全登录
@@ -66,10 +66,10 @@ public class UICloudsDropItems : MonoBehaviour {
 		}else{//没有存储
 		}
 
-		if (newDay == true && vecArray.Count > 0) {
+		if (newDay == true && goldCloudPositions.Count > 0) {
 			Random.seed = System.DateTime.Now.Second;
-			int randomi=Random.Range(1,vecArray.Count+1);
-			m_insTransform.localPosition=vecArray[randomi-1];
+			int randomi=Random.Range(1,goldCloudPositions.Count+1);
+			m_insTransform.localPosition=goldCloudPositions[randomi-1];
 		}
 
 	}
@@ -90,8 +90,8 @@ public class UICloudsDropItems : MonoBehaviour {
 			return;
 		}
 		
-		cc = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().cloudCoin;		
-		m_Add5CoinFly = cc.GetComponent<FlyIcon>();
+		m_cloudCoin = UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().cloudCoin;		
+		m_Add5CoinFly = m_cloudCoin.GetComponent<FlyIcon>();
 		m_Add5CoinFly.m_target = m_flyCoinTarget;
 		m_Add5CoinFly.startFly();
 		Timer.AddDelayFunc (1.2f,()=>{
