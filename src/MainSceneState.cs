@@ -22,8 +22,8 @@ public class MainSceneState : MonoBehaviour
 
     public void DoInitState()
     {
-        UIMainMenu mainmenu = UIWindowManager.Singleton.CreateWindow<UIMainMenu>(UIWindowManager.Anchor.BottomLeft, false, false);
-        UIStageInfo info = UIWindowManager.Singleton.CreateWindow<UIStageInfo>(UIWindowManager.Anchor.Center);
+        UIWindowManager.Singleton.CreateWindow<UIMainMenu>(UIWindowManager.Anchor.BottomLeft, false, false);
+        UIWindowManager.Singleton.CreateWindow<UIStageInfo>(UIWindowManager.Anchor.Center);
         UIWindowManager.Singleton.CreateWindow<UIWindow>("UIBuying", UIWindowManager.Anchor.Center);
         UIWindowManager.Singleton.CreateWindow<UIFriendStageInfo>(UIWindowManager.Anchor.Bottom);
         UIWindowManager.Singleton.CreateWindow<UIMapHeart>(UIWindowManager.Anchor.TopLeft);
