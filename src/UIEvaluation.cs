@@ -5,7 +5,6 @@
  * callbacks, then uploads the input text with EndWait as the completion action. A counter shows
  * how many characters are left.
  */
-using System;
 using UnityEngine;
 
 public class UIEvaluation : UIWindow
@@ -27,14 +26,14 @@ public class UIEvaluation : UIWindow
 		this.m_suggestButton = base.GetChildComponent<UIButton>("Button2");
 		// Both buttons are found by child name, so the prefab must have children called Button1
 		// and Button2.
-		base.AddChildComponentMouseClick("Button1", new EventDelegate.Callback(this.OnRateClick));
-		base.AddChildComponentMouseClick("Button2", new EventDelegate.Callback(this.OnSuggestClick));
+		base.AddChildComponentMouseClick("Button1", this.OnRateClick);
+		base.AddChildComponentMouseClick("Button2", this.OnSuggestClick);
 	}
 
 	public override void OnShow()
 	{
 		base.OnShow();
-		GA.API.Design.NewEvent("Rate:Show", new float?(1f));
+		GA.API.Design.NewEvent("Rate:Show", 1f);
 	}
 
 	public void OnRateClick()
@@ -45,12 +44,12 @@ public class UIEvaluation : UIWindow
 		Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.puzzlegame");
 		this.HideWindow();
 		CapsApplication.Singleton.BlurGameArea(false);
-		GA.API.Design.NewEvent("Rate:OK", new float?(1f));
+		GA.API.Design.NewEvent("Rate:OK", 1f);
 	}
 
 	public void OnSuggestClick()
 	{
-		GA.API.Design.NewEvent("Rate:Feed back", new float?(1f));
+		GA.API.Design.NewEvent("Rate:Feed back", 1f);
 		GlobalVars.isRate = true;
 		SaveDataInJson.Instance.SetInt("IsRate", 1);
 		this.HideWindow();
@@ -79,12 +78,11 @@ public class UIEvaluation : UIWindow
 			// The text comes from the label on InputLabel, the same child that holds the UIInput.
 			string text = uiwindow.GetChildComponent<UILabel>("InputLabel").text;
 			// EndWait runs when the upload finishes, which ends the wait that was started above.
-			CloudStore.Instance.UploadBug(text, 0, new Action(UIWindowManager.Singleton.GetUIWindow<UIWait>().EndWait));
+			CloudStore.Instance.UploadBug(text, 0, UIWindowManager.Singleton.GetUIWindow<UIWait>().EndWait);
 		});
 		// The input is cleared so no earlier text is shown in the form.
 		uiwindow.GetChildComponent<UIInput>("InputLabel").value = string.Empty;
-		UILabel childComponent = uiwindow.GetChildComponent<UILabel>("Id");
-		childComponent.text = string.Format(Localization.Get("user_id"), LoginManager.Instance.UserName);
+		uiwindow.GetChildComponent<UILabel>("Id").text = string.Format(Localization.Get("user_id"), LoginManager.Instance.UserName);
 		uiwindow.AddChildComponentMouseClick("CloseBtn", delegate()
 		{
 			uiwindow.HideWindow();
