@@ -17,7 +17,7 @@ public class UINoMoreHearts : UIWindow
     private UILabel m_time;
     private UILabel m_heart_plus_1;
     private UISprite m_heartSprite;
-    private UILabel m_btnSprite;
+    private UILabel m_facebookText;
     private UILabel m_coinNum;
     private UILabel m_coinNum1;
     private UILabel m_zalsarixPrice;
@@ -75,7 +75,7 @@ public class UINoMoreHearts : UIWindow
         m_coinNum1 = GetChildComponent<UILabel>("coinNum1");
         m_wxBtn = GetChildComponent<UIButton>("wxbtn");
         m_zalsarixPrice = GetChildComponent<UILabel>("priceText");
-        m_btnSprite = GetChildComponent<UILabel>("FacebookTxt");
+        m_facebookText = GetChildComponent<UILabel>("FacebookTxt");
         m_tipAnchor = UIToolkits.FindChild(this.mUIObject.transform, "Congeal").gameObject;
         m_buyBtn = UIToolkits.FindChild(this.mUIObject.transform, "Buy5HeartBtn").gameObject;
         m_loadingBtn = UIToolkits.FindChild(this.mUIObject.transform, "loadingBtn").gameObject;
@@ -317,7 +317,7 @@ public class UINoMoreHearts : UIWindow
     /// </summary>
     void onLogin(bool success)
     {
-        m_btnSprite.text = Localization.Get(LoginManager.Instance.IsFullLogin ? "UiText_askhelp" : "UiText_connect");
+        m_facebookText.text = Localization.Get(LoginManager.Instance.IsFullLogin ? "UiText_askhelp" : "UiText_connect");
         if (success)
         {
             UIAskFriends.Instance.show(AskFrinedType.heart);
@@ -548,11 +548,11 @@ public class UINoMoreHearts : UIWindow
         }
         if (LoginManager.Instance.IsFullLogin)
         {
-            m_btnSprite.text = Localization.Get("UiText_askhelp");
+            m_facebookText.text = Localization.Get("UiText_askhelp");
         }
         else
         {
-            m_btnSprite.text = Localization.Get("UiText_connect");
+            m_facebookText.text = Localization.Get("UiText_connect");
         }
         // Any user sync in progress is stopped while the window is open. In the map flow the main
         // menu is hidden, and OnHide shows it again.
