@@ -36,7 +36,7 @@ public class MainSceneState : MonoBehaviour
         UIWindowManager.Singleton.CreateWindow<UINoMoreHearts>();
         UIWindowManager.Singleton.CreateWindow<UIVIP>();
 
-        if (VIP.glgl36glgl() && CapsAppLaugher.Instance.m_preScene == "main")
+        if (VIP.IsVipEnable() && CapsAppLaugher.Instance.m_preScene == "main")
         {
 			if (VIP.Singleton.IsPopupSale() || (VIP.Singleton.GetCurrentLevel() > 0 && !VIP.Singleton.IsGotDailyAwards()))
             {

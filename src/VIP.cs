@@ -54,7 +54,7 @@ public class VIP
 	/// 检查VIP和无限红心功能是否开启
 	/// </summary>
 	/// <returns><c>true</c> if this instance is vip_infinit_heart_enable; otherwise, <c>false</c>.</returns>
-	public static bool glgl36glgl()
+	public static bool IsVipEnable()
 	{
 		// True when either payment component reports that it is enabled.
 		if(PayVerification.IsEnable() || ZalsaRixSDK.IsEnable())
