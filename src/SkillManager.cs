@@ -98,7 +98,7 @@ public class SkillManager
         StringReader reader = new StringReader(content);
         string line = string.Empty;
         line = reader.ReadLine();
-        bool bhas = false;
+        bool hasStatus = false;
         while (line != null)
         {
             if (line.Contains("//"))
@@ -121,16 +121,16 @@ public class SkillManager
                 {
                     if (skill.m_skill_id == config.m_skill_id)
                     {
-                        bhas = true;
+                        hasStatus = true;
                     }
                 }
-                if (!bhas)
+                if (!hasStatus)
                 {
                     SkillStatus status = new SkillStatus();
                     status.m_skill_id = config.m_skill_id;
                     status.m_skName = strs[0];
                     m_Skills.Add(status);
-                    bhas = false;
+                    hasStatus = false;
                 }
                 config.m_Name = strs[0];
                 config.m_skDes = strs[1];
@@ -144,7 +144,7 @@ public class SkillManager
                 m_Configs.Add(config);
             }
             line = reader.ReadLine();
-            bhas = false;
+            hasStatus = false;
         }
         reader.Close();
 

@@ -56,8 +56,8 @@ public class SkillToturialUI : MonoBehaviour {
 
     public bool checkFtue()
     {
-        int a = SaveDataInJson.Instance.GetInt("skillFtue");
-        if (a == 0 || a == 1)
+        int step = SaveDataInJson.Instance.GetInt("skillFtue");
+        if (step == 0 || step == 1)
         {
             if (!checkFtue0())
             {
@@ -65,7 +65,7 @@ public class SkillToturialUI : MonoBehaviour {
             }
             m_textLabel.text = Localization.Get("FTUE_Ward_1");
         }
-        else if (a == 2)
+        else if (step == 2)
         {
             if (!checkFtue1())
             {

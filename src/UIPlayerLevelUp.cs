@@ -45,21 +45,21 @@ public class UIPlayerLevelUp : MonoBehaviour {
 	}
 	
 	public void show() {
-		int isNewUnlock = -1;
+		int unlockedSkill = -1;
 		m_collider.SetActive(true);
 		m_LevelUp.text = Localization.Get("Level_UP");
 		m_Level.text = "Lv. " + GlobalVars.m_Player.m_curLevel.ToString();
 		m_isShow = true;
 		for (int i=1; i<11; i++) {
 			if (GlobalVars.m_Player.m_curLevel == SkillManager.GetSkillConfig(SkillManager.Singleton.intToSkillTypeEnum(i).ToString(), 1).m_LevelToUnlock) {
-				isNewUnlock = i;
+				unlockedSkill = i;
 				break;
 			}
 		}
-		if (isNewUnlock > 1 && GlobalVars.CurStageNum > 35 && GlobalVars.m_Player.m_curLevel % 2 != 0) {
-			m_unlockItemIcon.spriteName = "Skill_" + ((SkillType)isNewUnlock).ToString();
-			m_LevelUpTip.text = Localization.Get("Level_UP_UnlockSkill_Tips")+"\n"+ Localization.Get( ((SkillType)isNewUnlock).ToString() );
-		} else if (isNewUnlock == 1 && GlobalVars.CurStageNum > 35) {
+		if (unlockedSkill > 1 && GlobalVars.CurStageNum > 35 && GlobalVars.m_Player.m_curLevel % 2 != 0) {
+			m_unlockItemIcon.spriteName = "Skill_" + ((SkillType)unlockedSkill).ToString();
+			m_LevelUpTip.text = Localization.Get("Level_UP_UnlockSkill_Tips")+"\n"+ Localization.Get( ((SkillType)unlockedSkill).ToString() );
+		} else if (unlockedSkill == 1 && GlobalVars.CurStageNum > 35) {
 			m_unlockItemIcon.spriteName = "Skill_AddLinear";
 			m_LevelUpTip.text = Localization.Get("Level_UP_UnlockSkill_Tips")+"\n"+ Localization.Get("AddLinear");
 		} else {

@@ -110,14 +110,14 @@ public partial class UISkill : MonoBehaviour
 
 	public bool refreshList()
 	{
-		int indy = 0;
+		int cellIndex = 0;
 		for(int i = 0; i < SkillManager.m_Skills.Count; i++)
 		{
 			if (SkillManager.GetSkillConfig(SkillManager.m_Skills[i].m_skName, 0).m_visible)
 			{
-				m_cellList[indy].setup(SkillManager.m_Skills[i], m_dragTarget);
-				m_currentSkillRedpoint[indy] = SkillManager.m_Skills[i].m_isLevelUp;
-				indy++;
+				m_cellList[cellIndex].setup(SkillManager.m_Skills[i], m_dragTarget);
+				m_currentSkillRedpoint[cellIndex] = SkillManager.m_Skills[i].m_isLevelUp;
+				cellIndex++;
 			}
 		}
 
@@ -173,7 +173,7 @@ public partial class UISkill : MonoBehaviour
 		}
 	}
 
-	public void onUnloakSkill(int i)
+	public void onUnloadSkill(int i)
 	{
 		refreshSlot();
 		refreshList();

@@ -174,7 +174,7 @@ public class UISkillCell : MonoBehaviour
                     m_EquipedSign.SetActive(false);
                     m_Equip.text = Localization.Get("Equip");
                     SkillManager.Singleton.SaveCurSkillSlot();
-                    UISkill.Instance.onUnloakSkill(i);
+                    UISkill.Instance.onUnloadSkill(i);
                     return;
                 }
             }
@@ -271,7 +271,7 @@ public class UISkillCell : MonoBehaviour
             m_isEnoughMoonScrap = false;
         }
 
-        int needGoldNum = needMoonScrap - GlobalVars.m_Player.m_MoonScrap.RealValue;
+        int missingMoonScrap = needMoonScrap - GlobalVars.m_Player.m_MoonScrap.RealValue;
 
         if (m_isEnoughMoonScrap)
         {
@@ -282,7 +282,7 @@ public class UISkillCell : MonoBehaviour
         }
         else 
         {
-            UIBuyItem.MoonInstance.openBuyMoon(needGoldNum);
+            UIBuyItem.MoonInstance.openBuyMoon(missingMoonScrap);
             UIBuyItem.MoonInstance.m_isShowBuyCoin = false;
         }
     }
