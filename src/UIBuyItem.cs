@@ -143,9 +143,9 @@ public class UIBuyItem : MonoBehaviour {
         m_coinNum.text = DataManager.Instance.Gold.ToString();
         m_moonTotal.text = SaveDataInJson.Instance.getAntiCheatValue("moonCoin", 0).ToString();
 
-        m_skillCoinNum.text = DataManager.Instance.Gold.ToString(); ;
+        m_skillCoinNum.text = DataManager.Instance.Gold.ToString();
         m_skillMoonNum.text = m_moonTotal.text;
-        refreashText();
+        refreshText();
 
         if (blurToLimit == 0)
         {
@@ -167,7 +167,7 @@ public class UIBuyItem : MonoBehaviour {
         m_buyBtn.SetActive(!LoginManager.Instance.IsInSyncUser);
     }
 
-    void refreashText()
+    void refreshText()
     {
         m_num.text = m_currentNum.ToString();
         m_currenPrice.RealValue = DataManager.Instance.getItemPrice(m_item, m_currentNum);
@@ -268,7 +268,7 @@ public class UIBuyItem : MonoBehaviour {
             return;
         }
         m_currentNum++;
-        refreashText();
+        refreshText();
     }
 
     public void onClickSub()
@@ -278,7 +278,7 @@ public class UIBuyItem : MonoBehaviour {
             return;
         }
         m_currentNum--;
-        refreashText();
+        refreshText();
     }
 
     void onRefresh(bool success)
@@ -344,7 +344,7 @@ public class UIBuyItem : MonoBehaviour {
             else
             {
                 GlobalVars.OnCancelFunc = new UIWindow.WindowEffectFinished(justShow);
-                GlobalVars.OnPurchaseFunc = new UIWindow.WindowEffectFinished(refreashText);
+                GlobalVars.OnPurchaseFunc = new UIWindow.WindowEffectFinished(refreshText);
 				if(ZalsaRixSDK.IsEnable() && m_currenPrice.RealValue - total <= 690)
 				{
                     UISmsGold.Callback cb = new UISmsGold.Callback(onBuyGoldBySms);
