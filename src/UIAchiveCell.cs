@@ -15,7 +15,7 @@ public class UIAchiveCell : MonoBehaviour {
 
 
 	public Color m_normalColor;
-	public Color m_redayColor;
+	public Color m_readyColor;
 	public UIButton m_btn;
 
 	private AchiveState m_state;
@@ -143,7 +143,7 @@ public class UIAchiveCell : MonoBehaviour {
 		m_rewardIcon.spriteName = item.m_texture;
 		m_btn.enabled = m_state.m_state > 0;
 
-		m_title.color = m_state.m_state >= 0? m_redayColor : m_normalColor;
+		m_title.color = m_state.m_state >= 0? m_readyColor : m_normalColor;
 		m_progress.color = m_title.color;
 		m_des.color = m_title.color;
 		m_rewardIcon.MakePixelPerfect();

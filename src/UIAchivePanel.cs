@@ -149,9 +149,9 @@ public class UIAchivePanel : MonoBehaviour
         m_moonAnchor.SetActive(true);
         m_moonTween.ShowEffect();
         m_displayList.Sort(new System.Comparison<AchiveState>(sort));
-        Vector3 postion = m_dragPanel.transform.localPosition;
-        postion.y = m_gridStartPos.x;
-        m_dragPanel.transform.localPosition = postion;
+        Vector3 position = m_dragPanel.transform.localPosition;
+        position.y = m_gridStartPos.x;
+        m_dragPanel.transform.localPosition = position;
         Vector2 vec = m_dragPanel.clipOffset;
         vec.y = m_gridStartPos.y;
         m_moonNum.text =  SaveDataInJson.Instance.getAntiCheatValue("moonCoin", 0).ToString();
