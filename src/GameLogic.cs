@@ -794,7 +794,7 @@ public class GameLogic
         DataManager.Instance.localGiveMoon(m_moonScrap);
         if (MoonScrapCopy.Instance != null)
         {
-            MoonScrapCopy.Instance.copyMoonSrcap(GetCellWorldPos(PlayingStageData.Width / 2, PlayingStageData.Height / 2), m_moonScrap > 1);
+            MoonScrapCopy.Instance.copyMoonScrap(GetCellWorldPos(PlayingStageData.Width / 2, PlayingStageData.Height / 2), m_moonScrap > 1);
         }
         else
         {

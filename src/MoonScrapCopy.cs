@@ -25,7 +25,7 @@ public class MoonScrapCopy : MonoBehaviour
 		}
 	}
 	
-	public	void	copyMoonSrcap(Vector3 start_point_world, bool is_big_moonscrap)
+	public	void	copyMoonScrap(Vector3 start_point_world, bool is_big_moonscrap)
 	{
 		Object o = Resources.Load(is_big_moonscrap ? "BigMoonFairyEffect" : "MoonFairyEffect");
 		GameObject  copyObj = Instantiate(o) as GameObject;

@@ -4,7 +4,7 @@ using UnityEngine;
 public class PurchaseFtue : MonoBehaviour
 {
 	public	UILabel	m_text;
-	public	float	m_radiu;
+	public	float	m_radius;
 	public	GameObject	m_anchor;
 	public	UITexture	m_blackTexture;
 	public	ShowSimpleUIEffect	m_tween;
@@ -48,8 +48,8 @@ public class PurchaseFtue : MonoBehaviour
 	{
 		m_hand.position	= m_handPos;
 		
-		m_pos.z	=	m_radiu / m_blackTexture.width;
-		m_pos.w	=	m_radiu / m_blackTexture.height;
+		m_pos.z	=	m_radius / m_blackTexture.width;
+		m_pos.w	=	m_radius / m_blackTexture.height;
 		m_blackTexture.material.SetVector("_Pos", m_pos);
 	}
 	

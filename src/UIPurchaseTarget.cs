@@ -29,7 +29,7 @@ public class UIPurchaseTarget : UIWindow
         m_ftue.m_tween = GetChildComponent<ShowSimpleUIEffect>("FtueAnchor");
         m_ftue.m_hand = GetChildComponent<Transform>("FtueHand");
         m_ftue.m_closeBtn = GetChildComponent<UIButton>("TargetCancelBtn");
-        m_ftue.m_radiu = 60f;
+        m_ftue.m_radius = 60f;
         ftue.SetActive(true);
 
         AddChildComponentMouseClick("TargetCancelBtn", OnCancelClicked);
