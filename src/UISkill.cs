@@ -540,7 +540,7 @@ public partial class UISkill : MonoBehaviour
 		}
 
 		float totalSeconds = (float)(heartTime - GlobalVars.GetHeartTime).TotalSeconds;
-		int heart = (int)((float)totalSeconds / CapsConfig.Instance.GetHeartInterval);
+		int heart = (int)(totalSeconds / CapsConfig.Instance.GetHeartInterval);
 
 		totalSeconds -= heart * CapsConfig.Instance.GetHeartInterval;
 
