@@ -451,7 +451,7 @@ public static class Scenes
 
 		UIInventory inventory = GameObject.Find("UIInventory").GetComponent<UIInventory>();
 		inventory.m_hideObj = Child(inventory.gameObject, "InventoryAnchor", typeof(UIPanel), typeof(ShowSimpleUIEffect));
-		inventory.m_pos = inventory.m_hideObj.GetComponent<ShowSimpleUIEffect>();
+		inventory.m_tween = inventory.m_hideObj.GetComponent<ShowSimpleUIEffect>();
 		inventory.m_grid = Add<UIGrid>(inventory.m_hideObj, "InventoryList");
 		inventory.m_MoonScrapNum = Add<UILabel>(inventory.m_hideObj, "InventoryMoonNum");
 		inventory.m_showItems = new[] { "PlusStep_7", "AddEatColor", "PlusTime", "ExtraScore", "Resort", "Hammer", "ChocoStoper", "TimeStoper", "HammerBig", "MoonScrap_100", "MoonScrap_1000" };

@@ -8,7 +8,7 @@ public class UIInventory : MonoBehaviour
 	public GameObject m_prefabMoonScrap;
 	public GameObject m_MoonScrapPos;
     public UIGrid m_grid;
-    public ShowSimpleUIEffect m_pos;
+    public ShowSimpleUIEffect m_tween;
     public Transform m_gridAnchor;
     public GameObject m_dragTran;
     public UILabel m_MoonScrapNum;
@@ -36,7 +36,7 @@ public class UIInventory : MonoBehaviour
 	{
         m_instance = this;
         m_isShow = false;
-        m_pos.CreateEffect();
+        m_tween.CreateEffect();
 		m_moonTween.CreateEffect();
 	}
 
@@ -91,7 +91,7 @@ public class UIInventory : MonoBehaviour
 		m_MoonScrapNum.text = moonCoin.RealValue.ToString();
         m_isShow = true;
         m_hideObj.SetActive(true);
-        m_pos.ShowEffect();
+        m_tween.ShowEffect();
 		m_moonTween.ShowEffect();
         createList();
         CapsApplication.Singleton.BlurGameArea(true);
@@ -120,7 +120,7 @@ public class UIInventory : MonoBehaviour
             UIWindowManager.Singleton.GetUIWindow<UIMapHeart>().ShowStoreAndMailBtn();
             CapsApplication.Singleton.BlurGameArea(false);
             m_isShow = false;
-            m_pos.HideEffect(onTweenOver);
+            m_tween.HideEffect(onTweenOver);
 			m_moonTween.HideEffect(null);
         }
     }
