@@ -17,7 +17,7 @@ public class UIAskFriends : MonoBehaviour
     private bool m_isShow = false;
 	private bool m_isSelectAll = false;
 
-	private AskFrinedType m_type;
+	private AskFriendType m_type;
 
     private List<UIFriendCell> m_cells = new List<UIFriendCell>();
 	public static UIAskFriends Instance
@@ -39,7 +39,7 @@ public class UIAskFriends : MonoBehaviour
 		
 	}
 
-    public void show(AskFrinedType type)
+    public void show(AskFriendType type)
     {
 		m_type = type;
 		LoginManager.Instance.checkDay();
@@ -118,9 +118,9 @@ public class UIAskFriends : MonoBehaviour
 				Asks.Add(m_cells[i].User);
 		}
 		
-		if (m_type == AskFrinedType.heart) {
+		if (m_type == AskFriendType.heart) {
 			LoginManager.Instance.askForHeart(Asks, null);
-		}else if(m_type == AskFrinedType.key)
+		}else if(m_type == AskFriendType.key)
 		{
 			LoginManager.Instance.askForKey(Asks, null);
 		}

@@ -12,7 +12,7 @@ public class UIFriendCell : MonoBehaviour
     public bool m_checked;
 
     private SocialUser m_user;
-    private AskFrinedType m_type;
+    private AskFriendType m_type;
 
     public SocialUser User
     {
@@ -33,11 +33,11 @@ public class UIFriendCell : MonoBehaviour
     {
 
         bool can_send = false;
-        if (m_type == AskFrinedType.heart)
+        if (m_type == AskFriendType.heart)
         {
             can_send = LoginManager.Instance.canAskForHeart(m_user);
         }
-        else if (m_type == AskFrinedType.key)
+        else if (m_type == AskFriendType.key)
         {
             can_send = LoginManager.Instance.canAskForKey(m_user);
         }
@@ -61,7 +61,7 @@ public class UIFriendCell : MonoBehaviour
         
     }
 
-    public void setup(SocialUser user, AskFrinedType type)
+    public void setup(SocialUser user, AskFriendType type)
     {
         m_user = user;
         m_type = type;
@@ -87,12 +87,12 @@ public class UIFriendCell : MonoBehaviour
 
     void onClick()
     {
-        if (m_type == AskFrinedType.heart 
+        if (m_type == AskFriendType.heart 
             && !LoginManager.Instance.canAskForHeart(m_user))
         {
             return;
         }
-        if (m_type == AskFrinedType.key
+        if (m_type == AskFriendType.key
             && !LoginManager.Instance.canAskForKey(m_user))
         {
             return;

@@ -110,7 +110,7 @@ public class UINoMoreHearts : UIWindow
         {
             if (LoginManager.Instance.IsFullLogin)
             {
-                UIAskFriends.Instance.show(AskFrinedType.heart);
+                UIAskFriends.Instance.show(AskFriendType.heart);
             }
             else
             {
@@ -320,7 +320,7 @@ public class UINoMoreHearts : UIWindow
         m_facebookText.text = Localization.Get(LoginManager.Instance.IsFullLogin ? "UiText_askhelp" : "UiText_connect");
         if (success)
         {
-            UIAskFriends.Instance.show(AskFrinedType.heart);
+            UIAskFriends.Instance.show(AskFriendType.heart);
         }
     }
     /// <summary>

@@ -261,7 +261,7 @@ public class UIUnlockStage : MonoBehaviour {
 	{
 		if (LoginManager.Instance.IsFullLogin)
 		{
-			UIAskFriends.Instance.show(AskFrinedType.key);
+			UIAskFriends.Instance.show(AskFriendType.key);
 		}
 		else 
 		{

@@ -1,4 +1,4 @@
-public enum AskFrinedType
+public enum AskFriendType
 {
     heart = 0,
     key = 1,
