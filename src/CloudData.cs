@@ -99,12 +99,12 @@ public class CloudProgressData
 		star = progressData["Star"].ToString();
 		// Per-stage stars are stored as one comma-joined string, so "3,2,0" becomes [3,2,0].
 		ss =  star.Split(',') ; 
-		Star = LoadIntArry(ss,Star);
+		Star = LoadIntArray(ss,Star);
 
 		// Scores live under the key "Scroe", which Save also writes.
 		score = progressData["Scroe"].ToString();
 		ss = score.Split(',');
-		Score = LoadIntArry(ss, Score);
+		Score = LoadIntArray(ss, Score);
 		// TotalStar is read as stored, not summed from Star.
 		TotalStar  = Convert.ToInt32( progressData["TotalStar"].ToString() );
 
@@ -116,7 +116,7 @@ public class CloudProgressData
 	/// Ignores the array passed in and returns a new one sized to the split parts; an empty stored
 	/// string splits into one empty part, which Convert.ToInt32 rejects with a FormatException.
 	/// </summary>
-	private int[] LoadIntArry(string[] progress,int[] fillField)
+	private int[] LoadIntArray(string[] progress,int[] fillField)
 	{
 		fillField = new int[progress.Length];
 		for (int j = 0; j < progress.Length; j++) {

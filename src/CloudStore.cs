@@ -47,7 +47,7 @@ public class CloudStore
 
     public string KiiToken{get;private set;}
 
-    private bool m_isCreateingUser = false;
+    private bool m_isCreatingUser = false;
     private Dictionary<string, CloudArchivementData> m_archivementMapOnKiiCloud = null;
     public Dictionary<string, CloudArchivementData> ArchivementData { get { return m_archivementMapOnKiiCloud; } }
 
@@ -117,12 +117,12 @@ public class CloudStore
         {
             AutoLogin(delegate(bool a)
             {
-                BuildEmail1(email, pwd, callback);
+                DoBindEmail(email, pwd, callback);
             });
         }
         else
         {
-            BuildEmail1(email, pwd, callback);
+            DoBindEmail(email, pwd, callback);
         }
     }
 
@@ -144,7 +144,7 @@ public class CloudStore
         });
     }
 	
-    private void BuildEmail1(string email, string pwd, System.Action<KiiState> callback)
+    private void DoBindEmail(string email, string pwd, System.Action<KiiState> callback)
     {
         bool result = false;
         KiiCorp.Cloud.Storage.KiiUser.ChangeEmail(email, delegate(Exception err)
@@ -290,7 +290,7 @@ public class CloudStore
 		});
 	}
 	
-	public void QueryActivites(System.Action<List<ActivityItem>> callback)
+	public void QueryActivities(System.Action<List<ActivityItem>> callback)
 	{
 		QueryApplicationBucket("JellyCraftActiveBucket", null, delegate(KiiQueryResult<KiiObject> result)
 		{
@@ -310,7 +310,7 @@ public class CloudStore
 		});
 	}
 
-    public void fdwwqh(System.Action<List<MachineIDSpace>> callback)
+    public void QueryMachineIDSpaces(System.Action<List<MachineIDSpace>> callback)
     {
         QueryApplicationBucket("JellyCraftCommonBucket", KiiClause.Equals("name", "PlayerModel"), delegate(KiiQueryResult<KiiObject> result)
         {
