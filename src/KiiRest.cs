@@ -246,7 +246,7 @@ public class KiiRest
     /// 创建注册请求
     /// </summary>
     /// <returns></returns>
-    private HttpWebRequest CreateRegistRequest()
+    private HttpWebRequest CreateRegisterRequest()
     {
         string url = string.Format(m_createUserUrl, m_url,m_appid);
         HttpWebRequest webrequest = WebRequest.Create(url) as HttpWebRequest;
@@ -378,7 +378,7 @@ public class KiiRest
     /// 查询活动
     /// </summary>
     /// <param name="callback"></param>
-    public void QueryActivies(Action<List<ActivityItem>> callback)
+    public void QueryActivities(Action<List<ActivityItem>> callback)
     {
         JsonData data = new JsonData();
         JsonData qdata = new JsonData();
@@ -659,7 +659,7 @@ public class KiiRest
     /// </summary>
     private void Register(string account,Action<JsonData> callback)
     {
-        HttpWebRequest webrequest = CreateRegistRequest();
+        HttpWebRequest webrequest = CreateRegisterRequest();
         JsonData data=new JsonData();
         data["loginName"]=account;
         data["displayName"] = "User" + account;
