@@ -33,13 +33,13 @@ public class LoginManager : SynState
     private string m_userName;
     private string m_displayName;
     private HashSet<int> m_savedFriendLevel = new HashSet<int>();
-    private int m_curretnFriendLevel = -1;
+    private int m_currentFriendLevel = -1;
     private bool m_deleteAccount;//delete the anonymous account because of change user
     private int[] m_archiveLevel = new int[10];//archive level, -1:not started, x:finished to level
     private Dictionary<string, SocialUser> m_friends = new Dictionary<string, SocialUser>();//current friends
     private List<FriendLevelData> m_friendsLevel = new List<FriendLevelData>();//friend's level passment
     public const int CheckFriendsNum = 10;
-    public int LastCheckRand
+    public int LastCheckRank
     {
         get
         {
@@ -255,8 +255,8 @@ public class LoginManager : SynState
     /// <summary>
     /// all heart requests
     /// </summary>
-    /// <value>The ask heart requst.</value>
-    public Dictionary<string, SocialRequest> AskHeartRequst
+    /// <value>The ask heart request.</value>
+    public Dictionary<string, SocialRequest> AskHeartRequest
     {
         get
         {
@@ -690,15 +690,15 @@ public class LoginManager : SynState
         json.Put("localGold", gold.RealValue);
         m_buyGoldKey = callback;
         KiiServerCodeEntryArgument createArgs = KiiServerCodeEntryArgument.NewArgument(json);
-        createEntry.Execute(createArgs, onBuyGoldFinish);
+        createEntry.Execute(createArgs, onBuyGoldKeyFinish);
     }
     /// <summary>
     /// check the item numbers with the cloud
     /// </summary>
     /// <param name="callback">callback</param>
-    public void checkUnlcokItem(System.Action<bool> callback)
+    public void checkUnlockItem(System.Action<bool> callback)
     {
-        KiiServerCodeEntry enrty = Kii.ServerCodeEntry("check_give_item");
+        KiiServerCodeEntry entry = Kii.ServerCodeEntry("check_give_item");
         JsonObject json = new JsonObject();
         json.Put("user", m_userName);
         JsonArray array = new JsonArray();
@@ -709,7 +709,7 @@ public class LoginManager : SynState
         json.Put("items", array);
         m_unlockCallback = callback;
         KiiServerCodeEntryArgument createArgs = KiiServerCodeEntryArgument.NewArgument(json);
-        enrty.Execute(createArgs, onCheckUnlockItem);
+        entry.Execute(createArgs, onCheckUnlockItem);
     }
     void onCheckUnlockItem(KiiServerCodeEntry entry, KiiServerCodeEntryArgument arg, KiiServerCodeExecResult result, System.Exception e)
     {
@@ -750,7 +750,7 @@ public class LoginManager : SynState
             m_unlockCallback.Invoke(false);
         }
     }
-    void onBuyGoldFinish(KiiServerCodeEntry entry, KiiServerCodeEntryArgument arg, KiiServerCodeExecResult result, System.Exception e)
+    void onBuyGoldKeyFinish(KiiServerCodeEntry entry, KiiServerCodeEntryArgument arg, KiiServerCodeExecResult result, System.Exception e)
     {
         if (e == null)
         {
@@ -1204,7 +1204,7 @@ public class LoginManager : SynState
             array[i] = 0;
         }
     }
-    int getExceptHeartCount(System.DateTime dt, int old)
+    int getExpectedHeartCount(System.DateTime dt, int old)
     {
         float seconds = (float)(System.DateTime.UtcNow - dt).TotalSeconds;
         if (seconds <= 0)
@@ -1387,14 +1387,14 @@ public class LoginManager : SynState
         }
 
         SkillManager.Singleton.SaveToSkillData(sks);
-        int[] m_slots = new int[3];
+        int[] slots = new int[3];
         nn = ht["slot"].ToString().Split('|');
         for (int i = 0; i < GlobalVars.m_Player.m_SkillSlot.Length; i++)
         {
             GlobalVars.m_Player.m_SkillSlot[i] = (SkillType)int.Parse(nn[i]);
-            m_slots[i] = int.Parse(nn[i]);
+            slots[i] = int.Parse(nn[i]);
         }
-        SaveDataInJson.Instance.SetIntArray("SkillSlot", m_slots);
+        SaveDataInJson.Instance.SetIntArray("SkillSlot", slots);
     }
     void insertToList(List<int> l, int index, int v)
     {
@@ -1615,7 +1615,7 @@ public class LoginManager : SynState
             return;
         }
         m_friendsDataCallback = callback;
-        m_curretnFriendLevel = level;
+        m_currentFriendLevel = level;
         KiiServerCodeEntry s = Kii.ServerCodeEntry("get_friend_level");
         JsonObject json = new JsonObject();
         JsonArray arr = new JsonArray();
@@ -1660,7 +1660,7 @@ public class LoginManager : SynState
                     fd.m_star = (int)c["star"];
                     fd.m_id = c["user"].ToString();
                     int s = (int)c["level"];
-                    if (s == m_curretnFriendLevel)
+                    if (s == m_currentFriendLevel)
                     {
                         m_friendsLevel.Add(fd);
                     }
@@ -1671,14 +1671,14 @@ public class LoginManager : SynState
                     }
 
                 }
-                m_savedFriendLevel.Add(m_curretnFriendLevel);
+                m_savedFriendLevel.Add(m_currentFriendLevel);
                 setCheckRank();
             }
         }
         else
         {
             Debug.Log("get friend level wrong " + e.Message);
-            m_curretnFriendLevel = -1;
+            m_currentFriendLevel = -1;
         }
         if (m_friendsDataCallback != null)
         {
@@ -1798,7 +1798,7 @@ public class LoginManager : SynState
     /// <summary>
     /// sort the received requests and delete the useless ones
     /// </summary>
-    public void refreshRequset()
+    public void refreshRequest()
     {
         m_requestHeart.Clear();
         m_receiveHeart.Clear();
@@ -2064,7 +2064,7 @@ public class LoginManager : SynState
         m_loginCallback = callback;
         if (IsAutoLoginSocial)
         {
-            addOp(showWatiting);
+            addOp(showWaiting);
         }
         m_userName = GlobalVars.GetDeviceID();
         if (SaveDataInJson.Instance.HasKeyInt("user_name"))
@@ -2075,15 +2075,15 @@ public class LoginManager : SynState
         addOp(syncUser);
         if (!m_anonymous && IsAutoLoginSocial)
         {
-            addOp(hideWating);
+            addOp(hideWaiting);
             addOp(loginSocial);
-            addOp(checkChangeUesr);
-            addOp(showWatiting);
+            addOp(checkChangeUser);
+            addOp(showWaiting);
             addOp(getUser);
             addOp(getSocialFriends);
             addOp(getFriends);
             addOp(deleteUser);
-            addOp(hideWating);
+            addOp(hideWaiting);
         }
         beginSyn("auto");
     }
@@ -2234,7 +2234,7 @@ public class LoginManager : SynState
             //is logined using Facebook or not
             if (m_anonymous)
             {
-                hideWating();
+                hideWaiting();
                 stop();
             }
             else
@@ -2245,14 +2245,14 @@ public class LoginManager : SynState
                 UIWait wait = UIWindowManager.Singleton.GetUIWindow<UIWait>();
                 System.Action timeOut = loginTimeout;
                 wait.StartWait(30f, Localization.Get("login_wating"), null, timeOut);
-                addOp(hideWating);
+                addOp(hideWaiting);
                 addOp(loginSocial);
-                addOp(checkChangeUesr);
-                addOp(showWatiting);
+                addOp(checkChangeUser);
+                addOp(showWaiting);
                 addOp(getUser);
                 addOp(getSocialFriends);
                 addOp(getFriends);
-                addOp(hideWating);
+                addOp(hideWaiting);
                 addOp(showTip);
                 return;
             }
@@ -2276,9 +2276,9 @@ public class LoginManager : SynState
             m_oldName = GlobalVars.GetDeviceID();
         }
         clearOp();
-        addOp(showWatiting);
+        addOp(showWaiting);
         addOp(loginSocial);
-        addOp(checkChangeUesr);
+        addOp(checkChangeUser);
         addOp(getUser);
         addOp(syncUser);
         addOp(getSocialFriends);
@@ -2294,7 +2294,7 @@ public class LoginManager : SynState
     {
         m_error = "time out";
     }
-    void checkChangeUesr()
+    void checkChangeUser()
     {
         if (m_userName != SocialManager.Instance.CurrentPlatform.UserId && !m_anonymous)
         {
@@ -2325,7 +2325,7 @@ public class LoginManager : SynState
     {
         m_error = "user cancel change user";
         SocialManager.Instance.CurrentPlatform.Logout(null);
-        hideWating();
+        hideWaiting();
 
         if (UITip.Instance != null)
         {
@@ -2364,7 +2364,7 @@ public class LoginManager : SynState
         {
             SkillManager.m_Skills[i].m_curLevel = 0;
         }
-        int[] m_slots = new int[3];
+        int[] slots = new int[3];
         for (int i = 0; i < GlobalVars.m_Player.m_SkillSlot.Length; i++)
         {
             GlobalVars.m_Player.m_SkillSlot[i] = SkillType.SK_Invalid;
@@ -2402,7 +2402,7 @@ public class LoginManager : SynState
             sks[i] = 0;
         }
         SkillManager.Singleton.SaveToSkillData(sks);
-        SaveDataInJson.Instance.SetIntArray("SkillSlot", m_slots);
+        SaveDataInJson.Instance.SetIntArray("SkillSlot", slots);
         SaveDataInJson.Instance.SetIntArray("StageScores", GlobalVars.StageScoreArray);
         SaveDataInJson.Instance.SetIntArray("StageStars", GlobalVars.StageStarArray);
         SaveDataInJson.Instance.SetIntArray("StageFailed", GlobalVars.StageFailedArray);
@@ -2534,7 +2534,7 @@ public class LoginManager : SynState
             m_updateArchiveCallback(false);
         }
     }
-    void showWatiting()
+    void showWaiting()
     {
         UIWindowManager.Singleton.GetUIWindow<UIWait>().setCancel(onWaitCancel);
         UIWait wait = UIWindowManager.Singleton.GetUIWindow<UIWait>();
@@ -2543,7 +2543,7 @@ public class LoginManager : SynState
         moveNext();
     }
 
-    void hideWating()
+    void hideWaiting()
     {
         UIWindowManager.Singleton.GetUIWindow<UIWait>().EndWait();
         moveNext();

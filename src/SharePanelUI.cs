@@ -103,9 +103,9 @@ public class SharePanelUI : MonoBehaviour
             return false;
         }
 
-        int o = LoginManager.Instance.LastCheckRand;
+        int o = LoginManager.Instance.LastCheckRank;
         LoginManager.Instance.setCheckRank();
-        if (o > LoginManager.Instance.LastCheckRand)
+        if (o > LoginManager.Instance.LastCheckRank)
         {
             return true;
         }
@@ -174,7 +174,7 @@ public class SharePanelUI : MonoBehaviour
 
         m_selfIcon.mainTexture = LoginManager.Instance.SelfIcon;
 
-        string key = LoginManager.Instance.m_kiiFriends[LoginManager.Instance.LastCheckRand].m_userId;
+        string key = LoginManager.Instance.m_kiiFriends[LoginManager.Instance.LastCheckRank].m_userId;
         SocialUser u = LoginManager.Instance.getFriendByID(key);
 
         m_friendIcon.mainTexture = u.Icon;

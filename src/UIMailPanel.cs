@@ -66,8 +66,8 @@ public class UIMailPanel : MonoBehaviour
             }
             m_cells.Clear();
 
-            LoginManager.Instance.refreshRequset();
-            foreach (SocialRequest sr in LoginManager.Instance.AskHeartRequst.Values)
+            LoginManager.Instance.refreshRequest();
+            foreach (SocialRequest sr in LoginManager.Instance.AskHeartRequest.Values)
             {
                 GameObject newObj = NGUITools.AddChild(m_grid.gameObject, m_prefab);
                 UIMailCell c = newObj.GetComponent<UIMailCell>();

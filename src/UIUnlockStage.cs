@@ -105,7 +105,7 @@ public class UIUnlockStage : MonoBehaviour {
 	{
 		List<SocialRequest> requests = new List<SocialRequest>();
 		string tempStageNumString = GlobalVars.CurStageNum.ToString();
-        LoginManager.Instance.refreshRequset();
+        LoginManager.Instance.refreshRequest();
 		m_bronzeKeyNum = LoginManager.Instance.GiveKeyRequest.Count;
 		m_bronzeKeyNum = Mathf.Min(m_unlockBronzeKeyNum, m_bronzeKeyNum);
 		updateUI();
