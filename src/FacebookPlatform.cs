@@ -21,7 +21,7 @@ public class FacebookPlatform:SocialPlatform {
     /// Permission list passed to FB.Login by both the plain login and the login that share
     /// triggers, so changing it changes what the session may read and publish.
     /// </summary>
-    const string PREMIT = "user_friends,read_stream,publish_actions";
+    const string PERMISSIONS = "user_friends,read_stream,publish_actions";
     const string ICON_URL = "";
     #region field
     /// <summary>
@@ -86,7 +86,7 @@ public class FacebookPlatform:SocialPlatform {
     /// Cleared after it fires in onGetFriendsRequest, so each getFriendsRequest call gets one
     /// notification.
     /// </summary>
-    private Action m_getRequsetCallback;
+    private Action m_getRequestCallback;
     #endregion
 
     public override string UserName {
@@ -256,7 +256,7 @@ public class FacebookPlatform:SocialPlatform {
         }else {
             // Without a session the captured bytes are dropped; onShareLogin restarts share after
             // login, which takes a new screenshot.
-            FB.Login(PREMIT, onShareLogin);
+            FB.Login(PERMISSIONS, onShareLogin);
         }
     }
 
@@ -281,7 +281,7 @@ public class FacebookPlatform:SocialPlatform {
                 callback();
             }
         } else {
-            FB.Login(PREMIT, OnFacebookLogin);
+            FB.Login(PERMISSIONS, OnFacebookLogin);
             m_LoginCallback = callback;
         }
     }
@@ -402,7 +402,7 @@ public class FacebookPlatform:SocialPlatform {
     }
 
     public override void getFriendsRequest(Action callback) {
-        m_getRequsetCallback = callback;
+        m_getRequestCallback = callback;
         FB.API("/me/apprequests",HttpMethod.GET,onGetFriendsRequest);
     }
 
@@ -425,9 +425,9 @@ public class FacebookPlatform:SocialPlatform {
                 m_receivesRequest.Add(sr);
             }
         }
-        if (m_getRequsetCallback != null) {
-            m_getRequsetCallback();
-            m_getRequsetCallback = null;
+        if (m_getRequestCallback != null) {
+            m_getRequestCallback();
+            m_getRequestCallback = null;
         }
     }
 
@@ -504,7 +504,7 @@ public class FacebookPlatform:SocialPlatform {
         } else {
         }
     }
-    private void InviteCalback(FBResult result) {
+    private void InviteCallback(FBResult result) {
         if (string.IsNullOrEmpty(result.Error)) {
             Dictionary<string, object> dicParms = Facebook.MiniJSON.Json.Deserialize(result.Text) as Dictionary<string, object>;
             if (dicParms.ContainsKey("to") && m_InviteFriendsCallback != null) {

@@ -11,7 +11,7 @@ public class SocialManager {
 
     public static SocialManager Instance;
     private SocialPlatformEnum m_currentPlatform;
-    private SocialPlatform m_plateform;
+    private SocialPlatform m_platform;
     public SocialManager() {
         if (Instance == null) {
             Instance = this;
@@ -24,37 +24,37 @@ public class SocialManager {
         get { return m_currentPlatform; }
     }
 
-    public void ChangePlatform(SocialPlatformEnum plateform) {
-        switch (plateform) {
+    public void ChangePlatform(SocialPlatformEnum platform) {
+        switch (platform) {
             case SocialPlatformEnum.Facebook:
-                m_plateform = new FacebookPlatform();break;
+                m_platform = new FacebookPlatform();break;
             case SocialPlatformEnum.Twitter:
             case SocialPlatformEnum.Wechat:
                 // Only Facebook is built: the others keep it, or start it when none runs yet
-                if (m_plateform == null) {
-                    m_plateform = new FacebookPlatform();
+                if (m_platform == null) {
+                    m_platform = new FacebookPlatform();
                 }
-                plateform = SocialPlatformEnum.Facebook;break;
+                platform = SocialPlatformEnum.Facebook;break;
         }
-        m_currentPlatform = plateform;
+        m_currentPlatform = platform;
         // LoadLatestConnectPlatform reads the value back under the same key.
-        PlayerPrefs.SetInt("socialplateform", (int)plateform);
-        m_plateform.Init();
+        PlayerPrefs.SetInt("socialplateform", (int)platform);
+        m_platform.Init();
     }
 
     public void Update() {
-        m_plateform.Update();
+        m_platform.Update();
     }
     public SocialPlatform CurrentPlatform {
-        get { return m_plateform;}
+        get { return m_platform;}
     }
 
     public void LoadLatestConnectPlatform() {
         ChangePlatform((SocialPlatformEnum)PlayerPrefs.GetInt("socialplateform", 1));
     }
 
-    public bool IsPlateform(SocialPlatformEnum plateform) {
-        if (plateform== m_currentPlatform) {
+    public bool IsPlatform(SocialPlatformEnum platform) {
+        if (platform== m_currentPlatform) {
             return true;
         }
         return false;

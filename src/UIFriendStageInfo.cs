@@ -5,7 +5,7 @@ public class UIFriendStageInfo : UIWindow
 {
 	public GameObject	m_listDrag;
 	private Vector3		mInitScrollPos;
-	private List<UIFriendScoreModule>	mFirends = new List<UIFriendScoreModule>();
+	private List<UIFriendScoreModule>	mFriends = new List<UIFriendScoreModule>();
 	
 	//ui
 	private UIGrid		mGrid;
@@ -85,7 +85,7 @@ public class UIFriendStageInfo : UIWindow
 		
 		mFriendCountAfterMe = 0;
 		mSetMe = false;
-		mFirends.Clear();
+		mFriends.Clear();
 		for (int i = 0; i < mGrid.transform.childCount; ++i)
 		{
 			Destroy(mGrid.transform.GetChild(i).gameObject);
@@ -136,7 +136,7 @@ public class UIFriendStageInfo : UIWindow
 	{
 		if (mMeModule!=null)
 		{
-			if (mFirends.Count <= 3)
+			if (mFriends.Count <= 3)
 			{
 				return;
 			}
@@ -221,7 +221,7 @@ public class UIFriendStageInfo : UIWindow
 			module.transform.parent = mGrid.transform;
 			module.transform.localPosition = Vector3.zero;
 			module.transform.localScale = new Vector3(1f, 1f, 1f);
-			mFirends.Add(module);
+			mFriends.Add(module);
 		}
 		
 		mGrid.repositionNow = true;

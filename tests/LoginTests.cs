@@ -255,7 +255,7 @@ public class LoginTests
 		using (Play play = Start())
 		{
 			SocialManager.Instance.ChangePlatform(SocialPlatformEnum.Wechat);
-			Assert.True(SocialManager.Instance.IsPlateform(SocialPlatformEnum.Facebook));
+			Assert.True(SocialManager.Instance.IsPlatform(SocialPlatformEnum.Facebook));
 			PlayerPrefs.SetInt("socialplateform", (int)SocialPlatformEnum.Twitter);
 			World(play, Friends, "{}");
 			Restart(play, false);
