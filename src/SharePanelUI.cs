@@ -47,19 +47,19 @@ public class SharePanelUI : MonoBehaviour
     {
         this.m_bottomTween.gameObject.SetActive(false);
         m_tween.gameObject.SetActive(false);
-        StartCoroutine(statrToShow());
+        StartCoroutine(startToShow());
     }
 
-    IEnumerator statrToShow()
+    IEnumerator startToShow()
     {
         List<SocialUser> l = LoginManager.Instance.getFriendsInLevel(GlobalVars.CurStageNum - 1);
-        if (check1(l))
+        if (canShowBottom(l))
         {
             showBottom(l);
         }
 
         bool hasWait = false;
-        if (check2())
+        if (canShowStory())
         {
             this.m_mask.gameObject.SetActive(true);
 
@@ -75,7 +75,7 @@ public class SharePanelUI : MonoBehaviour
             }
         }
 
-        if (check3())
+        if (canShowFriend())
         {
             this.m_mask.gameObject.SetActive(true);
             if (!hasWait)
@@ -96,16 +96,16 @@ public class SharePanelUI : MonoBehaviour
         });
     }
 
-    bool check3()
+    bool canShowFriend()
     {
         if (LoginManager.Instance.getFriendCount() <= 0)
         {
             return false;
         }
 
-        int o = LoginManager.Instance.LastCheckRank;
+        int lastRank = LoginManager.Instance.LastCheckRank;
         LoginManager.Instance.setCheckRank();
-        if (o > LoginManager.Instance.LastCheckRank)
+        if (lastRank > LoginManager.Instance.LastCheckRank)
         {
             return true;
         }
@@ -113,7 +113,7 @@ public class SharePanelUI : MonoBehaviour
         return false;
     }
 
-    bool check2()
+    bool canShowStory()
     {
         if(GlobalVars.AvailabeStageCount > GlobalVars.CurStageNum)
         {
@@ -125,7 +125,7 @@ public class SharePanelUI : MonoBehaviour
             && GlobalVars.m_unlockData.m_useage != UnlockUseage.item;
     }
 
-    bool check1(List<SocialUser> l)
+    bool canShowBottom(List<SocialUser> l)
     {
         if (l.Count <= 3)
         {
