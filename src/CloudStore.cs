@@ -1110,12 +1110,12 @@ public class CloudStore
             foreach (KiiObject data in result)
             {
                 int localVersion = -1;
-                string fileName = (data as KiiBaseObject)["FileName"].ToString();
-                int minversion = (int)((data as KiiBaseObject)["GameVersion"]);
-                int maxversion = (int)((data as KiiBaseObject)["MaxGameVersion"]);
+                string fileName = data["FileName"].ToString();
+                int minversion = (int)data["GameVersion"];
+                int maxversion = (int)data["MaxGameVersion"];
                 if (appVersion < minversion || appVersion > maxversion)
                     continue;
-                if (index.TryGetValue(fileName, out localVersion) && localVersion >= (int)((data as KiiBaseObject)["ConfigVersion"]))
+                if (index.TryGetValue(fileName, out localVersion) && localVersion >= (int)data["ConfigVersion"])
                     continue;
                 string filePath;
                 if (!TryGetDataFilePath(fileName, out filePath))
@@ -1133,7 +1133,7 @@ public class CloudStore
 					mm.Close();
 					stream.Close();
                     File.WriteAllText(filePath, tempcontent);
-                    index[((innerdata as KiiBaseObject)["FileName"]).ToString()] = (int)((innerdata as KiiBaseObject)["ConfigVersion"]);
+                    index[innerdata["FileName"].ToString()] = (int)innerdata["ConfigVersion"];
                     saveIndex(index);
                     if (fileName == "English" || fileName == "Chinese")
                     {

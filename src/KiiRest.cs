@@ -317,7 +317,7 @@ public class KiiRest
         KiiAsyncRequestState state = new KiiAsyncRequestState();
         state.Request = webrequest;
         state.Callback = callback;
-        webrequest.BeginGetResponse(KiiRequestCallback, (object)state);
+        webrequest.BeginGetResponse(KiiRequestCallback, state);
     }
 
     /// <summary>
@@ -518,7 +518,7 @@ public class KiiRest
                 KiiAsyncRequestState state = new KiiAsyncRequestState();
                 state.Request = request;
                 state.Callback = callback;
-                webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), (object)state);
+                webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), state);
             }, webrequest);
     }
 
@@ -603,7 +603,7 @@ public class KiiRest
             KiiAsyncRequestState state = new KiiAsyncRequestState();
             state.Request = request;
             state.Callback = callback;
-            webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), (object)state);
+            webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), state);
         }, webrequest);
     }
 
@@ -676,7 +676,7 @@ public class KiiRest
                 KiiAsyncRequestState state = new KiiAsyncRequestState();
                 state.Request = request;
                 state.Callback = callback;
-                webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), (object)state);
+                webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), state);
         }, webrequest);
     }
 
@@ -691,7 +691,7 @@ public class KiiRest
         KiiAsyncRequestState state = new KiiAsyncRequestState();
         state.Request = webrequest;
         state.Callback = callback;
-        webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), (object)state);
+        webrequest.BeginGetResponse(new AsyncCallback(KiiRequestCallback), state);
     }
 
     /// <summary>
@@ -716,7 +716,7 @@ public class KiiRest
             KiiAsyncRequestState state = new KiiAsyncRequestState();
             state.Request = request;
             state.Callback = callback;
-            webrequest.BeginGetResponse(new AsyncCallback(LoginCallback), (object)state);
+            webrequest.BeginGetResponse(new AsyncCallback(LoginCallback), state);
         }, webrequest);
     }
 
