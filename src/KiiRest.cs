@@ -58,7 +58,7 @@ public class KiiRest
     private ConcurrentQueue<KiiCallbackItem> m_callbackqueue = new ConcurrentQueue<KiiCallbackItem>();
 
     public bool IsLogin { get; set; }
-    public long Unix { get; set; }
+    public long ExpiresIn { get; set; }
     public string UserId { get; set; }
     public string KiiToken { get; set; }
 
@@ -739,7 +739,7 @@ public class KiiRest
                 KiiToken = resdata["access_token"].ToString();
                 UserId = resdata["id"].ToString();
                 IsLogin = true;
-                Unix = Convert.ToInt64(resdata["expires_in"].ToString());
+                ExpiresIn = Convert.ToInt64(resdata["expires_in"].ToString());
                 Debug.Log("login kii cloud success!");
                 if (state.Callback!= null)
                 {
