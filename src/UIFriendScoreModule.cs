@@ -101,11 +101,11 @@ public class UIFriendScoreModule : ModuleBase
 
     public void OnClickGiveHeartBtn()
     {
-        LoginManager.Instance.giveHeart(mSocialUser, AskFriendCallback);
+        LoginManager.Instance.giveHeart(mSocialUser, OnGiveHeartFinish);
 		mGiving.gameObject.SetActive(true);
 		mGiveHeartBtn.gameObject.SetActive(false);
     }
-    public void AskFriendCallback(bool success, System.Collections.Generic.List<SocialUser> users)
+    public void OnGiveHeartFinish(bool success, System.Collections.Generic.List<SocialUser> users)
     {
         SetStatus(mSocialUser);
     }
