@@ -20,7 +20,7 @@ public class CheatManager : MonoBehaviour
 		{
 			if (_PLAYER_MODEL_OPTIONS == null)
 			{
-				string[] names = sqwq111.sasagnjNames();
+				string[] names = StageColorModeMgr.GetConfigNames();
 				_PLAYER_MODEL_OPTIONS = new string[names.Length + 1];
 				_PLAYER_MODEL_OPTIONS[0] = "No cheat";
 				System.Array.Copy(names, 0, _PLAYER_MODEL_OPTIONS, 1, names.Length);
@@ -123,11 +123,11 @@ public class CheatManager : MonoBehaviour
 				tacticDebugReport = "Tactic is " + asdfewq.mInstance.wqqqq1212.mName;
 				try
 				{
-					tacticDebugReport += ". Resource:" + asdfewq.mInstance.wqqqq1212.wqqw1q.GetResourceProcess()
-						+ "   CV: " + asdfewq.mInstance.wqqqq1212.wqqw1q.GetValue() + "  Range:" + asdfewq.mInstance.wqqqq1212.GetDebugRange()
+					tacticDebugReport += ". Resource:" + asdfewq.mInstance.wqqqq1212.mColorCalc.GetResourceProcess()
+						+ "   CV: " + asdfewq.mInstance.wqqqq1212.mColorCalc.GetValue() + "  Range:" + asdfewq.mInstance.wqqqq1212.GetDebugRange()
 						+ "\n";
 
-					float[] array = asdfewq.mInstance.wqqqq1212.dswqqw();
+					float[] array = asdfewq.mInstance.wqqqq1212.GetRelativeColorRates();
 					if (array != null)
 					{
 						for (int i = 0; i < array.Length; i++)
@@ -150,7 +150,7 @@ public class CheatManager : MonoBehaviour
 
 				}
 			}
-			GUILayout.Label(tacticDebugReport + "ColorDifficulty:" + asdfewq.mInstance.mfewe.ToString() + " (" + s1 + ")");
+			GUILayout.Label(tacticDebugReport + "ColorDifficulty:" + asdfewq.mInstance.mDifficulty.ToString() + " (" + s1 + ")");
 			GUILayout.Label("KiiName:" + LoginManager.Instance.UserName);
 			if (VIP.Singleton != null && VIP.Singleton.IsHeartUnlimited())
 			{

@@ -12,7 +12,7 @@ public class TacticChooser
     {
         private int mFailCountMin;
         private int mFailCountMax = int.MaxValue;
-        private List<deqerdaew> mTactics = new List<deqerdaew>();
+        private List<StageColorMode> mTactics = new List<StageColorMode>();
         private List<float> mChance = new List<float>();
 
         public FailData()
@@ -30,7 +30,7 @@ public class TacticChooser
             foreach (var tactic in array)
             {
                 string t_name = (tactic as Hashtable)["Name"].ToString();
-                mTactics.Add(sqwq111.sasagnj(t_name));
+                mTactics.Add(StageColorModeMgr.GetConfigByName(t_name));
                 float t_chance = float.Parse((tactic as Hashtable)["Chance"].ToString());
                 mChance.Add(t_chance);
             }
@@ -43,7 +43,7 @@ public class TacticChooser
             return false;
         }
 
-        public deqerdaew Choose()
+        public StageColorMode Choose()
         {
             UnityEngine.Random.seed = (int)(DateTime.Now.Ticks % 1000000);
             float ran = UnityEngine.Random.Range(0f, 1f);
@@ -71,7 +71,7 @@ public class TacticChooser
         private float mMinDays;
         private float mMaxModeCount;
         private float mMaxDays = float.MaxValue;
-        private List<deqerdaew> mTactics = new List<deqerdaew>();
+        private List<StageColorMode> mTactics = new List<StageColorMode>();
         private List<float> mChance = new List<float>();
 
         public ComebackData()
@@ -90,7 +90,7 @@ public class TacticChooser
             foreach (var tactic in array)
             {
                 string t_name = (tactic as Hashtable)["Name"].ToString();
-                mTactics.Add(sqwq111.sasagnj(t_name));
+                mTactics.Add(StageColorModeMgr.GetConfigByName(t_name));
                 float t_chance = float.Parse((tactic as Hashtable)["Chance"].ToString());
                 mChance.Add(t_chance);
             }
@@ -115,7 +115,7 @@ public class TacticChooser
             return false;
         }
 
-        public deqerdaew Choose()
+        public StageColorMode Choose()
         {
             float ran = UnityEngine.Random.Range(0f, 1f);
             float chance_sum = 0;
@@ -184,9 +184,9 @@ public class TacticChooser
         }
     }
 
-    public deqerdaew sasagnj(float comeback_days, int fail_count)
+    public StageColorMode sasagnj(float comeback_days, int fail_count)
     {
-        deqerdaew ret = null;
+        StageColorMode ret = null;
 
         ComebackData comback_data = GetValidComebackData(comeback_days);
         if (comback_data != null)

@@ -30,12 +30,12 @@ public class asdfewq
 	private static  asdfewq _mInstance;
 	private bool  isFarthestStage;
 	public string mMachineID = SystemInfo.deviceUniqueIdentifier;
-	public fewe mfewe = fewe.Normal;
+	public Difficulty mDifficulty = Difficulty.Normal;
 	public float restTarget = 1.0f;
 	public string lastTactic = string.Empty;
 	public float mLastGameRestResource = 1.0f;
 	public float mLastGameRestTarget;
-	public deqerdaew wqqqq1212;
+	public StageColorMode wqqqq1212;
 	private bool isGameStarted;
 	private bool isTestTacticForced;
 	private static string firstPlayTimeKey = "FirstPlayTime";
@@ -59,7 +59,7 @@ public class asdfewq
 	}
 	public void  Init () 
 	{
-		sqwq111.Load ("TacticConfig");
+		StageColorModeMgr.Load ("TacticConfig");
 		if (! ppewowoo ()) 
 		{
 			LMN.Singleton ().Load ();
@@ -82,8 +82,8 @@ public class asdfewq
 		}
 		if (isTestTacticForced) 
 		{
-			wqqqq1212.dsqwqwqqq21 ();
-			wqqqq1212.sdwewewwwy ();
+			wqqqq1212.ResetDifficulty ();
+			wqqqq1212.InitColorRate ();
 			return false;
 		}
 		if (!GlobalVars.CurStageData.IsSpecialLayout) 
@@ -343,19 +343,19 @@ public class asdfewq
 			{
 				return;
 			}
-			restTarget = wqqqq1212.wqqw1q.eaawqq ();
+			restTarget = wqqqq1212.mColorCalc.GetTargetProgress ();
 			lastTactic = wqqqq1212.mName;
 			mLastGameRestTarget = restTarget;
-			mLastGameRestResource = 1.0f - wqqqq1212.wqqw1q.GetResourceProcess ();
+			mLastGameRestResource = 1.0f - wqqqq1212.mColorCalc.GetResourceProcess ();
 			int tacticIndex = int.Parse (wqqqq1212.mName.Substring (10));
 			if (!tacticStats.ContainsKey (tacticIndex)) 
 			{
 				tacticStats.Add (tacticIndex, new qqasadwewq ());
 			}
-			if (wqqqq1212.wqqw1q.GetResourceProcess () > 0.2f) 
+			if (wqqqq1212.mColorCalc.GetResourceProcess () > 0.2f) 
 			{
 				tacticStats[tacticIndex].game_count++;
-				tacticStats[tacticIndex].rest_rate = (tacticStats[tacticIndex].qqffwewssz * tacticStats[tacticIndex].rest_rate + wqqqq1212.wqqw1q.eaawqq ()) / (tacticStats[tacticIndex].qqffwewssz + 1);
+				tacticStats[tacticIndex].rest_rate = (tacticStats[tacticIndex].qqffwewssz * tacticStats[tacticIndex].rest_rate + wqqqq1212.mColorCalc.GetTargetProgress ()) / (tacticStats[tacticIndex].qqffwewssz + 1);
 				tacticStats[tacticIndex].qqffwewssz++;
 			}
 			qqgdrtrpij ();
@@ -386,9 +386,9 @@ public class asdfewq
 				10
 			};
 			int tacticIndex = testTactics[UnityEngine.Random.Range (0, 1000) % testTactics.Length];
-			wqqqq1212 = sqwq111.sasagnj ("TestTactic" + tacticIndex);
-			wqqqq1212.dsqwqwqqq21 ();
-			wqqqq1212.sdwewewwwy ();
+			wqqqq1212 = StageColorModeMgr.GetConfigByName ("TestTactic" + tacticIndex);
+			wqqqq1212.ResetDifficulty ();
+			wqqqq1212.InitColorRate ();
 			return;
 		}
 		string tactic = string.Empty;
@@ -404,12 +404,12 @@ public class asdfewq
 		{
 			tactic = LMN.Singleton ().ppksjdjwj ();
 		}
-		wqqqq1212 = sqwq111.sasagnj (tactic);
+		wqqqq1212 = StageColorModeMgr.GetConfigByName (tactic);
 		if (null == wqqqq1212) 
 		{
-			wqqqq1212 = sqwq111.sasagnj ("TestTactic1");
+			wqqqq1212 = StageColorModeMgr.GetConfigByName ("TestTactic1");
 		}
-		wqqqq1212.sdwewewwwy ();
+		wqqqq1212.InitColorRate ();
 	}
 	public void  qqasfgfghfvbiu () 
 	{
@@ -446,7 +446,7 @@ public class asdfewq
 		{
 			return;
 		}
-		wqqqq1212.Refreshfewe ();
+		wqqqq1212.RefreshDifficulty ();
 	}
 	public void  RefreshD () 
 	{
@@ -454,7 +454,7 @@ public class asdfewq
 		{
 			return;
 		}
-		wqqqq1212.Refreshfewe ();
+		wqqqq1212.RefreshDifficulty ();
 	}
 	private void  ApplyAnalyticsKeys (List<MachineIDSpace> kii_test_sections) 
 	{
@@ -479,7 +479,7 @@ public class asdfewq
 	{
 		if (wqqqq1212 != null && isGameStarted) 
 		{
-			int[] ratio = wqqqq1212.dsqwq;
+			int[] ratio = wqqqq1212.mColorRate;
 			if (null != ratio) 
 			{
 				for (int i = 0; i < ratio.Length; i++) 
@@ -530,7 +530,7 @@ public class asdfewq
 	public void  sdsdssdsd2 (string t) 
 	{
 		isTestTacticForced = true;
-		wqqqq1212 = sqwq111.sasagnj (t);
+		wqqqq1212 = StageColorModeMgr.GetConfigByName (t);
 	}
 	public void  wqasq1221 () 
 	{

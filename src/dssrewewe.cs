@@ -56,7 +56,7 @@ public class dssrewewe
         get { return mConfigFileName; }
     }
 
-    public deqerdaew sasagnj(string stage, float comeback_days, int fail_times)
+    public StageColorMode sasagnj(string stage, float comeback_days, int fail_times)
     {
         Debug.Log("********************[PlayerModel]Call function sasagnj(stage "+ stage + ", "+ comeback_days +" days, failtimes "+ fail_times +")");
         if (mStageMap.ContainsKey(stage))

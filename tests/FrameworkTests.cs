@@ -47,7 +47,7 @@ public class FrameworkTests
 			Assert.Equal(new[] { 1, 2, 3 }, VIP.mConfigs.Select(c => c.level));
 			Assert.Equal(100, PlayerLvlDataManager.Singleton.GetLvlDataFromConfig(1));
 			Assert.Equal(25, LevelsExpSPConfig.GetConfig(1).exp);
-			Assert.Contains("TestTactic1", sqwq111.sasagnjNames());
+			Assert.Contains("TestTactic1", StageColorModeMgr.GetConfigNames());
 			Assert.NotNull(LMN.Singleton());
 			Assert.Equal("Do you want to close the game?", Localization.Get("QuitConfirm"));
 		}

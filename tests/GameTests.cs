@@ -667,7 +667,7 @@ public class GameTests
 			// The stage's tactic at its level; its score quest (2500) open
 			Assert.NotNull(asdfewq.mInstance.wqqqq1212);
 			DifficultyType start = DifficultyManager.mInstance.mDifficulty;
-			int[] rates = asdfewq.mInstance.wqqqq1212.dsqwq;
+			int[] rates = asdfewq.mInstance.wqqqq1212.mColorRate;
 			Assert.Contains("questTip1 <Quest_Star>", play.Run("show"));
 			// The target far ahead of the moves spent: the colours get harder, the score quest is met
 			for (int i = 0; i < 3 && DifficultyManager.mInstance.mDifficulty == start && GameLogic.Singleton.GetGameFlow() == GameState.PlayingUpdate; i++)
@@ -676,7 +676,7 @@ public class GameTests
 			}
 			Assert.True(GameLogic.Singleton.GetScore() >= 2500);
 			Assert.True(DifficultyManager.mInstance.mDifficulty < start, start + " -> " + DifficultyManager.mInstance.mDifficulty);
-			Assert.NotSame(rates, asdfewq.mInstance.wqqqq1212.dsqwq);
+			Assert.NotSame(rates, asdfewq.mInstance.wqqqq1212.mColorRate);
 			Assert.Equal(1, GameQuestHandler.Instance.CheckList[0].m_state);
 			Assert.Contains("questTip1 <Quest_StarON>", play.Run("show"));
 		}
