@@ -414,7 +414,7 @@ public class CapsAppLaugher : MonoBehaviour
             m_versionString = Resources.Load<TextAsset>("version").text;
         }
         Notify.mInstance.Init();
-        asdfewq.qqsdfwerfdss();
+        PlayerModel.qqsdfwerfdss();
     }
     void Update()
     {

@@ -82,7 +82,7 @@ public class CapsApplication
         }
         UpdateDaysSinceLastPlay();
         SaveLastPlay();
-        asdfewq.mInstance.Init();
+        PlayerModel.mInstance.Init();
 
         Unibiller.onPurchaseCompleteEvent += onPurchaseComplete;
         Unibiller.onPurchaseFailed += onPurchaseFailed;

@@ -114,20 +114,20 @@ public class CheatManager : MonoBehaviour
 		{
 			string tacticDebugReport = string.Empty;
 			string s1 = string.Empty;
-			if (asdfewq.mInstance.wqqqq1212 == null)
+			if (PlayerModel.mInstance.wqqqq1212 == null)
 			{
-				tacticDebugReport = "asdfewq.mInstance.wqqqq1212 is null. \n";
+				tacticDebugReport = "PlayerModel.mInstance.wqqqq1212 is null. \n";
 			}
 			else
 			{
-				tacticDebugReport = "Tactic is " + asdfewq.mInstance.wqqqq1212.mName;
+				tacticDebugReport = "Tactic is " + PlayerModel.mInstance.wqqqq1212.mName;
 				try
 				{
-					tacticDebugReport += ". Resource:" + asdfewq.mInstance.wqqqq1212.mColorCalc.GetResourceProcess()
-						+ "   CV: " + asdfewq.mInstance.wqqqq1212.mColorCalc.GetValue() + "  Range:" + asdfewq.mInstance.wqqqq1212.GetDebugRange()
+					tacticDebugReport += ". Resource:" + PlayerModel.mInstance.wqqqq1212.mColorCalc.GetResourceProcess()
+						+ "   CV: " + PlayerModel.mInstance.wqqqq1212.mColorCalc.GetValue() + "  Range:" + PlayerModel.mInstance.wqqqq1212.GetDebugRange()
 						+ "\n";
 
-					float[] array = asdfewq.mInstance.wqqqq1212.GetRelativeColorRates();
+					float[] array = PlayerModel.mInstance.wqqqq1212.GetRelativeColorRates();
 					if (array != null)
 					{
 						for (int i = 0; i < array.Length; i++)
@@ -150,7 +150,7 @@ public class CheatManager : MonoBehaviour
 
 				}
 			}
-			GUILayout.Label(tacticDebugReport + "ColorDifficulty:" + asdfewq.mInstance.mDifficulty.ToString() + " (" + s1 + ")");
+			GUILayout.Label(tacticDebugReport + "ColorDifficulty:" + PlayerModel.mInstance.mDifficulty.ToString() + " (" + s1 + ")");
 			GUILayout.Label("KiiName:" + LoginManager.Instance.UserName);
 			if (VIP.Singleton != null && VIP.Singleton.IsHeartUnlimited())
 			{
@@ -267,12 +267,12 @@ public class CheatManager : MonoBehaviour
 			m_player_model_setting++;
 			try
 			{
-				asdfewq.mInstance.sdsdssdsd2(PLAYER_MODEL_OPTIONS[m_player_model_setting]);
+				PlayerModel.mInstance.sdsdssdsd2(PLAYER_MODEL_OPTIONS[m_player_model_setting]);
 			}
 			catch (System.Exception)
 			{
 				m_player_model_setting = 0;
-				asdfewq.mInstance.wqasq1221();
+				PlayerModel.mInstance.wqasq1221();
 			}
 		}
 

@@ -320,7 +320,7 @@ public class CloudStore
                 foreach (string key in (result[0]).Keys())
                 {
                     MachineIDSpace item = new MachineIDSpace();
-                    item.dssreweweName = key;
+                    item.StageChooserListName = key;
                     string[] gameres = (result[0])[key].ToString().Split(' ');
                     try
                     {

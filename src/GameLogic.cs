@@ -147,7 +147,7 @@ public class GameLogic
     {
         if (Singleton != null)
         {
-            asdfewq.mInstance.qqvfdtrt();
+            PlayerModel.mInstance.qqvfdtrt();
         }
         Singleton = null;
     }
@@ -208,7 +208,7 @@ public class GameLogic
     /// </summary>
     public void Retry()
     {
-        asdfewq.mInstance.qqasfgfghfvbiu();
+        PlayerModel.mInstance.qqasfgfghfvbiu();
         UIStageInfo.m_usingItems.Clear();
         ResetStage();
         Head.Reset(true);
@@ -250,7 +250,7 @@ public class GameLogic
         m_hammerBigTargets.Clear();
         GameQuestHandler.Instance.init(GlobalVars.CurStageNum - 1);
 
-        bool keepLayout = asdfewq.mInstance.swqw12qq();
+        bool keepLayout = PlayerModel.mInstance.swqw12qq();
         ResetRandom();
         CreateBoard(keepLayout);
         RefreshColorCounts();
@@ -435,7 +435,7 @@ public class GameLogic
         {
             return;
         }
-        asdfewq.mInstance.qweqwqqi();
+        PlayerModel.mInstance.qweqwqqi();
         UpdateClock(dt);
 
         switch (m_gameState)
@@ -705,8 +705,8 @@ public class GameLogic
         SaveDataInJson.Instance.SaveFile("ArkEncodingData");
         SaveDataInJson.Instance.SaveFile("ArkEncodingIntArrayData");
 
-        asdfewq.mInstance.ppadqsd();
-        asdfewq.mInstance.qqvfdtrt();
+        PlayerModel.mInstance.ppadqsd();
+        PlayerModel.mInstance.qqvfdtrt();
         GameQuestHandler.Instance.onEvent(GameEventType.win);
         GameQuestHandler.Instance.save(GlobalVars.CurStageNum - 1);
         RefreshHeader();
@@ -853,8 +853,8 @@ public class GameLogic
         m_gameFinishBlock = true;
         GlobalVars.m_isWinNewLevel = false;
         StageData.SetFailCount(GlobalVars.CurStageNum, StageData.dswwwewex(GlobalVars.CurStageNum) + 1);
-        asdfewq.mInstance.ppqwqea();
-        asdfewq.mInstance.qqvfdtrt();
+        PlayerModel.mInstance.ppqwqea();
+        PlayerModel.mInstance.qqvfdtrt();
         UIWindowManager.Singleton.GetUIWindow<UIRetry>().ShowWindow();
     }
 
@@ -1510,7 +1510,7 @@ public class GameLogic
 
     private TBlockColor SpawnColor()
     {
-        int index = asdfewq.mInstance.GetColorIndex(m_random.Next(10000));
+        int index = PlayerModel.mInstance.GetColorIndex(m_random.Next(10000));
         int n;
         mglgl215glgl.TryGetValue(index, out n);
         mglgl215glgl[index] = n + 1;

@@ -12,9 +12,9 @@ public class LMN
         public int M;
         public float N;
         public bool qqfsfdwewaa;
-        public ppfessqs ppsfewosq;
-        public ppfessqs ppfewwqa;
-        public Data(string level, int l, int m, float n, bool is_jump,ppfessqs fail_tactics,ppfessqs pass_tactics)
+        public TacticList ppsfewosq;
+        public TacticList ppfewwqa;
+        public Data(string level, int l, int m, float n, bool is_jump,TacticList fail_tactics,TacticList pass_tactics)
         {
             mLevel = level;
             L = l;
@@ -40,8 +40,8 @@ public class LMN
     }
 
     private float mFx;
-    private ppfessqs mFailTactics;
-    private ppfessqs mPassTactics;
+    private TacticList mFailTactics;
+    private TacticList mPassTactics;
     private long mComback3Hours;
     private long mEventHeartTime;
     private List<Data> mDataList = new List<Data>();
@@ -76,11 +76,11 @@ public class LMN
         }
     }
 
-    public enum pposkdwidsk
+    public enum ModelEvent
     {
-        qqfdsfsfswwlk,
-        ppdsdopwwp,
-        ppodsoiek,
+        BuyHeart,
+        LongComeback,
+        ShortComeback,
     }
     
     public LMN()
@@ -111,15 +111,15 @@ public class LMN
             int m = int.Parse(vals[1]);
             float lam = float.Parse(vals[2], CultureInfo.InvariantCulture);
             bool is_jump = vals[3] == "1";
-            ppfessqs fail_tactics = Parseppfessqs(vals[4]);
-            ppfessqs pass_tactics = Parseppfessqs(vals[5]);
+            TacticList fail_tactics = ParseTacticList(vals[4]);
+            TacticList pass_tactics = ParseTacticList(vals[5]);
             mDataList.Add(new Data(key, n, m, lam, is_jump,fail_tactics.Colon(),pass_tactics.Colon()));
         }
     }
 
-    private ppfessqs Parseppfessqs(string s)
+    private TacticList ParseTacticList(string s)
     {
-        ppfessqs d = new ppfessqs();
+        TacticList d = new TacticList();
         string[] ttt = s.Split(',');
         for (int i = 0; i < ttt.Length; ++i)
         {
@@ -387,8 +387,8 @@ public class LMN
         {
             mTargets.AddRange(Utils.ParseIntArray(PlayerPrefs.GetString("LMNEFx").Split(',')));
             mFx = PlayerPrefs.GetFloat("LMNFx");
-            mFailTactics = Parseppfessqs(PlayerPrefs.GetString("LMNFT"));
-            mPassTactics = Parseppfessqs(PlayerPrefs.GetString("LMNPT"));
+            mFailTactics = ParseTacticList(PlayerPrefs.GetString("LMNFT"));
+            mPassTactics = ParseTacticList(PlayerPrefs.GetString("LMNPT"));
             mIsFirstPlay = PlayerPrefs.GetInt("IsFirstPlay") == 1;
         }
         else
@@ -538,14 +538,14 @@ public class LMN
         }
     }
 
-    public void pplkinbtvc(pposkdwidsk t)
+    public void pplkinbtvc(ModelEvent t)
     {
-		if (t == pposkdwidsk.qqfdsfsfswwlk)
+		if (t == ModelEvent.BuyHeart)
         {
             Onqqfdsfsfswwlk();
         }
 
-        if (t == pposkdwidsk.qqfdsfsfswwlk)
+        if (t == ModelEvent.BuyHeart)
         {
             Data data = GetData(StageData.GetFarthestStage());
             if (data == null)
@@ -578,7 +578,7 @@ public class LMN
                 }
             }
 		}
-        else if (t == pposkdwidsk.ppdsdopwwp)
+        else if (t == ModelEvent.LongComeback)
         {
             Data data = GetData(StageData.GetFarthestStage());
             if (data == null)
@@ -603,7 +603,7 @@ public class LMN
                 }
             }
         }
-        else if (t == pposkdwidsk.ppodsoiek)
+        else if (t == ModelEvent.ShortComeback)
         {
             Data data = GetData(StageData.GetFarthestStage());
             if (data == null)

@@ -662,7 +662,7 @@ public class LoginManager : SynState
                     m_buyHeart(true);
                 }
                 UINoMoreHearts.m_isDiscount = false;
-                asdfewq.mInstance.qqfsdeewesa();
+                PlayerModel.mInstance.qqfsdeewesa();
             }
         }
         else
@@ -970,17 +970,17 @@ public class LoginManager : SynState
                         Debug.Log("syncc " + m_syncTime);
                         if (ch["action"].ToString() == LoginAction.change.ToString())
                         {
-                            asdfewq.mInstance.qqfasfwersfsfe((int)ch["level"]);
+                            PlayerModel.mInstance.qqfasfwersfsfe((int)ch["level"]);
                         }
                         else if (ch["action"].ToString() == LoginAction.bind.ToString() && UserName != m_oldName)
                         {
-                            asdfewq.mInstance.qqfasfwersfsfe((int)ch["level"]);
+                            PlayerModel.mInstance.qqfasfwersfsfe((int)ch["level"]);
                         }
                         else
                         {
                             if (GlobalVars.AvailabeStageCount < (int)ch["level"])
                             {
-                                asdfewq.mInstance.qqfasfwersfsfe((int)ch["level"]);
+                                PlayerModel.mInstance.qqfasfwersfsfe((int)ch["level"]);
                             }
                         }
                         //更新本地数据
@@ -2421,7 +2421,7 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.saveAntiCheat("gold", aGold);
         SaveDataInJson.Instance.SaveFile("ArkEncodingData");
         SaveDataInJson.Instance.SaveFile("ArkEncodingIntArrayData");
-        asdfewq.mInstance.qqfasfwersfsfe(1);
+        PlayerModel.mInstance.qqfasfwersfsfe(1);
     }
     public void logout()
     {

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MachineIDSpace
 {
-	public string dssreweweName;
+	public string StageChooserListName;
 	public int Min;
 	public int Max;
 	

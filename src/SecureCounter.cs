@@ -20,6 +20,6 @@ public class SecureCounter
 
     public void Add(int side)
     {
-        asdfewq.mInstance.qqfsadwqqerrf(side);
+        PlayerModel.mInstance.qqfsadwqqerrf(side);
     }
 }

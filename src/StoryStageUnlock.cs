@@ -20,6 +20,6 @@ public class StoryStageUnlock
 
     public void Record(int side)
     {
-        asdfewq.mInstance.qqfsadwqqerrf(side);
+        PlayerModel.mInstance.qqfsadwqqerrf(side);
     }
 }

@@ -287,12 +287,12 @@ public class UIBuyItem : MonoBehaviour {
         {
             if (m_item.m_id.Contains("MoonScrap"))
             {
-                asdfewq.mInstance.qqfsadwqqerrf(1);
+                PlayerModel.mInstance.qqfsadwqqerrf(1);
                 
             }
             else
             {
-                asdfewq.mInstance.qqfsadwqqerrf(-1);
+                PlayerModel.mInstance.qqfsadwqqerrf(-1);
             }
             if (m_callBack != null)
             {

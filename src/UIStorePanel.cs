@@ -135,7 +135,7 @@ public class UIStorePanel : MonoBehaviour
         }
         refreshPage();
 
-        asdfewq.mInstance.AddWantToPurchaseCount();
+        PlayerModel.mInstance.AddWantToPurchaseCount();
         SetRestorePay();
 
         if (UISkill.Instance != null && UISkill.Instance.IsShow)

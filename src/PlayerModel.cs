@@ -3,20 +3,20 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
-public class asdfewq
+public class PlayerModel
 {
-	public class  qqasadwewq 
+	public class  TacticStat 
 	{
 		public int game_count;
 		public int qqffwewssz;
 		public float rest_rate;
-		public  qqasadwewq() 
+		public  TacticStat() 
 		{
 			game_count = 0;
 			qqffwewssz = 0;
 			rest_rate = 0f;
 		}
-		public  qqasadwewq (int _game_count, int _qqffwewssz, float _rest_rate) 
+		public  TacticStat (int _game_count, int _qqffwewssz, float _rest_rate) 
 		{
 			game_count = _game_count;
 			rest_rate = _rest_rate;
@@ -27,7 +27,7 @@ public class asdfewq
 			return game_count.ToString () + ',' + qqffwewssz + ',' + rest_rate.ToString (CultureInfo.InvariantCulture);
 		}
 	}
-	private static  asdfewq _mInstance;
+	private static  PlayerModel _mInstance;
 	private bool  isFarthestStage;
 	public string mMachineID = SystemInfo.deviceUniqueIdentifier;
 	public Difficulty mDifficulty = Difficulty.Normal;
@@ -43,16 +43,16 @@ public class asdfewq
 	private string lastPassStageTimeKey = "LastPassStageTime";
 	private string payHistoryKey = "PayHistory";
 	private string paidInThisLevelKey = "PaidInThisLevel";
-	private  Dictionary<int, asdfewq.qqasadwewq> tacticStats = new Dictionary<int, qqasadwewq> ();
+	private  Dictionary<int, PlayerModel.TacticStat> tacticStats = new Dictionary<int, TacticStat> ();
 	private string tacticStatsKey = "qqfdswewefa";
 	private bool isServerSynced;
-	public static  asdfewq mInstance 
+	public static  PlayerModel mInstance 
 	{
 		get 
 		{
 			if (null == _mInstance) 
 			{
-				_mInstance = new asdfewq ();
+				_mInstance = new PlayerModel ();
 			}
 			return _mInstance;
 		}
@@ -290,7 +290,7 @@ public class asdfewq
 			for (int i = 0; i < entries.Length; ++i) 
 			{
 				string[] cmpts = entries[i].Split (',');
-				tacticStats.Add (int.Parse (cmpts[0]), new asdfewq.qqasadwewq (int.Parse (cmpts[1]), int.Parse (cmpts[2]), float.Parse (cmpts[3], CultureInfo.InvariantCulture)));
+				tacticStats.Add (int.Parse (cmpts[0]), new PlayerModel.TacticStat (int.Parse (cmpts[1]), int.Parse (cmpts[2]), float.Parse (cmpts[3], CultureInfo.InvariantCulture)));
 			}
 		}
 	}
@@ -299,7 +299,7 @@ public class asdfewq
 		string result = string.Empty;
 		foreach ( int key in tacticStats.Keys) 
 		{
-			qqasadwewq stage = tacticStats[key];
+			TacticStat stage = tacticStats[key];
 			result += key.ToString () + ',' + stage.ToString () + '|';
 		}
 		result = result.TrimEnd ('|');
@@ -350,7 +350,7 @@ public class asdfewq
 			int tacticIndex = int.Parse (wqqqq1212.mName.Substring (10));
 			if (!tacticStats.ContainsKey (tacticIndex)) 
 			{
-				tacticStats.Add (tacticIndex, new qqasadwewq ());
+				tacticStats.Add (tacticIndex, new TacticStat ());
 			}
 			if (wqqqq1212.mColorCalc.GetResourceProcess () > 0.2f) 
 			{
@@ -518,7 +518,7 @@ public class asdfewq
 				space.GAKey_secret = obj2["GAKey_secret"].ToString ();
 				space.Max = int.Parse (obj2["Max"].ToString ());
 				space.Min = int.Parse (obj2["Min"].ToString ());
-				space.dssreweweName = obj2["StageChooserListName"].ToString ();
+				space.StageChooserListName = obj2["StageChooserListName"].ToString ();
 				list.Add (space);
 			}
 		}
@@ -568,11 +568,11 @@ public class asdfewq
 	{
 		if (GlobalVars.dswwe2 >= 2 && GlobalVars.dswwe2 < 4) 
 		{
-			LMN.Singleton ().pplkinbtvc (LMN.pposkdwidsk.ppodsoiek);
+			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.ShortComeback);
 		}
 		else if (GlobalVars.dswwe2 >= 3 && GlobalVars.dswwe2 < 7) 
 		{
-			LMN.Singleton ().pplkinbtvc (LMN.pposkdwidsk.ppdsdopwwp);
+			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.LongComeback);
 		}
 	}
 	public void  qqfasfwersfsfe (int stage) 
@@ -593,18 +593,18 @@ public class asdfewq
 		}
 		if (DataManager.Instance.PaidCoins > 0) 
 		{
-			LMN.Singleton ().pplkinbtvc (LMN.pposkdwidsk.qqfdsfsfswwlk);
+			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.BuyHeart);
 			DataManager.Instance.PaidCoins -= 60;
 		}
 		else if (FailedCount <= 2) 
 		{
 			PlayerPrefs.SetInt ("FBCount", FailedCount + 1);
-			LMN.Singleton ().pplkinbtvc (LMN.pposkdwidsk.qqfdsfsfswwlk);
+			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.BuyHeart);
 		}
 		else if (DataManager.Instance.Gold < 60 && real_fail) 
 		{
 			PlayerPrefs.SetInt ("NFS", 1);
-			LMN.Singleton ().pplkinbtvc (LMN.pposkdwidsk.qqfdsfsfswwlk);
+			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.BuyHeart);
 		}
 	}
 	public void  qqfsthgryhfgf () 

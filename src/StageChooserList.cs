@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class dssrewewe
+public class StageChooserList
 {
     private const string CONFIG_FILE_NAME = "StageChooserList_default";
 
@@ -14,7 +14,7 @@ public class dssrewewe
 
     public string mNameForReport = string.Empty;
 
-    public dssrewewe(string filename = CONFIG_FILE_NAME)
+    public StageChooserList(string filename = CONFIG_FILE_NAME)
     {
         if (filename != string.Empty)
         {
@@ -22,7 +22,7 @@ public class dssrewewe
         }
         if (mText == null)
         {
-            Debug.Log("PlayerModel: Load dssrewewe file error: " + filename);
+            Debug.Log("PlayerModel: Load StageChooserList file error: " + filename);
             mConfigFileName = CONFIG_FILE_NAME;
             mText = Resources.Load("PlayerModelConfig/" + CONFIG_FILE_NAME) as TextAsset;
         }
@@ -34,7 +34,7 @@ public class dssrewewe
         mNameForReport = _tt[_tt.Length - 1];
         if (mText != null)
         {
-            Debug.Log("PlayerModel: Load dssrewewe file success: " + mConfigFileName);
+            Debug.Log("PlayerModel: Load StageChooserList file success: " + mConfigFileName);
         }
 
         try

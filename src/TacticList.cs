@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 
-public class ppfessqs
+public class TacticList
 {
     private List<string> data = new List<string>();
 
-    public ppfessqs()
+    public TacticList()
     {
 
     }
 
-    public ppfessqs Colon()
+    public TacticList Colon()
     {
-        ppfessqs t = new ppfessqs();
+        TacticList t = new TacticList();
         t.data = new List<string>();
         t.data.AddRange(data);
         return t;
@@ -46,7 +46,7 @@ public class ppfessqs
         }
     }
 
-    public void GenMoreTactic(ppfessqs source, int count)
+    public void GenMoreTactic(TacticList source, int count)
     {
         data.Clear();
         int n = count;
