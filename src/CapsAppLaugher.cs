@@ -414,7 +414,7 @@ public class CapsAppLaugher : MonoBehaviour
             m_versionString = Resources.Load<TextAsset>("version").text;
         }
         Notify.mInstance.Init();
-        PlayerModel.qqsdfwerfdss();
+        PlayerModel.SaveFirstPlayTime();
     }
     void Update()
     {

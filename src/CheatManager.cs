@@ -114,20 +114,20 @@ public class CheatManager : MonoBehaviour
 		{
 			string tacticDebugReport = string.Empty;
 			string s1 = string.Empty;
-			if (PlayerModel.mInstance.wqqqq1212 == null)
+			if (PlayerModel.mInstance.mCurrentTactic == null)
 			{
-				tacticDebugReport = "PlayerModel.mInstance.wqqqq1212 is null. \n";
+				tacticDebugReport = "PlayerModel.mInstance.mCurrentTactic is null. \n";
 			}
 			else
 			{
-				tacticDebugReport = "Tactic is " + PlayerModel.mInstance.wqqqq1212.mName;
+				tacticDebugReport = "Tactic is " + PlayerModel.mInstance.mCurrentTactic.mName;
 				try
 				{
-					tacticDebugReport += ". Resource:" + PlayerModel.mInstance.wqqqq1212.mColorCalc.GetResourceProcess()
-						+ "   CV: " + PlayerModel.mInstance.wqqqq1212.mColorCalc.GetValue() + "  Range:" + PlayerModel.mInstance.wqqqq1212.GetDebugRange()
+					tacticDebugReport += ". Resource:" + PlayerModel.mInstance.mCurrentTactic.mColorCalc.GetResourceProcess()
+						+ "   CV: " + PlayerModel.mInstance.mCurrentTactic.mColorCalc.GetValue() + "  Range:" + PlayerModel.mInstance.mCurrentTactic.GetDebugRange()
 						+ "\n";
 
-					float[] array = PlayerModel.mInstance.wqqqq1212.GetRelativeColorRates();
+					float[] array = PlayerModel.mInstance.mCurrentTactic.GetRelativeColorRates();
 					if (array != null)
 					{
 						for (int i = 0; i < array.Length; i++)
@@ -267,12 +267,12 @@ public class CheatManager : MonoBehaviour
 			m_player_model_setting++;
 			try
 			{
-				PlayerModel.mInstance.sdsdssdsd2(PLAYER_MODEL_OPTIONS[m_player_model_setting]);
+				PlayerModel.mInstance.ForceTactic(PLAYER_MODEL_OPTIONS[m_player_model_setting]);
 			}
 			catch (System.Exception)
 			{
 				m_player_model_setting = 0;
-				PlayerModel.mInstance.wqasq1221();
+				PlayerModel.mInstance.ClearForcedTactic();
 			}
 		}
 

@@ -147,7 +147,7 @@ public class GameLogic
     {
         if (Singleton != null)
         {
-            PlayerModel.mInstance.qqvfdtrt();
+            PlayerModel.mInstance.OnGameEnd();
         }
         Singleton = null;
     }
@@ -208,7 +208,7 @@ public class GameLogic
     /// </summary>
     public void Retry()
     {
-        PlayerModel.mInstance.qqasfgfghfvbiu();
+        PlayerModel.mInstance.OnRetry();
         UIStageInfo.m_usingItems.Clear();
         ResetStage();
         Head.Reset(true);
@@ -250,7 +250,7 @@ public class GameLogic
         m_hammerBigTargets.Clear();
         GameQuestHandler.Instance.init(GlobalVars.CurStageNum - 1);
 
-        bool keepLayout = PlayerModel.mInstance.swqw12qq();
+        bool keepLayout = PlayerModel.mInstance.OnGameStart();
         ResetRandom();
         CreateBoard(keepLayout);
         RefreshColorCounts();
@@ -435,7 +435,7 @@ public class GameLogic
         {
             return;
         }
-        PlayerModel.mInstance.qweqwqqi();
+        PlayerModel.mInstance.UpdateDifficulty();
         UpdateClock(dt);
 
         switch (m_gameState)
@@ -705,8 +705,8 @@ public class GameLogic
         SaveDataInJson.Instance.SaveFile("ArkEncodingData");
         SaveDataInJson.Instance.SaveFile("ArkEncodingIntArrayData");
 
-        PlayerModel.mInstance.ppadqsd();
-        PlayerModel.mInstance.qqvfdtrt();
+        PlayerModel.mInstance.OnGameWin();
+        PlayerModel.mInstance.OnGameEnd();
         GameQuestHandler.Instance.onEvent(GameEventType.win);
         GameQuestHandler.Instance.save(GlobalVars.CurStageNum - 1);
         RefreshHeader();
@@ -853,8 +853,8 @@ public class GameLogic
         m_gameFinishBlock = true;
         GlobalVars.m_isWinNewLevel = false;
         StageData.SetFailCount(GlobalVars.CurStageNum, StageData.dswwwewex(GlobalVars.CurStageNum) + 1);
-        PlayerModel.mInstance.ppqwqea();
-        PlayerModel.mInstance.qqvfdtrt();
+        PlayerModel.mInstance.OnGameFail();
+        PlayerModel.mInstance.OnGameEnd();
         UIWindowManager.Singleton.GetUIWindow<UIRetry>().ShowWindow();
     }
 

@@ -662,7 +662,7 @@ public class LoginManager : SynState
                     m_buyHeart(true);
                 }
                 UINoMoreHearts.m_isDiscount = false;
-                PlayerModel.mInstance.qqfsdeewesa();
+                PlayerModel.mInstance.OnBuyHeart();
             }
         }
         else
@@ -970,17 +970,17 @@ public class LoginManager : SynState
                         Debug.Log("syncc " + m_syncTime);
                         if (ch["action"].ToString() == LoginAction.change.ToString())
                         {
-                            PlayerModel.mInstance.qqfasfwersfsfe((int)ch["level"]);
+                            PlayerModel.mInstance.ResetToStage((int)ch["level"]);
                         }
                         else if (ch["action"].ToString() == LoginAction.bind.ToString() && UserName != m_oldName)
                         {
-                            PlayerModel.mInstance.qqfasfwersfsfe((int)ch["level"]);
+                            PlayerModel.mInstance.ResetToStage((int)ch["level"]);
                         }
                         else
                         {
                             if (GlobalVars.AvailabeStageCount < (int)ch["level"])
                             {
-                                PlayerModel.mInstance.qqfasfwersfsfe((int)ch["level"]);
+                                PlayerModel.mInstance.ResetToStage((int)ch["level"]);
                             }
                         }
                         //更新本地数据
@@ -2421,7 +2421,7 @@ public class LoginManager : SynState
         SaveDataInJson.Instance.saveAntiCheat("gold", aGold);
         SaveDataInJson.Instance.SaveFile("ArkEncodingData");
         SaveDataInJson.Instance.SaveFile("ArkEncodingIntArrayData");
-        PlayerModel.mInstance.qqfasfwersfsfe(1);
+        PlayerModel.mInstance.ResetToStage(1);
     }
     public void logout()
     {

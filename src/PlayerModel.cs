@@ -8,23 +8,23 @@ public class PlayerModel
 	public class  TacticStat 
 	{
 		public int game_count;
-		public int qqffwewssz;
+		public int rate_count;
 		public float rest_rate;
 		public  TacticStat() 
 		{
 			game_count = 0;
-			qqffwewssz = 0;
+			rate_count = 0;
 			rest_rate = 0f;
 		}
-		public  TacticStat (int _game_count, int _qqffwewssz, float _rest_rate) 
+		public  TacticStat (int _game_count, int _rate_count, float _rest_rate) 
 		{
 			game_count = _game_count;
 			rest_rate = _rest_rate;
-			qqffwewssz = _qqffwewssz;
+			rate_count = _rate_count;
 		}
 		public string  ToString () 
 		{
-			return game_count.ToString () + ',' + qqffwewssz + ',' + rest_rate.ToString (CultureInfo.InvariantCulture);
+			return game_count.ToString () + ',' + rate_count + ',' + rest_rate.ToString (CultureInfo.InvariantCulture);
 		}
 	}
 	private static  PlayerModel _mInstance;
@@ -35,7 +35,7 @@ public class PlayerModel
 	public string lastTactic = string.Empty;
 	public float mLastGameRestResource = 1.0f;
 	public float mLastGameRestTarget;
-	public StageColorMode wqqqq1212;
+	public StageColorMode mCurrentTactic;
 	private bool isGameStarted;
 	private bool isTestTacticForced;
 	private static string firstPlayTimeKey = "FirstPlayTime";
@@ -60,19 +60,19 @@ public class PlayerModel
 	public void  Init () 
 	{
 		StageColorModeMgr.Load ("TacticConfig");
-		if (! ppewowoo ()) 
+		if (! ResetAfterLongBreak ()) 
 		{
 			LMN.Singleton ().Load ();
 		}
 		isFarthestStage = false;
 		LMN.Singleton ().qqjfghftyfd ();
-		qqfeqewwase ();
-		qqfdsewewsa ();
+		LoadTacticStats ();
+		ApplyComeback ();
 	}
 	public void  SendModelListRequest () 
 	{
 	}
-	public bool  swqw12qq () 
+	public bool  OnGameStart () 
 	{
 		isGameStarted = true;
 		isFarthestStage = StageData.GetFarthestStage () == GlobalVars.CurStageData.mConfigFile;
@@ -82,13 +82,13 @@ public class PlayerModel
 		}
 		if (isTestTacticForced) 
 		{
-			wqqqq1212.ResetDifficulty ();
-			wqqqq1212.InitColorRate ();
+			mCurrentTactic.ResetDifficulty ();
+			mCurrentTactic.InitColorRate ();
 			return false;
 		}
 		if (!GlobalVars.CurStageData.IsSpecialLayout) 
 		{
-			dsaaasa (true);
+			SetTacticActive (true);
 			return false;
 		}
 		return true;
@@ -117,27 +117,27 @@ public class PlayerModel
 		}
 		return true;
 	}
-	public void  qqvfdtrt () 
+	public void  OnGameEnd () 
 	{
 		if (!isTestTacticForced) 
 		{
-			wqqqq1212 = null;
+			mCurrentTactic = null;
 		}
 		isGameStarted = false;
 	}
-	public void  ppadqsd () 
+	public void  OnGameWin () 
 	{
 		lastTactic = string.Empty;
 		if (isFarthestStage) 
 		{
 			LMN.Singleton ().qqt4334223 ();
-			if (null == wqqqq1212) 
+			if (null == mCurrentTactic) 
 			{
 				return;
 			}
-			int tacticIndex = int.Parse (wqqqq1212.mName.Substring (10));
+			int tacticIndex = int.Parse (mCurrentTactic.mName.Substring (10));
 			ReportFirstSucceed (tacticIndex);
-			qqgsderttyur ();
+			ResetTacticStats ();
 		}
 	}
 	private void  ReportFirstSucceed (int tacticIndex) 
@@ -154,11 +154,11 @@ public class PlayerModel
 		{
 			int is_succeed = tacticIndex == winTactics[i] ? 1 : 0;
 			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "WinCount " + is_succeed);
-			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "TotalCount " + (is_succeed + mInstance.qqaswercvb(winTactics[i])));
-			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "GameTargetLeft " + mInstance.qqadwerfddxzznb(winTactics[i]));
+			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "TotalCount " + (is_succeed + mInstance.GetTacticGameCount(winTactics[i])));
+			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "GameTargetLeft " + mInstance.GetTacticRestRate(winTactics[i]));
 			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "WinCount", (float)is_succeed);
-			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "TotalCount", (float)(is_succeed + mInstance.qqaswercvb(winTactics[i])));
-			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "GameTargetLeft", (float)mInstance.qqadwerfddxzznb(winTactics[i]));
+			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "TotalCount", (float)(is_succeed + mInstance.GetTacticGameCount(winTactics[i])));
+			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "GameTargetLeft", (float)mInstance.GetTacticRestRate(winTactics[i]));
 		}
 		int[] failTactics = {
 			9,
@@ -169,12 +169,12 @@ public class PlayerModel
 		for (int k = 0; k < failTactics.Length; ++k) 
 		{
 			int is_succeed = tacticIndex == failTactics[k] ? 1 : 0;
-			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "FailCount " + mInstance.qqaswercvb(failTactics[k]));
-			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "TotalCount " + (is_succeed + mInstance.qqaswercvb(failTactics[k])));
-			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft " + mInstance.qqadwerfddxzznb(failTactics[k]));
-			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "FailCount", (float)mInstance.qqaswercvb(failTactics[k]));
-			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "TotalCount", (float)(is_succeed + mInstance.qqaswercvb(failTactics[k])));
-			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft", (float)mInstance.qqadwerfddxzznb(failTactics[k]));
+			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "FailCount " + mInstance.GetTacticGameCount(failTactics[k]));
+			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "TotalCount " + (is_succeed + mInstance.GetTacticGameCount(failTactics[k])));
+			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft " + mInstance.GetTacticRestRate(failTactics[k]));
+			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "FailCount", (float)mInstance.GetTacticGameCount(failTactics[k]));
+			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "TotalCount", (float)(is_succeed + mInstance.GetTacticGameCount(failTactics[k])));
+			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft", (float)mInstance.GetTacticRestRate(failTactics[k]));
 		}
 		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay" + GlobalVars.dswwe2);
 		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay", (float)GlobalVars.dswwe2);
@@ -191,11 +191,11 @@ public class PlayerModel
 		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Hours played(hour)" + (float)end_time.TotalHours);
 		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Hours played(days)" + (float)end_time.TotalDays);
 		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Coins holden" + DataManager.Instance.Gold);
-		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Paid history", (float)qqasdwqfz());
+		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Paid history", (float)GetPayHistory());
 		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Paid in this level", (float)GetPaidInThisLevel());
-		qqaswrrghd (GetPaidInThisLevel());
+		AddPayHistory (GetPaidInThisLevel());
 		ClearPaidInThisLevel ();
-		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Paid history" + qqasdwqfz());
+		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Paid history" + GetPayHistory());
 		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Paid in this level" + GetPaidInThisLevel());
 		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Want to purchase", (float)GetWantToPurchaseCount());
 		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:Want to purchase" + GetWantToPurchaseCount());
@@ -242,14 +242,14 @@ public class PlayerModel
 		string timeText = PlayerPrefs.GetString (firstPlayTimeKey);
 		return DateTime.Parse (timeText, CultureInfo.InvariantCulture);
 	}
-	public static void  qqsdfwerfdss () 
+	public static void  SaveFirstPlayTime () 
 	{
 		if (!PlayerPrefs.HasKey (firstPlayTimeKey)) 
 		{
 			PlayerPrefs.SetString (firstPlayTimeKey, DateTime.Now.ToString (CultureInfo.InvariantCulture));
 		}
 	}
-	public int  qqasdwqfz () 
+	public int  GetPayHistory () 
 	{
 		if (!PlayerPrefs.HasKey (payHistoryKey)) 
 		{
@@ -257,9 +257,9 @@ public class PlayerModel
 		}
 		return PlayerPrefs.GetInt (payHistoryKey);
 	}
-	public void  qqaswrrghd (int paid_in_this_level) 
+	public void  AddPayHistory (int paid_in_this_level) 
 	{
-		PlayerPrefs.SetInt (payHistoryKey, qqasdwqfz () + paid_in_this_level);
+		PlayerPrefs.SetInt (payHistoryKey, GetPayHistory () + paid_in_this_level);
 	}
 	private int  GetPaidInThisLevel () 
 	{
@@ -269,7 +269,7 @@ public class PlayerModel
 		}
 		return PlayerPrefs.GetInt (paidInThisLevelKey);
 	}
-	public void  qqsfdwefdss () 
+	public void  AddPaidInThisLevel () 
 	{
 		PlayerPrefs.SetInt (paidInThisLevelKey, GetPaidInThisLevel () + 1);
 	}
@@ -277,7 +277,7 @@ public class PlayerModel
 	{
 		PlayerPrefs.SetInt (paidInThisLevelKey, 0);
 	}
-	public void  qqfeqewwase () 
+	public void  LoadTacticStats () 
 	{
 		if (PlayerPrefs.HasKey (tacticStatsKey)) 
 		{
@@ -294,7 +294,7 @@ public class PlayerModel
 			}
 		}
 	}
-	public void  qqgdrtrpij () 
+	public void  SaveTacticStats () 
 	{
 		string result = string.Empty;
 		foreach ( int key in tacticStats.Keys) 
@@ -305,7 +305,7 @@ public class PlayerModel
 		result = result.TrimEnd ('|');
 		PlayerPrefs.SetString (tacticStatsKey, result);
 	}
-	public int  qqaswercvb (int t) 
+	public int  GetTacticGameCount (int t) 
 	{
 		if (tacticStats.ContainsKey (t)) 
 		{
@@ -313,7 +313,7 @@ public class PlayerModel
 		}
 		return 0;
 	}
-	public float  qqadwerfddxzznb (int t) 
+	public float  GetTacticRestRate (int t) 
 	{
 		if (tacticStats.ContainsKey (t)) 
 		{
@@ -321,17 +321,17 @@ public class PlayerModel
 		}
 		return 0;
 	}
-	public void  qqgsderttyur () 
+	public void  ResetTacticStats () 
 	{
 		foreach ( int key in tacticStats.Keys) 
 		{
 			tacticStats[key].game_count = 0;
-			tacticStats[key].qqffwewssz = 0;
+			tacticStats[key].rate_count = 0;
 			tacticStats[key].rest_rate = 0;
 		}
-		qqgdrtrpij ();
+		SaveTacticStats ();
 	}
-	public void  ppqwqea () 
+	public void  OnGameFail () 
 	{
 		restTarget = 1.0f;
 		if (isFarthestStage) 
@@ -339,41 +339,41 @@ public class PlayerModel
 			LMN.Singleton ().ppadqwsz ();
 			LMN.Singleton ().qqgfsdsdgpeo ();
 			LMN.Singleton ().Save ();
-			if (null == wqqqq1212) 
+			if (null == mCurrentTactic) 
 			{
 				return;
 			}
-			restTarget = wqqqq1212.mColorCalc.GetTargetProgress ();
-			lastTactic = wqqqq1212.mName;
+			restTarget = mCurrentTactic.mColorCalc.GetTargetProgress ();
+			lastTactic = mCurrentTactic.mName;
 			mLastGameRestTarget = restTarget;
-			mLastGameRestResource = 1.0f - wqqqq1212.mColorCalc.GetResourceProcess ();
-			int tacticIndex = int.Parse (wqqqq1212.mName.Substring (10));
+			mLastGameRestResource = 1.0f - mCurrentTactic.mColorCalc.GetResourceProcess ();
+			int tacticIndex = int.Parse (mCurrentTactic.mName.Substring (10));
 			if (!tacticStats.ContainsKey (tacticIndex)) 
 			{
 				tacticStats.Add (tacticIndex, new TacticStat ());
 			}
-			if (wqqqq1212.mColorCalc.GetResourceProcess () > 0.2f) 
+			if (mCurrentTactic.mColorCalc.GetResourceProcess () > 0.2f) 
 			{
 				tacticStats[tacticIndex].game_count++;
-				tacticStats[tacticIndex].rest_rate = (tacticStats[tacticIndex].qqffwewssz * tacticStats[tacticIndex].rest_rate + wqqqq1212.mColorCalc.GetTargetProgress ()) / (tacticStats[tacticIndex].qqffwewssz + 1);
-				tacticStats[tacticIndex].qqffwewssz++;
+				tacticStats[tacticIndex].rest_rate = (tacticStats[tacticIndex].rate_count * tacticStats[tacticIndex].rest_rate + mCurrentTactic.mColorCalc.GetTargetProgress ()) / (tacticStats[tacticIndex].rate_count + 1);
+				tacticStats[tacticIndex].rate_count++;
 			}
-			qqgdrtrpij ();
+			SaveTacticStats ();
 			if (restTarget <= 0.05f) 
 			{
 				LMN.Singleton ().OnAlmostPassStage ();
 			}
 		}
 	}
-	public void  dsaaasa (bool is_active) 
+	public void  SetTacticActive (bool is_active) 
 	{
-		if (fdawwe2 () == is_active) 
+		if (HasTactic () == is_active) 
 		{
 			return;
 		}
 		if (!is_active) 
 		{
-			wqqqq1212 = null;
+			mCurrentTactic = null;
 			return;
 		}
 		if (GlobalVars.CurStageData.IsPassed ()) 
@@ -386,9 +386,9 @@ public class PlayerModel
 				10
 			};
 			int tacticIndex = testTactics[UnityEngine.Random.Range (0, 1000) % testTactics.Length];
-			wqqqq1212 = StageColorModeMgr.GetConfigByName ("TestTactic" + tacticIndex);
-			wqqqq1212.ResetDifficulty ();
-			wqqqq1212.InitColorRate ();
+			mCurrentTactic = StageColorModeMgr.GetConfigByName ("TestTactic" + tacticIndex);
+			mCurrentTactic.ResetDifficulty ();
+			mCurrentTactic.InitColorRate ();
 			return;
 		}
 		string tactic = string.Empty;
@@ -404,35 +404,35 @@ public class PlayerModel
 		{
 			tactic = LMN.Singleton ().ppksjdjwj ();
 		}
-		wqqqq1212 = StageColorModeMgr.GetConfigByName (tactic);
-		if (null == wqqqq1212) 
+		mCurrentTactic = StageColorModeMgr.GetConfigByName (tactic);
+		if (null == mCurrentTactic) 
 		{
-			wqqqq1212 = StageColorModeMgr.GetConfigByName ("TestTactic1");
+			mCurrentTactic = StageColorModeMgr.GetConfigByName ("TestTactic1");
 		}
-		wqqqq1212.InitColorRate ();
+		mCurrentTactic.InitColorRate ();
 	}
-	public void  qqasfgfghfvbiu () 
+	public void  OnRetry () 
 	{
-		if (!fdawwe2 () && !GameLogic.Singleton.IsInFTUE ()) 
+		if (!HasTactic () && !GameLogic.Singleton.IsInFTUE ()) 
 		{
-			dsaaasa (true);
+			SetTacticActive (true);
 			GameLogic.Singleton.ResetRandom ();
 		}
 		mLastGameRestResource = 1.0f;
 		mLastGameRestTarget = 0.0f;
 	}
-	public void  qqafewtfd () 
+	public void  EnsureTactic () 
 	{
-		if (!fdawwe2 ()) 
+		if (!HasTactic ()) 
 		{
-			dsaaasa (true);
+			SetTacticActive (true);
 		}
 	}
-	public bool  fdawwe2 () 
+	public bool  HasTactic () 
 	{
-		return null != wqqqq1212;
+		return null != mCurrentTactic;
 	}
-	public void  qweqwqqi () 
+	public void  UpdateDifficulty () 
 	{
 		if (!isGameStarted) 
 		{
@@ -442,19 +442,19 @@ public class PlayerModel
 		{
 			return;
 		}
-		if (wqqqq1212 == null) 
+		if (mCurrentTactic == null) 
 		{
 			return;
 		}
-		wqqqq1212.RefreshDifficulty ();
+		mCurrentTactic.RefreshDifficulty ();
 	}
 	public void  RefreshD () 
 	{
-		if (wqqqq1212 == null) 
+		if (mCurrentTactic == null) 
 		{
 			return;
 		}
-		wqqqq1212.RefreshDifficulty ();
+		mCurrentTactic.RefreshDifficulty ();
 	}
 	private void  ApplyAnalyticsKeys (List<MachineIDSpace> kii_test_sections) 
 	{
@@ -477,9 +477,9 @@ public class PlayerModel
 	}
 	public int  GetColorIndex (int random) 
 	{
-		if (wqqqq1212 != null && isGameStarted) 
+		if (mCurrentTactic != null && isGameStarted) 
 		{
-			int[] ratio = wqqqq1212.mColorRate;
+			int[] ratio = mCurrentTactic.mColorRate;
 			if (null != ratio) 
 			{
 				for (int i = 0; i < ratio.Length; i++) 
@@ -527,17 +527,17 @@ public class PlayerModel
 		}
 		return list;
 	}
-	public void  sdsdssdsd2 (string t) 
+	public void  ForceTactic (string t) 
 	{
 		isTestTacticForced = true;
-		wqqqq1212 = StageColorModeMgr.GetConfigByName (t);
+		mCurrentTactic = StageColorModeMgr.GetConfigByName (t);
 	}
-	public void  wqasq1221 () 
+	public void  ClearForcedTactic () 
 	{
 		isTestTacticForced = false;
-		wqqqq1212 = null;
+		mCurrentTactic = null;
 	}
-	public void  qqfsadwqqerrf (int side) 
+	public void  AdjustFailCount (int side) 
 	{
 		if (side > 0) 
 		{
@@ -554,7 +554,7 @@ public class PlayerModel
 			StageData.SetFailCount (GlobalVars.CurStageNum, failCount);
 		}
 	}
-	public bool  ppewowoo () 
+	public bool  ResetAfterLongBreak () 
 	{
 		if (GlobalVars.dswwe2 >= 7) 
 		{
@@ -564,7 +564,7 @@ public class PlayerModel
 		}
 		return false;
 	}
-	public void  qqfdsewewsa () 
+	public void  ApplyComeback () 
 	{
 		if (GlobalVars.dswwe2 >= 2 && GlobalVars.dswwe2 < 4) 
 		{
@@ -575,11 +575,11 @@ public class PlayerModel
 			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.LongComeback);
 		}
 	}
-	public void  qqfasfwersfsfe (int stage) 
+	public void  ResetToStage (int stage) 
 	{
 		LMN.Singleton ().Reset ("Level" + stage, 0f);
 	}
-	public void  qqfsdeewesa () 
+	public void  OnBuyHeart () 
 	{
 		int FailedCount = 0;
 		if (PlayerPrefs.HasKey ("FBCount")) 
@@ -614,14 +614,14 @@ public class PlayerModel
 	{
 		return LMN.Singleton ().dswwwewexInLastSeconds (seconds);
 	}
-	public void  qqewewwewrasf () 
+	public void  OnServerSynced () 
 	{
 		if (!isServerSynced) 
 		{
 			isServerSynced = true;
 			CapsApplication.UpdateDaysSinceLastPlay ();
-			ppewowoo ();
-			qqfdsewewsa ();
+			ResetAfterLongBreak ();
+			ApplyComeback ();
 		}
 	}
 }

@@ -20,6 +20,6 @@ public class SecureCounter
 
     public void Add(int side)
     {
-        PlayerModel.mInstance.qqfsadwqqerrf(side);
+        PlayerModel.mInstance.AdjustFailCount(side);
     }
 }

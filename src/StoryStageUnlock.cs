@@ -20,6 +20,6 @@ public class StoryStageUnlock
 
     public void Record(int side)
     {
-        PlayerModel.mInstance.qqfsadwqqerrf(side);
+        PlayerModel.mInstance.AdjustFailCount(side);
     }
 }

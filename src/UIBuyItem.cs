@@ -287,12 +287,12 @@ public class UIBuyItem : MonoBehaviour {
         {
             if (m_item.m_id.Contains("MoonScrap"))
             {
-                PlayerModel.mInstance.qqfsadwqqerrf(1);
+                PlayerModel.mInstance.AdjustFailCount(1);
                 
             }
             else
             {
-                PlayerModel.mInstance.qqfsadwqqerrf(-1);
+                PlayerModel.mInstance.AdjustFailCount(-1);
             }
             if (m_callBack != null)
             {

@@ -298,7 +298,7 @@ public class UIUnlockStage : MonoBehaviour {
 		tmp.EndWait();
 		if (success)
 		{
-			PlayerModel.mInstance.qqfsadwqqerrf(-1);
+			PlayerModel.mInstance.AdjustFailCount(-1);
 			m_confirmTween.HideEffect(onHideConfirm);
 			m_flyIcon.m_finishCallback = onUnlockGold;
 			m_flyIcon.startFly();

@@ -665,9 +665,9 @@ public class GameTests
 		using (Play play = PlayStage(2))
 		{
 			// The stage's tactic at its level; its score quest (2500) open
-			Assert.NotNull(PlayerModel.mInstance.wqqqq1212);
+			Assert.NotNull(PlayerModel.mInstance.mCurrentTactic);
 			DifficultyType start = DifficultyManager.mInstance.mDifficulty;
-			int[] rates = PlayerModel.mInstance.wqqqq1212.mColorRate;
+			int[] rates = PlayerModel.mInstance.mCurrentTactic.mColorRate;
 			Assert.Contains("questTip1 <Quest_Star>", play.Run("show"));
 			// The target far ahead of the moves spent: the colours get harder, the score quest is met
 			for (int i = 0; i < 3 && DifficultyManager.mInstance.mDifficulty == start && GameLogic.Singleton.GetGameFlow() == GameState.PlayingUpdate; i++)
@@ -676,7 +676,7 @@ public class GameTests
 			}
 			Assert.True(GameLogic.Singleton.GetScore() >= 2500);
 			Assert.True(DifficultyManager.mInstance.mDifficulty < start, start + " -> " + DifficultyManager.mInstance.mDifficulty);
-			Assert.NotSame(rates, PlayerModel.mInstance.wqqqq1212.mColorRate);
+			Assert.NotSame(rates, PlayerModel.mInstance.mCurrentTactic.mColorRate);
 			Assert.Equal(1, GameQuestHandler.Instance.CheckList[0].m_state);
 			Assert.Contains("questTip1 <Quest_StarON>", play.Run("show"));
 		}
@@ -709,17 +709,17 @@ public class GameTests
 	[Fact]
 	public void TheColourRangesMeetWhereTheTacticsSegmentsMeet()
 	{
-		using (Play play = PlayStage(2, p => PlayerModel.mInstance.sdsdssdsd2("TestTactic7")))
+		using (Play play = PlayStage(2, p => PlayerModel.mInstance.ForceTactic("TestTactic7")))
 		{
 			// Half the moves spent ends the first segment (0 to 0.5); three quarters lie in the second
 			DifficultyType start = DifficultyManager.mInstance.mDifficulty;
 			Board.StepLimit = 10;
 			PlayerModel.mInstance.RefreshD();
-			string end = PlayerModel.mInstance.wqqqq1212.GetDebugRange();
+			string end = PlayerModel.mInstance.mCurrentTactic.GetDebugRange();
 			DifficultyManager.mInstance.mDifficulty = start;
 			Board.StepLimit = 5;
 			PlayerModel.mInstance.RefreshD();
-			Assert.Equal(end, PlayerModel.mInstance.wqqqq1212.GetDebugRange());
+			Assert.Equal(end, PlayerModel.mInstance.mCurrentTactic.GetDebugRange());
 		}
 	}
 
@@ -734,10 +734,10 @@ public class GameTests
 			Board.StepLimit = 10;
 			play.Run("click QuitBtn", "wait 1", "click GiveUpBtn", "wait 3");
 			int tactic = int.Parse(PlayerModel.mInstance.lastTactic.Substring(10));
-			float rate = PlayerModel.mInstance.qqadwerfddxzznb(tactic);
+			float rate = PlayerModel.mInstance.GetTacticRestRate(tactic);
 			Assert.NotEqual(0, rate % 1);
 			play.Restart();
-			Assert.Equal(rate, PlayerModel.mInstance.qqadwerfddxzznb(tactic));
+			Assert.Equal(rate, PlayerModel.mInstance.GetTacticRestRate(tactic));
 		}
 		// The last pass saved in an earlier session; the stage is won
 		using (Play play = PlayStage(2))
