@@ -11,18 +11,18 @@ public class LMN
         public int L;
         public int M;
         public float N;
-        public bool qqfsfdwewaa;
-        public TacticList ppsfewosq;
-        public TacticList ppfewwqa;
+        public bool mIsJump;
+        public TacticList mFailTactics;
+        public TacticList mPassTactics;
         public Data(string level, int l, int m, float n, bool is_jump,TacticList fail_tactics,TacticList pass_tactics)
         {
             mLevel = level;
             L = l;
             M = m;
             N = n;
-            qqfsfdwewaa = is_jump;
-            ppsfewosq = fail_tactics;
-            ppfewwqa = pass_tactics;
+            mIsJump = is_jump;
+            mFailTactics = fail_tactics;
+            mPassTactics = pass_tactics;
         }
     }
     public struct DVData
@@ -113,7 +113,7 @@ public class LMN
             bool is_jump = vals[3] == "1";
             TacticList fail_tactics = ParseTacticList(vals[4]);
             TacticList pass_tactics = ParseTacticList(vals[5]);
-            mDataList.Add(new Data(key, n, m, lam, is_jump,fail_tactics.Colon(),pass_tactics.Colon()));
+            mDataList.Add(new Data(key, n, m, lam, is_jump,fail_tactics.Clone(),pass_tactics.Clone()));
         }
     }
 
@@ -205,7 +205,7 @@ public class LMN
             int n = (int)(0.5 + (1.2f - dv / 25f) * level.L * UnityEngine.Random.Range(0.8f, 1.2f));
             int m = (int)(0.5 + (0.5f + dv / 10f) * level.M * UnityEngine.Random.Range(0.8f, 1.2f));
             float lam = (0.5f + dv / 10f) * UnityEngine.Random.Range(0.8f, 1.2f) * level.N;
-			GenerateTargets(new Data(cur_stage, n, m, lam, level.qqfsfdwewaa,level.ppsfewosq.Colon(),level.ppfewwqa.Colon()));
+			GenerateTargets(new Data(cur_stage, n, m, lam, level.mIsJump,level.mFailTactics.Clone(),level.mPassTactics.Clone()));
         }
     }
     
@@ -249,7 +249,7 @@ public class LMN
         }
     }
 
-    public bool ppasdfxxs()
+    public bool IsBelowFailTarget()
     {
         if (mTargets.Count < 1)
         {
@@ -258,13 +258,13 @@ public class LMN
         return mFx < mTargets[0];
     }
 
-    public void ppowlekdskk()
+    public void ReachFailTarget()
     {
         mFx = mTargets[0];
         Save();
     }
 
-    public void ppadqwsz()
+    public void AddFail()
     {
         int logCount = 0;
         for (int i = 0; i < mLogs.Count; ++i)
@@ -287,7 +287,7 @@ public class LMN
         Save();
     }
 
-    public void qqt4334223()
+    public void OnStagePass()
     {
         string cur_stage = GlobalVars.CurStageData.mConfigFile;
         Data next_data = GetNextData(cur_stage);
@@ -306,7 +306,7 @@ public class LMN
         
         mIsFirstPlay = true;
 
-        if (GetData(cur_stage).qqfsfdwewaa && !next_data.qqfsfdwewaa)
+        if (GetData(cur_stage).mIsJump && !next_data.mIsJump)
         {
             remain = 0;
             mTargets.RemoveAt(0);
@@ -315,14 +315,14 @@ public class LMN
             ApplyTactics(next_data);
             mIsFirstPlay=true;
         }
-        else if (GetData(cur_stage).qqfsfdwewaa && next_data.qqfsfdwewaa)
+        else if (GetData(cur_stage).mIsJump && next_data.mIsJump)
         {
             mFx = 0f;
-            mPassTactics = next_data.ppfewwqa.Colon();
+            mPassTactics = next_data.mPassTactics.Clone();
         } 
         else 
         {
-            bool common2jump = !GetData(cur_stage).qqfsfdwewaa && next_data.qqfsfdwewaa;
+            bool common2jump = !GetData(cur_stage).mIsJump && next_data.mIsJump;
             
             mTargets.RemoveAt(0);
             mFx = 0f;
@@ -349,7 +349,7 @@ public class LMN
 
             if (common2jump)
             {
-                ppsoallksxbf(next_data);
+                EnterJumpLevel(next_data);
             }
         }
         Save();
@@ -357,10 +357,10 @@ public class LMN
 
     private void ApplyTactics(Data data)
     {
-        if (data != null && data.ppsfewosq != null)
+        if (data != null && data.mFailTactics != null)
         {
-            mPassTactics = data.ppfewwqa.Colon();
-            mFailTactics = data.ppsfewosq.Colon();
+            mPassTactics = data.mPassTactics.Clone();
+            mFailTactics = data.mFailTactics.Clone();
         }
     }
 
@@ -398,29 +398,29 @@ public class LMN
         }
     }
     
-    public void ppsoallksxbf(Data lmn)
+    public void EnterJumpLevel(Data lmn)
     {
         mTargets.Insert(0, 0);
         mFx = 0;
-        mPassTactics = lmn.ppfewwqa;
-        mFailTactics = lmn.ppsfewosq;
+        mPassTactics = lmn.mPassTactics;
+        mFailTactics = lmn.mFailTactics;
     }
     
-    public string pplfkds()
+    public string GetFailTactic()
     {
         bool use_fail = ShouldUseFailTactic();
 
         if (use_fail)
         {
-            return UnityEngine.Random.Range(0f, 1f) < 0.8f ? mFailTactics.sasagnj() : "TestTactic2"; 
+            return UnityEngine.Random.Range(0f, 1f) < 0.8f ? mFailTactics.NextTactic() : "TestTactic2"; 
         }
         else
         {
-            return UnityEngine.Random.Range(0f, 1f) < 0.2f ? mFailTactics.sasagnj() : "TestTactic2";
+            return UnityEngine.Random.Range(0f, 1f) < 0.2f ? mFailTactics.NextTactic() : "TestTactic2";
         }
     }
 
-    public int dswwwewexInLastSeconds(long span)
+    public int GetFailCountInLastSeconds(long span)
     {
         int count = 0;
         long since = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond - span;
@@ -448,7 +448,7 @@ public class LMN
         
         if (GlobalVars.HeartCount == 0 && LoginManager.Instance.ReceiveHeart.Count == 0)
         {
-			int count = dswwwewexInLastSeconds(3600);
+			int count = GetFailCountInLastSeconds(3600);
 			long since = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond - 3600;
 
 			if (count < GlobalVars.MaxHeartCount || mEventHeartTime > since)
@@ -460,7 +460,7 @@ public class LMN
         return false;
     }
 
-    public void Onqqfdsfsfswwlk()
+    public void OnBuyHeart()
     {
         mEventHeartTime = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
         if (!PlayerPrefs.HasKey("qqfdsfsfswwlkCount"))
@@ -470,12 +470,12 @@ public class LMN
         PlayerPrefs.SetInt("qqfdsfsfswwlkCount", PlayerPrefs.GetInt("qqfdsfsfswwlkCount") + 1);
     }
 
-    public string ppksjdjwj()
+    public string GetPassTactic()
     {
-        return mPassTactics.sasagnj();
+        return mPassTactics.NextTactic();
     }
 
-	public void qqjfghftyfd()
+	public void LoadFailLog()
 	{
 		mLogs.Clear();
 		string history = PlayerPrefs.GetString("FLog").Trim(',');
@@ -484,11 +484,11 @@ public class LMN
 		{
 			mLogs.Add(new LogEntry(long.Parse(cc[i * 2]), int.Parse(cc[i * 2 + 1])));
 		}
-		ppasqwdsdn();
-		ppjaxyfh();
+		RemoveOldFailLogs();
+		SaveFailLog();
 	}
 
-    public void ppjaxyfh()
+    public void SaveFailLog()
     {
         string words = string.Empty;
         for (int i = 0; i < mLogs.Count; ++i)
@@ -499,7 +499,7 @@ public class LMN
         PlayerPrefs.SetString("FLog", words);
     }
 
-    public void qqgfsdsdgpeo()
+    public void AddFailLog()
     {
         int limite = mLogInterval;
         long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
@@ -513,11 +513,11 @@ public class LMN
         }
         LogEntry current = mLogs[mLogs.Count - 1];
         current.AddLog();
-        ppasqwdsdn();
-        ppjaxyfh();
+        RemoveOldFailLogs();
+        SaveFailLog();
     }
 
-    public void ppasqwdsdn()
+    public void RemoveOldFailLogs()
     {
         long threeDaysAgo = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond - 3 * 24 * 60 * 60;
         int delIndex = 0;
@@ -538,11 +538,11 @@ public class LMN
         }
     }
 
-    public void pplkinbtvc(ModelEvent t)
+    public void OnEvent(ModelEvent t)
     {
 		if (t == ModelEvent.BuyHeart)
         {
-            Onqqfdsfsfswwlk();
+            OnBuyHeart();
         }
 
         if (t == ModelEvent.BuyHeart)
@@ -628,9 +628,9 @@ public class LMN
     public void OnAlmostPassStage()
     {
         Data lmn = GetData(StageData.GetFarthestStage());
-        if (!lmn.qqfsfdwewaa && mPassTactics.sasagnjCount() == 1)
+        if (!lmn.mIsJump && mPassTactics.GetTacticCount() == 1)
         {
-            mPassTactics.GenMoreTactic(lmn.ppfewwqa, UnityEngine.Random.Range(2, 5));
+            mPassTactics.GenMoreTactic(lmn.mPassTactics, UnityEngine.Random.Range(2, 5));
             Save();
         }
     }

@@ -65,7 +65,7 @@ public class PlayerModel
 			LMN.Singleton ().Load ();
 		}
 		isFarthestStage = false;
-		LMN.Singleton ().qqjfghftyfd ();
+		LMN.Singleton ().LoadFailLog ();
 		LoadTacticStats ();
 		ApplyComeback ();
 	}
@@ -130,7 +130,7 @@ public class PlayerModel
 		lastTactic = string.Empty;
 		if (isFarthestStage) 
 		{
-			LMN.Singleton ().qqt4334223 ();
+			LMN.Singleton ().OnStagePass ();
 			if (null == mCurrentTactic) 
 			{
 				return;
@@ -336,8 +336,8 @@ public class PlayerModel
 		restTarget = 1.0f;
 		if (isFarthestStage) 
 		{
-			LMN.Singleton ().ppadqwsz ();
-			LMN.Singleton ().qqgfsdsdgpeo ();
+			LMN.Singleton ().AddFail ();
+			LMN.Singleton ().AddFailLog ();
 			LMN.Singleton ().Save ();
 			if (null == mCurrentTactic) 
 			{
@@ -392,9 +392,9 @@ public class PlayerModel
 			return;
 		}
 		string tactic = string.Empty;
-		if (LMN.Singleton ().ppasdfxxs ()) 
+		if (LMN.Singleton ().IsBelowFailTarget ()) 
 		{
-			tactic = LMN.Singleton ().pplfkds ();
+			tactic = LMN.Singleton ().GetFailTactic ();
 		}
 		else if (lastTactic != string.Empty && restTarget < 0.1f) 
 		{
@@ -402,7 +402,7 @@ public class PlayerModel
 		}
 		else 
 		{
-			tactic = LMN.Singleton ().ppksjdjwj ();
+			tactic = LMN.Singleton ().GetPassTactic ();
 		}
 		mCurrentTactic = StageColorModeMgr.GetConfigByName (tactic);
 		if (null == mCurrentTactic) 
@@ -559,7 +559,7 @@ public class PlayerModel
 		if (GlobalVars.dswwe2 >= 7) 
 		{
 			LMN.Singleton ().Reset (StageData.GetFarthestStage (), GlobalVars.dswwe2);
-			LMN.Singleton ().ppowlekdskk ();
+			LMN.Singleton ().ReachFailTarget ();
 			return true;
 		}
 		return false;
@@ -568,11 +568,11 @@ public class PlayerModel
 	{
 		if (GlobalVars.dswwe2 >= 2 && GlobalVars.dswwe2 < 4) 
 		{
-			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.ShortComeback);
+			LMN.Singleton ().OnEvent (LMN.ModelEvent.ShortComeback);
 		}
 		else if (GlobalVars.dswwe2 >= 3 && GlobalVars.dswwe2 < 7) 
 		{
-			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.LongComeback);
+			LMN.Singleton ().OnEvent (LMN.ModelEvent.LongComeback);
 		}
 	}
 	public void  ResetToStage (int stage) 
@@ -593,26 +593,26 @@ public class PlayerModel
 		}
 		if (DataManager.Instance.PaidCoins > 0) 
 		{
-			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.BuyHeart);
+			LMN.Singleton ().OnEvent (LMN.ModelEvent.BuyHeart);
 			DataManager.Instance.PaidCoins -= 60;
 		}
 		else if (FailedCount <= 2) 
 		{
 			PlayerPrefs.SetInt ("FBCount", FailedCount + 1);
-			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.BuyHeart);
+			LMN.Singleton ().OnEvent (LMN.ModelEvent.BuyHeart);
 		}
 		else if (DataManager.Instance.Gold < 60 && real_fail) 
 		{
 			PlayerPrefs.SetInt ("NFS", 1);
-			LMN.Singleton ().pplkinbtvc (LMN.ModelEvent.BuyHeart);
+			LMN.Singleton ().OnEvent (LMN.ModelEvent.BuyHeart);
 		}
 	}
 	public void  qqfsthgryhfgf () 
 	{
 	}
-	public int  dswwwewexInLastSeconds (long seconds) 
+	public int  GetFailCountInLastSeconds (long seconds) 
 	{
-		return LMN.Singleton ().dswwwewexInLastSeconds (seconds);
+		return LMN.Singleton ().GetFailCountInLastSeconds (seconds);
 	}
 	public void  OnServerSynced () 
 	{

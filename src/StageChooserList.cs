@@ -56,9 +56,9 @@ public class StageChooserList
         get { return mConfigFileName; }
     }
 
-    public StageColorMode sasagnj(string stage, float comeback_days, int fail_times)
+    public StageColorMode ChooseTactic(string stage, float comeback_days, int fail_times)
     {
-        Debug.Log("********************[PlayerModel]Call function sasagnj(stage "+ stage + ", "+ comeback_days +" days, failtimes "+ fail_times +")");
+        Debug.Log("********************[PlayerModel]Call function ChooseTactic(stage "+ stage + ", "+ comeback_days +" days, failtimes "+ fail_times +")");
         if (mStageMap.ContainsKey(stage))
         {
             string strChoosers = mStageMap[stage];
@@ -78,6 +78,6 @@ public class StageChooserList
         {
             return null;
         }
-        return mChooserBuff.sasagnj(comeback_days, fail_times);
+        return mChooserBuff.ChooseTactic(comeback_days, fail_times);
     }
 }

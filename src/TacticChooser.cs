@@ -184,7 +184,7 @@ public class TacticChooser
         }
     }
 
-    public StageColorMode sasagnj(float comeback_days, int fail_count)
+    public StageColorMode ChooseTactic(float comeback_days, int fail_count)
     {
         StageColorMode ret = null;
 

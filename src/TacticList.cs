@@ -10,7 +10,7 @@ public class TacticList
 
     }
 
-    public TacticList Colon()
+    public TacticList Clone()
     {
         TacticList t = new TacticList();
         t.data = new List<string>();
@@ -23,7 +23,7 @@ public class TacticList
         data.Add(t);
     }
 
-    public string sasagnj()
+    public string NextTactic()
     {
         if (data.Count == 0) return null;
         string d = data[0];
@@ -34,7 +34,7 @@ public class TacticList
         return d;
     }
 
-    public int sasagnjCount()
+    public int GetTacticCount()
     {
         if (data != null)
         {
