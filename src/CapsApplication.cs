@@ -117,13 +117,13 @@ public class CapsApplication
     }
 
     /// <summary>
-    /// Days since the last session (GlobalVars.dswwe2), on server time once it is known.
+    /// Days since the last session (GlobalVars.DaysSinceLastPlay), on server time once it is known.
     /// </summary>
     public static void UpdateDaysSinceLastPlay()
     {
         if (m_lastPlay != DateTime.MinValue)
         {
-            GlobalVars.dswwe2 = (float)(LoginManager.Instance.ServerTime - m_lastPlay).TotalDays;
+            GlobalVars.DaysSinceLastPlay = (float)(LoginManager.Instance.ServerTime - m_lastPlay).TotalDays;
         }
     }
 

@@ -852,7 +852,7 @@ public class GameLogic
         m_stageStep = StageStep.End;
         m_gameFinishBlock = true;
         GlobalVars.m_isWinNewLevel = false;
-        StageData.SetFailCount(GlobalVars.CurStageNum, StageData.dswwwewex(GlobalVars.CurStageNum) + 1);
+        StageData.SetFailCount(GlobalVars.CurStageNum, StageData.GetFailCount(GlobalVars.CurStageNum) + 1);
         PlayerModel.mInstance.OnGameFail();
         PlayerModel.mInstance.OnGameEnd();
         UIWindowManager.Singleton.GetUIWindow<UIRetry>().ShowWindow();

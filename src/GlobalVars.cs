@@ -60,7 +60,7 @@ public static class GlobalVars
     /// <summary>
     /// Days since the last play, set by CapsApplication.UpdateDaysSinceLastPlay.
     /// </summary>
-    public static float dswwe2 = 0f;
+    public static float DaysSinceLastPlay = 0f;
 
     public static bool PurchaseSuc = false;
     public static bool PurchaseFailed = false;

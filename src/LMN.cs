@@ -440,7 +440,7 @@ public class LMN
         }
         
         long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
-        if (mComback3Hours < now - 3 * 60 * 60 && GlobalVars.dswwe2 > 0.125f)
+        if (mComback3Hours < now - 3 * 60 * 60 && GlobalVars.DaysSinceLastPlay > 0.125f)
         {
             mComback3Hours = now;
             return true;

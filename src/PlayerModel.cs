@@ -176,8 +176,8 @@ public class PlayerModel
 			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "TotalCount", (float)(is_succeed + mInstance.GetTacticGameCount(failTactics[k])));
 			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft", (float)mInstance.GetTacticRestRate(failTactics[k]));
 		}
-		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay" + GlobalVars.dswwe2);
-		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay", (float)GlobalVars.dswwe2);
+		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay" + GlobalVars.DaysSinceLastPlay);
+		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay", GlobalVars.DaysSinceLastPlay);
 		DateTime lastPassTime = GetLastPassStageTime ();
 		TimeSpan end_time = DateTime.Now.Subtract (lastPassTime);
 		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastClear(hour)", (float)end_time.TotalHours);
@@ -541,12 +541,12 @@ public class PlayerModel
 	{
 		if (side > 0) 
 		{
-			int stage = StageData.dswwwewex (GlobalVars.CurStageNum) + 5;
-			StageData.SetFailCount (GlobalVars.CurStageNum, stage);
+			int failCount = StageData.GetFailCount (GlobalVars.CurStageNum) + 5;
+			StageData.SetFailCount (GlobalVars.CurStageNum, failCount);
 		}
 		else 
 		{
-			int failCount = StageData.dswwwewex (GlobalVars.CurStageNum) - 3;
+			int failCount = StageData.GetFailCount (GlobalVars.CurStageNum) - 3;
 			if (failCount < 0) 
 			{
 				failCount = 0;
@@ -556,9 +556,9 @@ public class PlayerModel
 	}
 	public bool  ResetAfterLongBreak () 
 	{
-		if (GlobalVars.dswwe2 >= 7) 
+		if (GlobalVars.DaysSinceLastPlay >= 7) 
 		{
-			LMN.Singleton ().Reset (StageData.GetFarthestStage (), GlobalVars.dswwe2);
+			LMN.Singleton ().Reset (StageData.GetFarthestStage (), GlobalVars.DaysSinceLastPlay);
 			LMN.Singleton ().ReachFailTarget ();
 			return true;
 		}
@@ -566,11 +566,11 @@ public class PlayerModel
 	}
 	public void  ApplyComeback () 
 	{
-		if (GlobalVars.dswwe2 >= 2 && GlobalVars.dswwe2 < 4) 
+		if (GlobalVars.DaysSinceLastPlay >= 2 && GlobalVars.DaysSinceLastPlay < 4) 
 		{
 			LMN.Singleton ().OnEvent (LMN.ModelEvent.ShortComeback);
 		}
-		else if (GlobalVars.dswwe2 >= 3 && GlobalVars.dswwe2 < 7) 
+		else if (GlobalVars.DaysSinceLastPlay >= 3 && GlobalVars.DaysSinceLastPlay < 7) 
 		{
 			LMN.Singleton ().OnEvent (LMN.ModelEvent.LongComeback);
 		}

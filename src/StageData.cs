@@ -79,7 +79,7 @@ public class StageData
         return "Level" + Math.Min(GlobalVars.AvailabeStageCount, GlobalVars.TotalStageCount);
     }
 
-    public static int dswwwewex(int stage)
+    public static int GetFailCount(int stage)
     {
         return GlobalVars.StageFailedArray[stage - 1];
     }

@@ -250,9 +250,9 @@ public class GameTests
 			Board.StepLimit = 1;
 			s = FindSwap(true, out line);
 			play.Run(Drag(s[0], s[1], s[2], s[3]), "wait 5");
-			int fails = StageData.dswwwewex(1);
+			int fails = StageData.GetFailCount(1);
 			string retry = play.Run("click GiveUpBtn", "wait 3", "show");
-			Assert.Equal(fails + 1, StageData.dswwwewex(1));
+			Assert.Equal(fails + 1, StageData.GetFailCount(1));
 			Assert.True(UIWindowManager.Singleton.GetUIWindow<UIRetry>().Visible || UIWindowManager.Singleton.GetUIWindow<UIFailedFTUE>().Visible, retry);
 		}
 	}
