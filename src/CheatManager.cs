@@ -133,14 +133,14 @@ public class CheatManager : MonoBehaviour
 						for (int i = 0; i < array.Length; i++)
 						{
 							int mapCount = 0;
-							if (GameLogic.Singleton.mglgl215glgl.ContainsKey(i))
+							if (GameLogic.Singleton.mColorSpawnCounts.ContainsKey(i))
 							{
-								mapCount = GameLogic.Singleton.mglgl215glgl[i];
+								mapCount = GameLogic.Singleton.mColorSpawnCounts[i];
 							}
-							s1 += array[i].ToString("0.0") + "_" + GameLogic.Singleton.glgl100glgl.GetColor(i).ToString().Split(new char[]
+							s1 += array[i].ToString("0.0") + "_" + GameLogic.Singleton.PlayingStageData.GetColor(i).ToString().Split(new char[]
 					{
 						'_'
-					})[1] + "_" + GameLogic.Singleton.mColorsCountForDebug[GameLogic.Singleton.glgl100glgl.GetColor(i)] + "/" +
+					})[1] + "_" + GameLogic.Singleton.mColorsCountForDebug[GameLogic.Singleton.PlayingStageData.GetColor(i)] + "/" +
 						mapCount + "   ";
 						}
 					}

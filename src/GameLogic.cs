@@ -64,11 +64,6 @@ public class GameLogic
         get { return PlayingStageData; }
     }
 
-    public StageData glgl100glgl
-    {
-        get { return PlayingStageData; }
-    }
-
     /// <summary>
     /// Header icons that collected fruits and items fly to, set by UIGameHead.SetStageTargetUI.
     /// </summary>
@@ -77,7 +72,7 @@ public class GameLogic
     /// <summary>
     /// Blocks spawned per colour index since the colour rates last changed.
     /// </summary>
-    public Dictionary<int, int> mglgl215glgl = new Dictionary<int, int>();
+    public Dictionary<int, int> mColorSpawnCounts = new Dictionary<int, int>();
     /// <summary>
     /// Blocks of each stage colour on the board.
     /// </summary>
@@ -94,7 +89,7 @@ public class GameLogic
     /// <summary>
     /// No touch on the board while the pre-game item icons fly (UIBuff).
     /// </summary>
-    public bool glgl69glgl;
+    public bool PauseTouch;
     public bool m_gameFinishBlock;
     public bool m_isLockQuit;
     public int m_currentStep;
@@ -932,7 +927,7 @@ public class GameLogic
     /// <summary>
     /// The block at (x, y) becomes an EatAColor.
     /// </summary>
-    public void glgl132glgl(int x, int y)
+    public void SetEatAColor(int x, int y)
     {
         StageData sd = PlayingStageData;
         if (sd.BlockColors[x, y] != TBlockColor.EColor_None && !IsNut(sd.BlockColors[x, y]))
@@ -947,7 +942,7 @@ public class GameLogic
     /// </summary>
     public void ApplyColorRate(bool colorBoard)
     {
-        mglgl215glgl.Clear();
+        mColorSpawnCounts.Clear();
         if (!colorBoard)
         {
             return;
@@ -1143,7 +1138,7 @@ public class GameLogic
 
     private bool CanTouch()
     {
-        return m_gameState == GameState.PlayingUpdate && !m_isPause && !glgl69glgl && !m_gameFinishBlock;
+        return m_gameState == GameState.PlayingUpdate && !m_isPause && !PauseTouch && !m_gameFinishBlock;
     }
 
     public void OnTouchBegin()
@@ -1512,8 +1507,8 @@ public class GameLogic
     {
         int index = PlayerModel.mInstance.GetColorIndex(m_random.Next(10000));
         int n;
-        mglgl215glgl.TryGetValue(index, out n);
-        mglgl215glgl[index] = n + 1;
+        mColorSpawnCounts.TryGetValue(index, out n);
+        mColorSpawnCounts[index] = n + 1;
         return PlayingStageData.GetColor(index);
     }
 

@@ -37,7 +37,7 @@ public class UIBuff : MonoBehaviour {
     }
     int m_x;
     int m_y;
-    public void glgl132glgl(int x, int y)
+    public void setEatColorCell(int x, int y)
     {
         m_x = x;
         m_y = y;
@@ -45,7 +45,7 @@ public class UIBuff : MonoBehaviour {
 
     void refreshBlock()
     {
-        GameLogic.Singleton.glgl132glgl(m_x, m_y);
+        GameLogic.Singleton.SetEatAColor(m_x, m_y);
     }
 
     void refreshTime()
@@ -54,8 +54,8 @@ public class UIBuff : MonoBehaviour {
     }
     void refreshStep()
     {
-        GameLogic.Singleton.glgl100glgl.StepLimit += 7;
-        UIWindowManager.Singleton.GetUIWindow<UIGameHead>().OnChangeStep(GameLogic.Singleton.glgl100glgl.StepLimit);
+        GameLogic.Singleton.PlayingStageData.StepLimit += 7;
+        UIWindowManager.Singleton.GetUIWindow<UIGameHead>().OnChangeStep(GameLogic.Singleton.PlayingStageData.StepLimit);
     }
 
     void refreshScore()
@@ -111,8 +111,8 @@ public class UIBuff : MonoBehaviour {
                 m_bgEffect.Play(true);
             }
             GameLogic.Singleton.PauseTime = true;
-            GameLogic.Singleton.glgl69glgl = true;
-            glgl132glgl(num, line);
+            GameLogic.Singleton.PauseTouch = true;
+            setEatColorCell(num, line);
             StartCoroutine(startFly());
             if (m_hasColor)
             {
@@ -155,7 +155,7 @@ public class UIBuff : MonoBehaviour {
         if (!m_hasBuff)
         {
             GameLogic.Singleton.PauseTime = false;
-            GameLogic.Singleton.glgl69glgl = false;
+            GameLogic.Singleton.PauseTouch = false;
         }
         yield return new WaitForSeconds(m_flyBuffs[0].m_flyTime - m_flySpaceTime); 
         m_bgEffect.Play(false);
@@ -163,7 +163,7 @@ public class UIBuff : MonoBehaviour {
         if(m_hasBuff)
         {
             GameLogic.Singleton.PauseTime = false;
-            GameLogic.Singleton.glgl69glgl = false;
+            GameLogic.Singleton.PauseTouch = false;
         }
     }
 
