@@ -501,13 +501,12 @@ public class LMN
 
     public void AddFailLog()
     {
-        int limite = mLogInterval;
         long now = DateTime.UtcNow.Ticks / TimeSpan.TicksPerSecond;
         if (mLogs.Count == 0)
         {
             mLogs.Add(new LogEntry(now, 0));
         }
-        if (mLogs[mLogs.Count-1].time + limite < now)
+        if (mLogs[mLogs.Count-1].time + mLogInterval < now)
         {
             mLogs.Add(new LogEntry(now, 0));
         }

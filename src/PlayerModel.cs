@@ -158,7 +158,7 @@ public class PlayerModel
 			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "GameTargetLeft " + mInstance.GetTacticRestRate(winTactics[i]));
 			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "WinCount", (float)is_succeed);
 			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "TotalCount", (float)(is_succeed + mInstance.GetTacticGameCount(winTactics[i])));
-			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "GameTargetLeft", (float)mInstance.GetTacticRestRate(winTactics[i]));
+			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + winTactics[i] + "GameTargetLeft", mInstance.GetTacticRestRate(winTactics[i]));
 		}
 		int[] failTactics = {
 			9,
@@ -174,7 +174,7 @@ public class PlayerModel
 			Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft " + mInstance.GetTacticRestRate(failTactics[k]));
 			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "FailCount", (float)mInstance.GetTacticGameCount(failTactics[k]));
 			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "TotalCount", (float)(is_succeed + mInstance.GetTacticGameCount(failTactics[k])));
-			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft", (float)mInstance.GetTacticRestRate(failTactics[k]));
+			GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:T" + failTactics[k] + "GameTargetLeft", mInstance.GetTacticRestRate(failTactics[k]));
 		}
 		Debug.Log ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay" + GlobalVars.DaysSinceLastPlay);
 		GA.API.Design.NewEvent ("Stage" + GlobalVars.CurStageNum + ":FirstSucceed:LastPlay", GlobalVars.DaysSinceLastPlay);

@@ -507,12 +507,9 @@ public class StageColorMode
             float B = 10000.0f / A;
             rate = new int[pp.Length];
 
-            string str = string.Empty;
-
             for (int i = 0; i < pp.Length; i++)
             {
                 rate[i] = (int)(pp[i] * B);
-                str += pp[i] + " ";
             }
         }
 

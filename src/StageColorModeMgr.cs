@@ -28,7 +28,7 @@ public class StageColorModeMgr
 
             // Enum.Parse throws on an unknown level name; each mode also sets the shared current
             // level, so the last loaded mode's default holds afterwards.
-            ColorMode.SetDefaultDifficulty((DifficultyType)(int)System.Enum.Parse(typeof(DifficultyType), config[0]));
+            ColorMode.SetDefaultDifficulty((DifficultyType)System.Enum.Parse(typeof(DifficultyType), config[0]));
 
             ColorMode.SetRangeConfig(config[1], config[2], config[3], config[4], config[5], config[6], config[7], config[8], config[9]);
 
