@@ -257,7 +257,7 @@ public class MapController : MonoBehaviour {
         if(CheatManager.Instance.m_cheatMapAnim){
             GlobalVars.m_isWinNewLevel = true;
         }
-        int index = DataManager.Instance.m_mapDatas.isKeyStage();
+        int index = DataManager.Instance.m_mapDatas.getKeyStageIndex();
         data = null;
         if (GlobalVars.m_isWinNewLevel && index >= 0)
         {

@@ -17,7 +17,7 @@ public class MapDataList : ScriptableObject
 		return GlobalVars.TotalStageCount;	
 	}
 	
-	public	int	isKeyStage()
+	public	int	getKeyStageIndex()
 	{
 		int	availabeStage	=   GlobalVars.AvailabeStageCount - 1;
 		if (availabeStage == 0)
